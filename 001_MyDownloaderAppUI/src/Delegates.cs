@@ -1,0 +1,13 @@
+namespace MyDownloader.App.UI {
+    
+    
+    /// <summary>
+    /// Handles a button click carrying BtnClickEventArgs.
+    /// </summary>
+    public delegate void BtnClickEventHandler(object sender, BtnClickEventArgs e);
+    
+    /// <summary>
+    /// Requests text for a rich text box.
+    /// </summary>
+    public delegate void SetRichBoxTextEventHandler(object sender, SetRichBoxTextEventArgs e);
+}
