@@ -10,7 +10,6 @@ using Organization.Caching;
 using FormsTimer = System.Windows.Forms.Timer;//替换框架重复的命名空间
 using MyDownloader.Core;//DownloaderModel
 using SmallWindow;//tabpanel
-using WebBrowerFormTest;//WebBrowerTest
 using GARRANIXDepressLibrary;//njdx
 using BBKEDUSoftApp;//ScanDiskClass
 using XPTable;//XPTable控件
@@ -33,8 +32,6 @@ using System.Data.OleDb;
 using GARSAVO.LM.Controls;
 using MyDownloader.Core.UI;
 using common;
-using FirefoxShellLib;
-using LocalWebBrowser.Tabs;
 
 
 using GARSAVO.LM.Utilities;

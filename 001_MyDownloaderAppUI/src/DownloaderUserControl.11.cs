@@ -23,8 +23,6 @@ using BBKEDUSoftApp;
 using common;
 using GARRANIXDepressLibrary;
 using System.Xml.XPath;
-using CommControl.Delegat;
-using CommControl.Class;
 
 
   namespace MyDownloader.App.UI

@@ -10,7 +10,6 @@ using System.Text;
 using BBKEDUSoftApp;
 using CommControl;
 using GARRANIXDepressLibrary;
-using EEBBK.LM.Controls.ToolTip;
 using common;
 
 namespace MyDownloader.App.UI

@@ -17,7 +17,6 @@ using Drawing = System.Drawing;
 using XPTable.Models;
 using GARSAVO.LM.Utilities;
 using System.Web.Services;
-using GARSAVO.LM.Controls.SideNavControl;
 using System.Runtime.Remoting.Channels.Ipc;
 using System.Security;
 using BBKEDUSoftApp;

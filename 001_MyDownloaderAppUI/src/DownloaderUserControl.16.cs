@@ -12,7 +12,7 @@ using BBKEDUSoftApp;
 using common;
 using common.Mp3Download;
 using CommControl;
-using EEBBK.LM.Controls.CustomControls.JGridView;
+using GARSAVO.LM.Controls.CustomControls.JGridView;
 
 using MyDownloader.App.Controls;
 using MyDownloader.App.SingleInstancing;

@@ -22,7 +22,6 @@ using MyDownloader.SecondaryExtension;
 using System.Xml;
 using GARSAVO.LM.Controls.CustomControls.JGridView;
 using MyDownloader.App.SingleInstancing;
-using 机型选择;
 using System.Collections.Concurrent;
 using System.Runtime.Remoting.Contexts;
 using common;

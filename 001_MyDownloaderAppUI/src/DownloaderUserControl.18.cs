@@ -10,9 +10,7 @@ using MyDownloader.Core;
 
 using MyDownloader.App.Remoting;
 using EEBBK.LK.Util;
-using EEBBK.LM.Controls.CustomControls.JGridView;
-using EEBBK.SpellMaster.UI.Comm;
-using EEBBK.LM.Controls;
+using GARSAVO.LM.Controls.CustomControls.JGridView;
 using EEBBK.LK.Access;
 using EEBBK.LK.Entity;
 using BBKEDUSoftApp;

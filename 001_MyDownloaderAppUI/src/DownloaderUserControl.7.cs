@@ -29,7 +29,6 @@ using XPTable.Sorting;
 using System.Runtime.Remoting;
 using WebBrowerForm;
 using BBKEDUSoftApp.Controls;
-using GARSAVO.LM.Control.Utilities;
 using System.Linq;
 using MyDownloader.DownService;
 

@@ -39,7 +39,6 @@ namespace MyDownloader.App.UI
     using common;
     using System.Drawing.Design;
     using CommControl;
-    using DownLoadTip;
     using System.Web.Services.Discovery;
     using System.Web.Services.Description;
     using System.CodeDom;
@@ -48,8 +47,6 @@ namespace MyDownloader.App.UI
     using WebBrowerForm;
     using System.Web.Security;
     using System.Security.Cryptography;
-    using FadeImageRatate;
-    using OmniThinkerShell;
     using MyDownloader.DownFilterDump;
     using MyDownloader.MyDownLoadHelp;
     using System.Security.Permissions;

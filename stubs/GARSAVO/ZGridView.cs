@@ -1,0 +1,33 @@
+// Stand-in for the maker's gallery control (ZGridView), written from this program's calls.
+using System.Windows.Forms;
+
+namespace GARSAVO.LM.Controls.CustomControls.JGridView
+{
+    /// <summary>
+    /// 图片画廊的滚动外框，内容在 ZGridViewPanel 中；可取得焦点，以便滚轮滚动。
+    /// </summary>
+    public class ZGridView : Panel
+    {
+        private ZGridViewPanel zGridViewPanel;
+
+        public ZGridView()
+        {
+            this.SetStyle(ControlStyles.Selectable, true);
+            this.AutoScroll = true;
+            this.zGridViewPanel = new ZGridViewPanel();
+            this.zGridViewPanel.Location = new System.Drawing.Point(0, 0);
+            this.Controls.Add(this.zGridViewPanel);
+        }
+
+        public ZGridViewPanel ZGridViewPanel
+        {
+            get { return this.zGridViewPanel; }
+        }
+
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            this.Focus();
+            base.OnMouseDown(e);
+        }
+    }
+}
