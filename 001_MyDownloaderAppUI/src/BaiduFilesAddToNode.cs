@@ -83,7 +83,7 @@ namespace MyDownloader.App.UI
                     // baiduLoadOver so waiters do not block.
                     machineOleDbData = this.getMachineReader(xinghao);
                
-                OleDbDataReader reader = machineOleDbData.OleDbDataReader;
+                System.Data.Common.DbDataReader reader = machineOleDbData.OleDbDataReader;
                 while (reader.Read())
                 {
                     this.addToParentNode(reader, 0, this.myRootTreeNode,false);
@@ -156,7 +156,7 @@ namespace MyDownloader.App.UI
         /// <param name="reader">sql读到的行</param>
         /// <param name="columnIndex">列数，从0开始</param>
         /// <param name="myNode">添加哪个节点的子列表</param>
-        public void addToParentNode(OleDbDataReader reader, int columnIndex, MyTreeNode myNode,bool updateFlag)
+        public void addToParentNode(System.Data.Common.DbDataReader reader, int columnIndex, MyTreeNode myNode,bool updateFlag)
         {
             try
             {
@@ -220,7 +220,7 @@ namespace MyDownloader.App.UI
         /// </summary>
         /// <param name="row">候选框行数据</param>
         /// <param name="myTreeNode">候选框节点</param>
-        public void setSmartDownList(OleDbDataReader row, MyTreeNode myTreeNode,bool updateFlag)
+        public void setSmartDownList(System.Data.Common.DbDataReader row, MyTreeNode myTreeNode,bool updateFlag)
         {
             SmartDownModel myTreeNode_SmartDown = new SmartDownModel();
             myTreeNode_SmartDown.Course = new Course();

@@ -3,7 +3,7 @@ using System.IO;
 using System.Threading;
 using common;
 using System.Windows.Forms;
-namespace MyDownloader.App.UI
+namespace common
 {
     /// <summary>
     /// Keeps local data files in step with the server: each data file sits beside a compressed copy

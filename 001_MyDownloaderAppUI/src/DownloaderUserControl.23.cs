@@ -106,7 +106,7 @@ namespace MyDownloader.App.UI
                             try
                             {
                                 oleDBData = edbc.ExecuteQueryReturnReader(sql);
-                                System.Data.OleDb.OleDbDataReader oleReader = oleDBData.OleDbDataReader;
+                                System.Data.Common.DbDataReader oleReader = oleDBData.OleDbDataReader;
                                 // Only the first matching row is used, because the loop breaks
                                 // right after it. A model therefore adds at most one id and one
                                 // path.
@@ -205,7 +205,7 @@ namespace MyDownloader.App.UI
                                 try
                                 {
                                     oleDbData = edbc.ExecuteQueryReturnReader(sql);
-                                    System.Data.OleDb.OleDbDataReader oleReader = oleDbData.OleDbDataReader;
+                                    System.Data.Common.DbDataReader oleReader = oleDbData.OleDbDataReader;
                                     while (oleReader.Read())
                                     {
                                         // The id is appended before the path is read, so if

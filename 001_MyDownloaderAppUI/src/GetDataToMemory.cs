@@ -78,7 +78,7 @@ namespace MyDownloader.App.UI
                 oleDbData = new ExcelOper().getAllFiles(excelDir, sheetName, "");
             }
 
-            OleDbDataReader oleDbDataReader =  oleDbData.OleDbDataReader;
+            System.Data.Common.DbDataReader oleDbDataReader =  oleDbData.OleDbDataReader;
             try
             {
                 // Row counter used only to trim the working set every 9999 rows while a large
@@ -196,7 +196,7 @@ namespace MyDownloader.App.UI
             // with the same Id loaded earlier.
             OleDbData oleDbData = new ExcelOper().getEbookFiles(excelDir, sheetName);
 
-            OleDbDataReader oleDbDataReader = oleDbData.OleDbDataReader;
+            System.Data.Common.DbDataReader oleDbDataReader = oleDbData.OleDbDataReader;
             try
             {
                 while (oleDbDataReader.Read())
@@ -260,7 +260,7 @@ namespace MyDownloader.App.UI
             String sheetName = "资料课程BBK";
             OleDbData oleDbData = new ExcelOper().getRecormandFiles(excelDir, sheetName);
 
-            OleDbDataReader oleDbDataReader = oleDbData.OleDbDataReader;
+            System.Data.Common.DbDataReader oleDbDataReader = oleDbData.OleDbDataReader;
             try
             {
                 while (oleDbDataReader.Read())
@@ -350,7 +350,7 @@ namespace MyDownloader.App.UI
             // after getContentBBKData has filled the lookup dictionaries; unknown Ids are ignored.
             OleDbData oleDbData = new ExcelOper().getOtherFiles(excelDir, sheetName, xinghao);
 
-            OleDbDataReader oleDbDataReader = oleDbData.OleDbDataReader;
+            System.Data.Common.DbDataReader oleDbDataReader = oleDbData.OleDbDataReader;
             try
             {
                 // String.Contains on the joined list also matches any substring, including the
@@ -448,7 +448,7 @@ namespace MyDownloader.App.UI
             String excelDir = commonDown.excelDirectory + "资料BBK.EDBC";
             String sheetName = "LectureUrl";
             OleDbData oleDbData = new ExcelOper().getLectureUrl(excelDir, sheetName);
-            OleDbDataReader oleDbDataReader = oleDbData.OleDbDataReader;
+            System.Data.Common.DbDataReader oleDbDataReader = oleDbData.OleDbDataReader;
             try
             {
                 while (oleDbDataReader.Read())
@@ -572,7 +572,7 @@ namespace MyDownloader.App.UI
             String excelDir = commonDown.excelDirectory + "APPENDBBK.EDBC";
             String sheet = sheetName;
             OleDbData oleDbData = new ExcelOper().getContent(excelDir, sheet);
-            OleDbDataReader dr = oleDbData.OleDbDataReader;
+            System.Data.Common.DbDataReader dr = oleDbData.OleDbDataReader;
             try
             {
                 // Only CONTENT and EDITION are handled; any other sheet name is opened, read

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using common;
-namespace MyDownloader.App.UI
+namespace common
 {
     /// <summary>
     /// 节点类自定义
@@ -406,6 +406,14 @@ namespace MyDownloader.App.UI
                 smartdownList.AddRange(rootnode.SmartDownList);
 
             }
+        }
+        /// <summary>
+        /// 此节点下叶子节点中的资料数（重复的只算一次）
+        /// </summary>
+        /// <returns></returns>
+        public int GetSmartDownCount()
+        {
+            return getLeafSmartDownDic().Count;
         }
         /// <summary>
         /// 当前节点层数

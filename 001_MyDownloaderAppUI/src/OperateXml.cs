@@ -60,7 +60,7 @@ namespace MyDownloader.App.UI
 				try
 				{
 					oleDb = new ExcelOper().getXue999MachineReader(xinghao, file);
-					OleDbDataReader dataReader = oleDb.OleDbDataReader;
+					System.Data.Common.DbDataReader dataReader = oleDb.OleDbDataReader;
 					while(dataReader.Read()){
 						SmartDownModel model = new SmartDownModel();
 						model.Course = new Course();

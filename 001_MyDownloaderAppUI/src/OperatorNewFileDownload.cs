@@ -513,7 +513,7 @@ namespace MyDownloader.App.UI
                         string selectSql = "select autoStart ,rubbish ,dataAddTime, NODE1,NODE2,NODE3,NODE4,NODE5,MACHINEPATH, FILENAME,FILEID,FILESIZE,ADDTIME,SCHOOL,TEACHERNAME,TEACHERDESCRIPTION,  EDITION,CONTENT,FILEPATH,ISOVERRIDE,ISBN,ISDEL,GRADE,ATTRIBUTE4 ,ATTRIBUTE1,ATTRIBUTE2,ATTRIBUTE3,ATTRIBUTE5 from SmartdownModel    where FILEPATH='" + SqlText(EncryptString(fileURL)) + "'";
                         oleDbData = oleDBProviderHelper.ExecuteQueryReturnReader(selectSql);
                         oleDBProviderHelper = null;
-                        OleDbDataReader oleDbDataReader = oleDbData.OleDbDataReader;
+                        System.Data.Common.DbDataReader oleDbDataReader = oleDbData.OleDbDataReader;
                         while (oleDbDataReader.Read())
                         {
                             // The decrypted path, not the raw column value, becomes the record URL
@@ -577,7 +577,7 @@ namespace MyDownloader.App.UI
         /// Maps one reader row to a record. Fields are read in order inside one try, so an error
         /// leaves later fields unset but still returns the object.
         /// </summary>
-        private NewFileDownloadClass DataTableToNewFileDownloadClass(OleDbDataReader oleDbDataReader, string decryptStringUrl)
+        private NewFileDownloadClass DataTableToNewFileDownloadClass(System.Data.Common.DbDataReader oleDbDataReader, string decryptStringUrl)
         {
             NewFileDownloadClass newFileDownloadClassModel = new NewFileDownloadClass();
             try
@@ -819,7 +819,7 @@ namespace MyDownloader.App.UI
                         // only when it is positive.
                         if (oleDbData.Count > 0)
                         {
-                            OleDbDataReader oleDbDataReader = oleDbData.OleDbDataReader;
+                            System.Data.Common.DbDataReader oleDbDataReader = oleDbData.OleDbDataReader;
                             while (oleDbDataReader.Read())
                             {
                                 string decryptStringUrl = DecryptString(oleDbDataReader["FILEPATH"].ToString());

@@ -68,7 +68,7 @@ namespace MyDownloader.App.UI
         /// <param name="columnIndex">列数，从0开始</param>
         /// <param name="myNode">添加哪个节点的子列表</param>
         /// <param name="chaptersTitle">该文件所属章节</param>
-        public void addToParentNode(OleDbDataReader reader, int columnIndex, MyTreeNode myNode, ChaptersTitle chaptersTitle, string Node2MultiPublish)
+        public void addToParentNode(System.Data.Common.DbDataReader reader, int columnIndex, MyTreeNode myNode, ChaptersTitle chaptersTitle, string Node2MultiPublish)
         {
             // Any exception, including a non-numeric grade suffix, silently drops the rest of this
             // row.
@@ -164,7 +164,7 @@ namespace MyDownloader.App.UI
         /// <param name="row">候选框行数据</param>
         /// <param name="myTreeNode">候选框节点</param>
         /// <param name="chaptersTitle">章节</param>
-        public void setSmartDownList(OleDbDataReader row, MyTreeNode myTreeNode, ChaptersTitle chaptersTitle, string Node2MultiPublish)
+        public void setSmartDownList(System.Data.Common.DbDataReader row, MyTreeNode myTreeNode, ChaptersTitle chaptersTitle, string Node2MultiPublish)
         {
             SmartDownModel myTreeNode_SmartDown = new SmartDownModel();
             String fileid = row["FILEID"].ToString();

@@ -8,10 +8,6 @@ using System.Web;
 using common;
 using MyDownloader.Core;
 
-using MyDownloader.Extension.Protocols;
-using MyDownloader.Core.UI;
-using MyDownloader.Core.Downloaders;
-using MyDownloader.App.Core;
 using System.Net.NetworkInformation;
 using System.Net; using System.Net.Security;
 

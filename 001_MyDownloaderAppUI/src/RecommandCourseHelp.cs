@@ -86,7 +86,7 @@ namespace MyDownloader.App.UI
             try
             {
                 oleDbdata = getMachineReader();
-                OleDbDataReader reader = oleDbdata.OleDbDataReader;
+                System.Data.Common.DbDataReader reader = oleDbdata.OleDbDataReader;
                 while (reader.Read())
                 {
                     addToParentNode(reader, 0, myRootTreeNode, false);
@@ -140,7 +140,7 @@ namespace MyDownloader.App.UI
             try
             {
                 oleDbdata = getMachineReader(oldDateTime);
-                OleDbDataReader reader = oleDbdata.OleDbDataReader;
+                System.Data.Common.DbDataReader reader = oleDbdata.OleDbDataReader;
                 while (reader.Read())
                 {
                     addToParentNode(reader, 0, myRootTreeNode, true);
@@ -246,7 +246,7 @@ namespace MyDownloader.App.UI
         /// Walks columns 0 to 3 (NODE2 to NODE5), one tree level per column, creating missing
         /// nodes. The lesson attaches at the deepest non-empty column, or at column 3.
         /// </summary>
-        public void addToParentNode(OleDbDataReader reader, int columnIndex, MyTreeNode myNode, bool updateFlag)
+        public void addToParentNode(System.Data.Common.DbDataReader reader, int columnIndex, MyTreeNode myNode, bool updateFlag)
         {
             try
             {
@@ -332,7 +332,7 @@ namespace MyDownloader.App.UI
         /// Attaches one catalog row as a lesson, but only when its FILEID is a known downloadable
         /// file. A repeat FILEID replaces the previous dictionary entry.
         /// </summary>
-        public void setSmartDownList(OleDbDataReader row, MyTreeNode myTreeNode, bool updateFlag)
+        public void setSmartDownList(System.Data.Common.DbDataReader row, MyTreeNode myTreeNode, bool updateFlag)
         {
 
             string courseId = row[5].ToString();

@@ -191,7 +191,7 @@ namespace MyDownloader.App.UI
                             try
                             {
                                 od = ph.ExecuteQueryReturnReader(sql);
-                                System.Data.OleDb.OleDbDataReader odr = od.OleDbDataReader;
+                                System.Data.Common.DbDataReader odr = od.OleDbDataReader;
                                 while (odr.Read())
                                 {
                                     string ma = odr["machinePath"].ToString();
@@ -282,7 +282,7 @@ namespace MyDownloader.App.UI
                             try
                             {
                                 od = ph.ExecuteQueryReturnReader(sql);
-                                System.Data.OleDb.OleDbDataReader odr = od.OleDbDataReader;
+                                System.Data.Common.DbDataReader odr = od.OleDbDataReader;
                                 while (odr.Read())
                                 {
                                     d.MachineIds = d.MachineIds.Replace(" ", "") + sub + machine;

@@ -141,7 +141,7 @@ namespace MyDownloader.Extension.PersistedList
 
                         OleDBProviderHelper provider = new OleDBProviderHelper(srcFile);
                         OleDbData oleDbData = provider.ExecuteQueryReturnReader(sql);
-                        OleDbDataReader reader = oleDbData.OleDbDataReader;
+                        System.Data.Common.DbDataReader reader = oleDbData.OleDbDataReader;
                         bool isFind = false;
 
                         try
@@ -1377,7 +1377,7 @@ namespace MyDownloader.Extension.PersistedList
                 string sql = "select sourceId , URL , machineIds from DownloadItem where URL='" + EncryptString(downloader.ResourceLocation.URL.ToString()) + "'";
 
                 OleDbData oleDbData = null;
-                OleDbDataReader OleDbDataReader = null;
+                System.Data.Common.DbDataReader OleDbDataReader = null;
 
                 try
                 {
@@ -3047,7 +3047,7 @@ namespace MyDownloader.Extension.PersistedList
 
                     string aimFileName = localDirectory + "\\" + machineDBName + ".EDBC";
                     OleDbData oleDbData = null;
-                    OleDbDataReader OleDbDataReader = null;
+                    System.Data.Common.DbDataReader OleDbDataReader = null;
                     try
                     {
                         //获取数据集合
@@ -3125,7 +3125,7 @@ namespace MyDownloader.Extension.PersistedList
                     {
                         Dictionary<string, Dictionary<string, string>> searchFileLibSourceiDic = new Dictionary<string, Dictionary<string, string>>();
                         OleDbData oleDbData = null;
-                        OleDbDataReader OleDbDataReader = null;
+                        System.Data.Common.DbDataReader OleDbDataReader = null;
 
                         try
                         {

@@ -173,7 +173,7 @@ namespace MyDownloader.Extension.UserDataBaseOper
             try
             {
                 oleDbData = oleDBProviderHelper.ExecuteQueryReturnReader(strSQL);
-                System.Data.OleDb.OleDbDataReader oleDbReader = oleDbData.OleDbDataReader;
+                System.Data.Common.DbDataReader oleDbReader = oleDbData.OleDbDataReader;
 
                 while (oleDbReader.Read())
                 {
@@ -344,7 +344,7 @@ namespace MyDownloader.Extension.UserDataBaseOper
             try
             {
                 oleDbData = oleDBProviderHelper.ExecuteQueryReturnReader(strSQL);
-                System.Data.OleDb.OleDbDataReader oleDbReader = oleDbData.OleDbDataReader;
+                System.Data.Common.DbDataReader oleDbReader = oleDbData.OleDbDataReader;
 
                 while (oleDbReader.Read())
                 {
@@ -451,7 +451,7 @@ namespace MyDownloader.Extension.UserDataBaseOper
             try
             {
                 oleDbData = oleDBProviderHelper.ExecuteQueryReturnReader(strSQL);
-                System.Data.OleDb.OleDbDataReader oleDbReader = oleDbData.OleDbDataReader;
+                System.Data.Common.DbDataReader oleDbReader = oleDbData.OleDbDataReader;
 
                 while (oleDbReader.Read())
                 {
@@ -530,7 +530,7 @@ namespace MyDownloader.Extension.UserDataBaseOper
             try
             {
                 oleDbData = oleDBProviderHelper.ExecuteQueryReturnReader(strSQL);
-                System.Data.OleDb.OleDbDataReader oleDbReader = oleDbData.OleDbDataReader;
+                System.Data.Common.DbDataReader oleDbReader = oleDbData.OleDbDataReader;
 
                 while (oleDbReader.Read())
                 {
@@ -579,7 +579,7 @@ namespace MyDownloader.Extension.UserDataBaseOper
             try
             {
                 oleDbData = oleDBProviderHelper.ExecuteQueryReturnReader(strSQL);
-                System.Data.OleDb.OleDbDataReader oleDbReader = oleDbData.OleDbDataReader;
+                System.Data.Common.DbDataReader oleDbReader = oleDbData.OleDbDataReader;
 
                 while (oleDbReader.Read())
                 {
@@ -677,7 +677,7 @@ namespace MyDownloader.Extension.UserDataBaseOper
             try
             {
                 oleDbData = oleDBProviderHelper.ExecuteQueryReturnReader(strSQL);
-                System.Data.OleDb.OleDbDataReader oleDbReader = oleDbData.OleDbDataReader;
+                System.Data.Common.DbDataReader oleDbReader = oleDbData.OleDbDataReader;
 
                 while (oleDbReader.Read())
                 {
