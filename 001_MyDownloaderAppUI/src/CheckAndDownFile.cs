@@ -23,7 +23,7 @@ namespace common
             {
                 //zip文件存在，解压zip文件
                 ExcelFileOperator excelFileOperator = new ExcelFileOperator();
-                string retFlag = excelFileOperator.UnMakeZipFile(zipFileName, zipFileName.Substring(0, zipFileName.LastIndexOf("\\")), "");
+                string retFlag = excelFileOperator.UnMakeZipFile(zipFileName, zipFileName.Substring(0, zipFileName.LastIndexOf(Path.DirectorySeparatorChar)), "");
                 // UnMakeZipFile signals a damaged archive by returning the text "Error" rather
                 // than by throwing.
                 if (retFlag.Equals("Error"))
@@ -45,7 +45,7 @@ namespace common
                     // The server file name is the data file's base name, taken between the last
                     // backslash and the last dot; for "d:\\x\\abc.EDBC" the result is
                     // ServersDirectory + "abc.ZIP".
-                    string url = excelPathDirectory.ServersDirectory + excelPath.Substring(excelPath.LastIndexOf("\\")+1, (excelPath.LastIndexOf(".") - excelPath.LastIndexOf("\\")) - 1) + ".ZIP";
+                    string url = excelPathDirectory.ServersDirectory + excelPath.Substring(excelPath.LastIndexOf(Path.DirectorySeparatorChar)+1, (excelPath.LastIndexOf(".") - excelPath.LastIndexOf(Path.DirectorySeparatorChar)) - 1) + ".ZIP";
                     bool flag = excelFileOperator.DownAndUnMakeZipFile(url, excelPath);
                     if (flag)
                     {
@@ -63,7 +63,7 @@ namespace common
                 //zip文件不存在，而且edbc文件也不存在，就重新下载数据文件
                 ExcelFileOperator excelFileOperator = new ExcelFileOperator();
                 ExcelPathDirectory excelPathDirectory = excelFileOperator.GetExcelPathDirectory();
-                string url = excelPathDirectory.ServersDirectory + excelPath.Substring(excelPath.LastIndexOf("\\")+1, (excelPath.LastIndexOf(".") - excelPath.LastIndexOf("\\")) - 1) + ".ZIP";
+                string url = excelPathDirectory.ServersDirectory + excelPath.Substring(excelPath.LastIndexOf(Path.DirectorySeparatorChar)+1, (excelPath.LastIndexOf(".") - excelPath.LastIndexOf(Path.DirectorySeparatorChar)) - 1) + ".ZIP";
                 bool flag=excelFileOperator.DownAndUnMakeZipFile(url, excelPath);
                 if (flag)
                 {
@@ -120,7 +120,7 @@ namespace common
                     ExcelFileOperator excelFileOperator = new ExcelFileOperator();
                     // Unpacks into the archive's own folder, overwriting the data file of the same
                     // name there.
-                    string retFlag = excelFileOperator.UnMakeZipFile(zipFileName, zipFileName.Substring(0, zipFileName.LastIndexOf("\\")), "");
+                    string retFlag = excelFileOperator.UnMakeZipFile(zipFileName, zipFileName.Substring(0, zipFileName.LastIndexOf(Path.DirectorySeparatorChar)), "");
                     if (retFlag.Equals("Error"))
                     {
                         //Zip文件损坏，重新下载数据文件
@@ -134,7 +134,7 @@ namespace common
                             ex.ToString();//有可能能看到xls或者edbc的文件不能删除，就先不删除吧
                         }
                         ExcelPathDirectory excelPathDirectory = excelFileOperator.GetExcelPathDirectory();
-                        string url = excelPathDirectory.ServersDirectory + excelPath.Substring(excelPath.LastIndexOf("\\") + 1, (excelPath.LastIndexOf(".") - excelPath.LastIndexOf("\\")) - 1) + ".ZIP";
+                        string url = excelPathDirectory.ServersDirectory + excelPath.Substring(excelPath.LastIndexOf(Path.DirectorySeparatorChar) + 1, (excelPath.LastIndexOf(".") - excelPath.LastIndexOf(Path.DirectorySeparatorChar)) - 1) + ".ZIP";
                         bool flag = excelFileOperator.DownAndUnMakeZipFile(url, excelPath);
                         if (flag)
                         {

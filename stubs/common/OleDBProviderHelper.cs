@@ -52,30 +52,35 @@ namespace common
         }
 
         /// <summary>
-        /// 先执行计数查询，再打开读取器；读完后由调用者 closeCon()
+        /// 先执行计数查询，再读出查询结果（读出后即关闭连接，不锁住数据库文件）；失败时读取器为 null
         /// </summary>
         public OleDbData ExecuteQueryReturnReader(string sql, string countSql)
         {
-            SqliteConnection connection = null;
             try
             {
-                connection = this.Open();
-                int count = 0;
-                if (countSql != null)
+                using (SqliteConnection connection = this.Open())
                 {
-                    using (SqliteCommand countCommand = new SqliteCommand(ToSqlite(countSql), connection))
+                    int count = 0;
+                    if (countSql != null)
                     {
-                        count = Convert.ToInt32(countCommand.ExecuteScalar());
+                        using (SqliteCommand countCommand = new SqliteCommand(ToSqlite(countSql), connection))
+                        {
+                            count = Convert.ToInt32(countCommand.ExecuteScalar());
+                        }
                     }
+                    DataTable table = new DataTable();
+                    using (SqliteDataAdapter adapter = new SqliteDataAdapter(ToSqlite(sql), connection))
+                    {
+                        adapter.Fill(table);
+                    }
+                    this.errorInfo = "";
+                    return new OleDbData(table.CreateDataReader(), count);
                 }
-                SqliteCommand command = new SqliteCommand(ToSqlite(sql), connection);
-                this.errorInfo = "";
-                return new OleDbData(connection, command.ExecuteReader(), count);
             }
             catch (Exception ex)
             {
                 this.SetError(ex);
-                return new OleDbData(connection, null, 0);
+                return new OleDbData(null, 0);
             }
         }
 
@@ -164,7 +169,10 @@ namespace common
         /// </summary>
         internal SqliteConnection Open()
         {
-            SqliteConnection connection = new SqliteConnection("Data Source=" + this.dataFile + ";FailIfMissing=True");
+            SqliteConnectionStringBuilder builder = new SqliteConnectionStringBuilder();
+            builder.DataSource = this.dataFile;
+            builder.FailIfMissing = true;
+            SqliteConnection connection = new SqliteConnection(builder.ToString());
             connection.Open();
             return connection;
         }

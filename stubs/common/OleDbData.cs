@@ -4,17 +4,15 @@ using System.Data.Common;
 namespace common
 {
     /// <summary>
-    /// 一次查询的结果：打开的读取器、它的连接和计数查询得到的行数
+    /// 一次查询的结果：读取器和计数查询得到的行数
     /// </summary>
     public class OleDbData
     {
-        private DbConnection connection;
         private DbDataReader reader;
         private int count;
 
-        internal OleDbData(DbConnection connection, DbDataReader reader, int count)
+        internal OleDbData(DbDataReader reader, int count)
         {
-            this.connection = connection;
             this.reader = reader;
             this.count = count;
         }
@@ -36,17 +34,13 @@ namespace common
         }
 
         /// <summary>
-        /// 关闭读取器和数据库连接
+        /// 关闭读取器
         /// </summary>
         public void closeCon()
         {
             if (this.reader != null)
             {
                 this.reader.Close();
-            }
-            if (this.connection != null)
-            {
-                this.connection.Close();
             }
         }
     }

@@ -1,5 +1,4 @@
 // Stand-in for the maker's common library (syn_HanziToPinyin), written from this program's calls.
-using System;
 using System.Collections.Generic;
 using System.Text;
 
