@@ -285,7 +285,7 @@ namespace MyDownloader.App.UI
             table.SizeChanged += new EventHandler(table_SizeChanged);
             table.GotFocus += new EventHandler(table_GotFocus);
             table.LostFocus += new EventHandler(table_LostFocus);
-            table.BtnClick += new BtnClickEventHandler(table_BtnClick);
+            table.BtnClick += new XPTable.Events.BtnClickEventHandler(table_BtnClick);
             table.TableHScroll += new TableHScrollEventHandler(table_TableHScroll);
             table.SeeAllClick += new SeeAllClickEventHandler(table_SeeAllClick);
             treeViewDataList.GotFocus += new EventHandler(treeViewDataList_GotFocus);
