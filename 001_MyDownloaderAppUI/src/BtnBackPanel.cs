@@ -1,4 +1,5 @@
 using MyDownloader.DownService;
+using XPTable.Themes;
 using System;
 using System.ComponentModel;
 using System.Drawing;
@@ -6,7 +7,7 @@ using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.Windows.Forms;
 
-namespace MyDownloader.App.UI {
+namespace MyDownloader.App {
     /// <summary>
     /// Skinned toolbar whose buttons are identified by caption. textToRectDic maps each caption to
     /// its drawn rectangle, and hover, press and click all look up the button through that caption.

@@ -1,4 +1,5 @@
-namespace MyDownloader.App.UI {
+using MyDownloader.App.UI;
+namespace MyDownloader.App {
     
     
     /// <summary>

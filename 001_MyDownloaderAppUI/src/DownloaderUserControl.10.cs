@@ -6,14 +6,12 @@ using System.Threading;
 using System.ComponentModel;
 using System.Drawing;
 using System.IO;
-using Organization.Caching;
 using FormsTimer = System.Windows.Forms.Timer;//替换框架重复的命名空间
 using MyDownloader.Core;//DownloaderModel
 using SmallWindow;//tabpanel
 using GARRANIXDepressLibrary;//njdx
 using BBKEDUSoftApp;//ScanDiskClass
 using XPTable;//XPTable控件
-using Organization.DataBase;//OrganizationCopy
 using XPTable.Editors;
 using XPTable.Events;
 using XPTable.Exceptions;
@@ -26,11 +24,9 @@ using XPTable.Win32;
 using XPTable.Tabs;
 using XPTable.Third_Party;
 using CommControl;
-using MyDownloader.App.BridgeClasses;
 using System.Data.SqlClient;
 using System.Data.OleDb;
 using GARSAVO.LM.Controls;
-using MyDownloader.Core.UI;
 using common;
 
 
@@ -39,7 +35,6 @@ using System.Collections.Concurrent;
 using System.Security.Cryptography;
 using MyDownloader.Extension.Protocols;
 using MyDownloader.App.SingleInstancing;
-using MyDownloader.Extension.SessionManagement;
   
 namespace MyDownloader.App.UI
 {

@@ -1,7 +1,5 @@
 using System;
 using System.Windows.Forms;
-using MyDownloader.Core.Logger;
-using MyDownloader.Extension.Protocol;
 using File = System.IO.File;
 using System.Threading;
 using System.IO;

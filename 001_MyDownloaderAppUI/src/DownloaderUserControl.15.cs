@@ -2,14 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using MyDownloader.Core;
-using MyDownloader.Core.UI;
 using MyDownloader.DownService;
 using common;
 using XPTable.Editors;
 using System.Web.Services.Protocols;
 using CommControl;
 using MyDownloader.App.UI.Dialogs;
-using MyDownloader.Webservice;
 using System.Runtime.Remoting.Channels.Http;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
@@ -22,9 +20,7 @@ using System.Security;
 using BBKEDUSoftApp;
 using ExcelFileUpdateLibrary;
 using XPTable.Renderers;
-using MyDownloader.App.UI.Dialogs.KaTongForm;
 using SmallWindow;
-using DownloaderPlatform.Client;
 
 namespace MyDownloader.App.UI
 {

@@ -10,11 +10,9 @@ using System.Windows.Forms;
 using BBKEDUSoftApp;
 
 using common;
-using common.Mp3Download;
 using CommControl;
 using GARSAVO.LM.Controls.CustomControls.JGridView;
 
-using MyDownloader.App.Controls;
 using MyDownloader.App.SingleInstancing;
 using MyDownloader.App.UI;
 using MyDownloader.Core;

@@ -1,6 +1,5 @@
 #region Using directives
 
-using GDI = GARSAVO.LM.Utilities.Drawings;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,12 +12,8 @@ using System.Security.Cryptography;
 using System.Threading;
 using System.Web.Mail;
 using System.Windows.Forms;
-using MyDownloader.App.ViewModel;
 using MyDownloader.Core;
-using MyDownloader.Core.Downloader;
-using MyDownloader.Core.UI;
 using MyDownloader.Extension;
-using MyDownloader.SecondaryExtension;
 using System.Xml;
 using GARSAVO.LM.Controls.CustomControls.JGridView;
 using MyDownloader.App.SingleInstancing;
@@ -27,11 +22,7 @@ using System.Runtime.Remoting.Contexts;
 using common;
 #region for word
 
-using MyDownloader.SecondaryExtension.Threading;
-using MyDownloader.SecondaryExtension.Windows.Controls;
-using MyDownloader.SecondaryExtension.Windows.Forms;
 using WebBrowerForm;
-using MyDownloader.SecondaryExtension.CommUse;
 using GARSAVO.LM.Controls;
 #endregion
 

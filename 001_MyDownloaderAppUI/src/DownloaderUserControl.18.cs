@@ -8,21 +8,11 @@ using System.Threading;
 
 using MyDownloader.Core;
 
-using MyDownloader.App.Remoting;
-using EEBBK.LK.Util;
 using GARSAVO.LM.Controls.CustomControls.JGridView;
-using EEBBK.LK.Access;
-using EEBBK.LK.Entity;
 using BBKEDUSoftApp;
 using SmallWindow;
-using EEBBK.LM.BLL;
-using EEBBK.LM.Utilities;
-using EEBBK.LM.HardWare.Manager.PA03;
 using XPTable.Models;
 using XPTable.Renderers;
-using EEBBK.LM.HardWare.Manager.PackageData;
-using EEBBK.Lib.CommSoft.Server;
-using EEBBK.LM.HardWare.Manager;
 
 
 using MyDownloader.App.SingleInstancing;
@@ -30,7 +20,6 @@ using MyDownloader.App.SingleInstancing;
 using XPTable.Editors;
 
 using MyDownloader.DownService;
-using BBKEDUSoftApp.Helper.Http;
 
 namespace MyDownloader.App.UI
 {

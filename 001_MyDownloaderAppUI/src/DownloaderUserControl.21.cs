@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using MyDownloader.Core;
 using System.Collections.ObjectModel;
 using System.Threading;
-using MyDownloader.Extension.Video;
 using System.Diagnostics;
 using System.Drawing;
 using System.Web;
@@ -12,19 +11,10 @@ using System.IO;
 using XPTable.Models;
 using System.Net.NetworkInformation;
 using common;
-using MyDownloader.Extension.Protocols.Mms;
-using MyDownloader.Extension.Protocols.Rtsp;
-using MyDownloader.Extension.Protocols.Com;
-using MyDownloader.Core.ResourceRequest;
-using MyDownloader.Core.ResourceResponse;
 using MyDownloader.Extension.Protocols;
-using MyDownloader.Extension.Protocols.Http.Dialog;
-using MyDownloader.Extension.Protocols.Http;
-using MyDownloader.Core.Utility;
 using System.Net.Mail;
 using System.Net.Sockets;
 using System.Xml.XPath;
-using MyDownloader.App.CrashHandling;
 using MyDownloader.DownService;
 using MyDownloader.App.SingleInstancing;
 using System.IO.Pipes;
@@ -165,7 +155,7 @@ namespace MyDownloader.App.UI
         /// <summary>
         /// 保存已经attribute得到的MyTreeNode
         /// </summary>
-        public static Dictionary<string, MyTreeNode> xinghaoMyTreeNode = new Dictionary<string, MyTreeNode>();
+        public Dictionary<string, MyTreeNode> xinghaoMyTreeNode = new Dictionary<string, MyTreeNode>();
         /// <summary>
         /// 保存已经attribute得到的xinghaoBaiduMyTreeNode
         /// </summary>
@@ -231,23 +221,18 @@ namespace MyDownloader.App.UI
         private delegate void FreshSelfListDelegate(string xinghao);
         private delegate void NewFileDownloadThreadDelegate();
         private delegate void SetTableCourseDelegate(string text);
-        private delegate void FlushTableCountDele();
         private delegate void ReloadExcelFormCallBack(string oldAutoStartOrNoFlag);
-        private delegate void CheckBoxSelectAllDelegate(XPTable.Models.Row row);
         private delegate void AculateTreeNodeCountDelegate(TreeNode rootNode, MyTreeNode countNode);
 
         public delegate void LoadSoftXmlDelegate(TreeNode softNode);
 
         private delegate void AskForAutoSysFormDelegate(String name, String fileMachineIds);
 
-        private delegate void AddSysCurrentPcFileInfoDelegate(GARRANIXDepressLibrary.DepressionNode addNode);
 
         private delegate void DeleteSysCurrentPcFileInfoDelegate(List<String> deleteFileIdList);
 
         private delegate void LoadAfterDownXue999Delegate(object sender, EventArgs e);
-        private delegate void LoadBaiduSearchDelegate(object sender, EventArgs e);
 
-        private delegate void LoadXue999FileDelegate();
 
         private delegate void DownSynProgressDelegate();
         private delegate void DownSynProgressUnVisibleDelegate();
@@ -255,7 +240,6 @@ namespace MyDownloader.App.UI
 
         private delegate void SelectXinghaoFromIEDelegate(string xinghao);
 
-        private delegate void SetTableInterNetDelegate(string inputText, List<SmartDownModel> smartDownList);
 
         private delegate void AddRowToTableDelegate(List<Row> rowList, string content, int progress, long searchNowDate);
 
@@ -274,15 +258,12 @@ namespace MyDownloader.App.UI
 
         private delegate void CustomAction();
 
-        private delegate void AddSelfProgressDelegate(string value, string xinghao, bool addTreeNodeFlag);
-        private delegate void SetProgressTextDelegate(string value);
         private delegate void SetProgressVisbleDelegate(bool visibleFlag);
 
         private delegate void ShowShutDownFormCallBack();
 
         private delegate void RemoveTableSelectionItemDelegate();
 
-        private delegate void SendDiskName(string diskName);
 
         public delegate void LoadLeftTreeImgDelegate();
 
@@ -293,7 +274,6 @@ namespace MyDownloader.App.UI
         private delegate void LblDataUpdateTipDelegate(string strTip);//textbox用到委托机制，进行非本线程的控件访问
         public delegate void BeginUpdateDelegate();
         public delegate void EndUpdateDelegate();
-        public delegate void SetSelfDefiRecordViewDelegate();
 
         #region DepressInterfaceFinishedEvent 学件解压完成事件
 

@@ -12,9 +12,6 @@ namespace MyDownloader.App.UI
 		/// thread through Invoke or BeginInvoke, since Windows Forms controls may only be touched
 		/// from the thread that created them.
 		/// </summary>
-		private delegate void SingleMachineLoadXue999Delegate();
-		private delegate void SynFileNotExistErrorFormCallBack(string fileName);
-		private delegate void SynErrorFormCallBack(string information);
 		private delegate void UpdateLblDataUpdateTipThreadDelegate();
 		private delegate void UpdateUICallBackDelegate();
 		private delegate void WebNewsPanelVisibleChangedRefreshDelegate();
@@ -26,14 +23,6 @@ namespace MyDownloader.App.UI
 		private delegate void setTableViewDelegate(string value);
 		private delegate void delegateplayList();
 
-		private delegate void synNoSpaceNoTipFormCallBack();
 		#endregion
-
-		/// <summary>
-		/// Used to add tree nodes recursively from a MyTreeNode source, with a call onto the UI
-		/// thread for each level.
-		/// </summary>
-		private delegate void diguiAddTreeNodeDelegate(TreeNode rootNode, MyTreeNode fromNode);
-		private delegate void diguiBaiduAddTreeNodeDelegate(TreeNode rootNode, MyTreeNode fromNode);
 	}
 }

@@ -9,12 +9,9 @@ using XPTable.Editors;
 using XPTable.Events;
 using XPTable.Models;
 using MyDownloader.Core;
-using MyDownloader.Core.Logging;
-using MyDownloader.Core.Utils;
 using System.Text;
 using XPTable.IO;
 //增加
-using MyDownloader.App.UI.Forms;
 using GARSAVO.LM.Utilities;
 using System.Text.RegularExpressions;
 using System.Linq;

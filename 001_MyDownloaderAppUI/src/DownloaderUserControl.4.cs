@@ -15,8 +15,6 @@ namespace MyDownloader.App.UI
     using GARRANIXDepressLibrary;
     using MyDownloader.Extension.Protocols;
     using MyDownloader.Core;
-    using MyDownloader.Core.Extensions.Youtube;
-    using MyDownloader.Core.UI;
     using MyDownloader.DownService;
     using MyDownloader.App.SingleInstancing;
     using XPTable.Editors;

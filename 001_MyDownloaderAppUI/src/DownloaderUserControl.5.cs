@@ -8,16 +8,12 @@ using XPTable.Events;
 using common;
 using System.Diagnostics;
 using MyDownloader.Core;
-using MyDownloader.Extension.Api;
-using MyDownloader.Core.Handler;
 using System.Drawing.Imaging;
 using XPTable.Models;
 using XPTable.Renderers;
 using BBKEDUSoftApp;
-using MyDownloader.Core.Downloaders;
 using System.Security.Cryptography.X509Certificates;
 using GARRANIXDepressLibrary;
-using MyDownloader.App.Localization;
 using System.Runtime.Remoting.Messaging;
 using System.Web.Services.Protocols;
 

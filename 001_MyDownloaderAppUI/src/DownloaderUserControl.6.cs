@@ -9,9 +9,6 @@ using System.Windows.Forms;
 using MyDownloader.Core;
 using MyDownloader.DownService;
 using MyDownloader.Extension;
-using MyDownloader.Extension.Protocol;
-using MyDownloader.Extension.Protocol.Http;
-using MyDownloader.App.Model;
 using XPTable.Models;
 using XPTable.Renderers;
 using common;
@@ -30,8 +27,6 @@ namespace MyDownloader.App.UI
 {
     public partial class DownloaderUserControl : UserControl,ISingleInstanceEnforcer
     {
-        // 表格列标签
-        private enum TableColumName : int { checkbox = 0, 课程名 = 1, url = 2, 下载进度 = 3, 速度 = 4, 状态 = 5 };
    
         public void UpdateListThread(Object o)
         {

@@ -6,17 +6,11 @@ using System.Windows.Forms;
 using System.IO;
 
 using CommControl;
-using MyDownloader.App.Core;
-using MyDownloader.App.Core.Chat;
 using MyDownloader.App.SingleInstancing;
-using MyDownloader.Application;
 using MyDownloader.Core;
-using MyDownloader.Extension.Protocol;
-using MyDownloader.Plugin.ServiceAgent;
 using System.Threading;
 using GARRANIXDepressLibrary;
 using MyDownloader.Extension;
-using MyDownloader.Extension.Browser;
 using MyDownloader.Extension.PersistedList;
 using System.Data;
 using System.Data.OleDb;
@@ -28,7 +22,6 @@ using XPTable.Renderers;
 using XPTable.Sorting;
 using System.Runtime.Remoting;
 using WebBrowerForm;
-using BBKEDUSoftApp.Controls;
 using System.Linq;
 using MyDownloader.DownService;
 
@@ -36,45 +29,6 @@ namespace MyDownloader.App.UI
 {
     public partial class DownloaderUserControl : UserControl, ISingleInstanceEnforcer
     {
-        private RecommandCourseHelp recommandCourseHelp;
-        private string searchList { get; set; }
-
-        /// <summary>
-        /// True when no fill threads have been recorded.
-        /// </summary>
-        public bool IsThreadsListEmpty { get { return xpThreadList.Count > 0 ? false : true; } }
-        public common.MyTreeNode baiduNode;
-        public PictureBox imagePanel;
-        private OperatorCommand typeOfDown;
-        SoftMainForm softMainForm;
-        SearchNetForm serch;
-        private bool isBeyoundsXinghao = false;
-        private CheckBox topCheckBox;
-        private TreeView treeViewDataList;
-        public Table table;
-        common.MyTreeNode myRootTreeNode;
-        public CommonDownClass commonDown;
-
-        private DateTime[] SheetNewLastUpdateTime;
-        private DateTime longlongTime = new DateTime(1970, 1, 1);
-        private Dictionary<string, Dictionary<string, Dictionary<string, string>>> allSelfDefiRecordDic;
-        public bool searchAble = false;
-        private string selfSetStr = "教育部机型;个性化筛选";
-        public string baiduSearStr = "百度资料";
-        public string recommandXinghaoStr = "";
-        public string listName = "";
-        List<ThreadAddXptable> xpThreadList = new List<ThreadAddXptable>();
-        private Dictionary<string, common.SmartDownModel> BaiduSmartDownModelList = new Dictionary<string, common.SmartDownModel>();
-        private long searchNowDate = 0;
-
-        public string labelGrade = "";
-        public string labelSubject = "";
-        public string labelPublisher = "";
-        private string nowXinghao = "";
-        private string nowJixing = "";
-        private bool setColumnWidth = false;
-
-        public static Dictionary<string, common.MyTreeNode> xinghaoBaiduMyTreeNode = new Dictionary<string, common.MyTreeNode>();
 
 
         private void AddNetFileModelToTable(object sender, UrlEvent urlModels)

@@ -9,11 +9,7 @@ using CommControl;
 using common;
 using ExcelFileUpdateLibrary;
 using MyDownloader.App;
-using MyDownloader.App.Dialog;
-using MyDownloader.App.IO;
-using MyDownloader.App.Remote;
 using MyDownloader.App.SingleInstancing;
-using MyDownloader.App.Threading;
 using XPTable.Models;
 using GARRANIXDepressLibrary;
 using MyDownloader.Core;
@@ -26,8 +22,6 @@ using XPTable.Renderers;
 using XPTable.Sorting;
 using GARSAVO.LM.Controls;
 using System.Data.SqlClient;
-using MyDownloader.App.SystemTrayHotKeys.Hook;
-using MyDownloader.App.SyncTools;
 
 #endregion
 

@@ -11,7 +11,6 @@ using System.Collections.Generic;
 using MyDownloader.App.SingleInstancing;
 using System.IO;
 using System.IO.Compression;
-using MyDownloader.Core.ProtocolProviders;
 using common;
 namespace MyDownloader.App.UI
 {

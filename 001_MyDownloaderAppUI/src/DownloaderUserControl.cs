@@ -5,30 +5,13 @@ namespace MyDownloader.App.UI
     using System.Drawing;
     using System.Drawing.Drawing2D;
     using System.Drawing.Imaging;
-    using MyDownloader.Extension.ClipboardMonitor;
     using System.Collections.Generic;
     using System.Web;
-    using MyDownloader.App.My.Resources;
-    using MyDownloader.App.BusinessLogic;
     using MyDownloader.App.SingleInstancing;
-    using MyDownloader.App.VirusChecking;
     using MyDownloader.Core;
-    using MyDownloader.Core.Collections;
-    using MyDownloader.Core.Logging;
-    using MyDownloader.Core.UI;
-    using MyDownloader.Core.Utility;
     using MyDownloader.Extension;
-    using MyDownloader.Extension.BatchDownload;
-    using MyDownloader.Extension.MultiPart;
-    using MyDownloader.Extension.NChanging;
     using MyDownloader.Extension.Protocols;
-    using MyDownloader.Extension.Scheduler;
-    using MyDownloader.Extension.Speed;
-    using MyDownloader.Extension.Speed.Gui;
     using MyDownloader.Extension.SpeedLimit;
-    using MyDownloader.Extension.Video;
-    using MyDownloader.Extension.VirusScanner;
-    using MyDownloader.Extension.VirusScanner.Gui;
     using SmallWindow;
     using System.Windows.Forms;
     using XPTable.Events;
@@ -43,12 +26,9 @@ namespace MyDownloader.App.UI
     using System.Web.Services.Description;
     using System.CodeDom;
     using System.CodeDom.Compiler;
-    using MyDownloader.Extension.S3Downloader;
     using WebBrowerForm;
     using System.Web.Security;
     using System.Security.Cryptography;
-    using MyDownloader.DownFilterDump;
-    using MyDownloader.MyDownLoadHelp;
     using System.Security.Permissions;
     using System.Threading;
     using GARRANIXDepressLibrary;
@@ -1179,7 +1159,7 @@ namespace MyDownloader.App.UI
         /// </summary>
         public string diskNameForSyn;
 
-        public delegate void SendDiskName();
+        public delegate void SendDiskName(string diskName);
 
         private SendDiskName m_SendDiskName;
 

@@ -6,7 +6,7 @@ using System.Drawing.Imaging;
 using System.Windows.Forms;
 using System.Drawing.Drawing2D;
 
-namespace MyDownloader.App.UI
+namespace MyDownloader.App
 {
 	public class NewTabPanel :Panel
 	{

@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.ComponentModel;
 
-namespace MyDownloader.App.UI
+namespace MyDownloader.App
 {
     /// <summary>
     /// 分离的Tab切换界面

@@ -2,6 +2,7 @@
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
+using MyDownloader.App;
 using MyDownloader.App.UI;
 
 namespace CommControl
