@@ -7,6 +7,7 @@ using System.Runtime.InteropServices.Expando;
 using System.Threading;
 
 using MyDownloader.Core;
+using common;
 
 using GARSAVO.LM.Controls.CustomControls.JGridView;
 using BBKEDUSoftApp;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Threading;
 
 using MyDownloader.Core;
-using MyDownloader.Core.Collections;
-using MyDownloader.Core.UI;
 
 using MyDownloader.Extension.PersistedList;
 

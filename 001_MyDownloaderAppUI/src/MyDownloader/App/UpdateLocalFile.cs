@@ -5,13 +5,9 @@ using common;
 using System.Windows.Forms;
 using System.Web;
 
-using MyDownloader.App.Controls;
 using MyDownloader.Core;
 using MyDownloader.Extension;
-using MyDownloader.Core.UI;
-using MyDownloader.Core.Common;
 using MyDownloader.App.UI;
-using MyDownloader.Core.Downloaders;
 
 namespace MyDownloader.App
 {

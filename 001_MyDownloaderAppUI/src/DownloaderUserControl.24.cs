@@ -1,0 +1,209 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Windows.Forms;
+using System.Xml;
+using common;
+using GARRANIXDepressLibrary;
+using MyDownloader.App.SingleInstancing;
+
+namespace MyDownloader.App.UI
+{
+    public partial class DownloaderUserControl : UserControl, ISingleInstanceEnforcer
+    {
+        /// <summary>
+        /// 助手包解压完成事件（HelperDepressFinished）的委托
+        /// </summary>
+        private static EventHandler<DepressInterfaceEventArgs> w;
+
+        /// <summary>
+        /// 课程资料载入内存时的锁
+        /// </summary>
+        private static readonly object memoryDataLock = new object();
+
+        /// <summary>
+        /// 节点文字去掉末尾的数量，如“同步课堂（12）”得“同步课堂”
+        /// </summary>
+        public string getNodeTextByNodeText(string nodeText)
+        {
+            return Regex.Replace(nodeText, "（\\d+）$", "");
+        }
+
+        /// <summary>
+        /// 读取 ModelIndex.xml 中该型号的系列：系列名 → 该系列包含的 Node2 名（逗号分隔）。
+        /// 格式：&lt;ModelIndex&gt;&lt;Model name="型号"&gt;&lt;Series name="系列"&gt;Node2,Node2&lt;/Series&gt;&lt;/Model&gt;&lt;/ModelIndex&gt;
+        /// </summary>
+        private Dictionary<string, string> LoadModesXML(string file, string xinghao)
+        {
+            Dictionary<string, string> modesDic = new Dictionary<string, string>();
+            if (!File.Exists(file))
+            {
+                return modesDic;
+            }
+            XmlDocument xmlDoc = new XmlDocument();
+            xmlDoc.Load(file);
+            foreach (XmlNode model in xmlDoc.DocumentElement.ChildNodes)
+            {
+                if (model.Attributes == null || model.Attributes["name"] == null || !model.Attributes["name"].Value.Equals(xinghao))
+                {
+                    continue;
+                }
+                foreach (XmlNode series in model.ChildNodes)
+                {
+                    if (series.Attributes != null && series.Attributes["name"] != null && !modesDic.ContainsKey(series.Attributes["name"].Value))
+                    {
+                        modesDic.Add(series.Attributes["name"].Value, series.InnerText);
+                    }
+                }
+            }
+            return modesDic;
+        }
+
+        /// <summary>
+        /// 把机器软件树加到“机器系统或软件”节点下（在界面线程上）
+        /// </summary>
+        public void LoadSoftXml(TreeNode softNode)
+        {
+            if (this.InvokeRequired)
+            {
+                while (!this.IsHandleCreated)
+                {
+                    Thread.Sleep(50);
+                }
+                this.BeginInvoke(new LoadSoftXmlDelegate(LoadSoftXml), new object[] { softNode });
+                return;
+            }
+            if (this.mySoftToolsTreeNode != null)
+            {
+                diguiAddTreeNode(softNode, this.mySoftToolsTreeNode);
+            }
+        }
+
+        /// <summary>
+        /// 机型分类的排列顺序（MachineTypeNode.xml 的 machineTypeSort，逗号分隔）
+        /// </summary>
+        public string ReadMachineTypeSort()
+        {
+            return MachineTypeNode.LoadSavedList("machineTypeSort");
+        }
+
+        /// <summary>
+        /// 机型分类插入的位置：按 machineTypeArray 中的先后；不在其中的排在最后
+        /// </summary>
+        private int getInsertedRootNodeIndex(string nodeName, List<MyTreeNode> nodeList, string machineTypeArray)
+        {
+            string sortStr = "," + machineTypeArray + ",";
+            int index = sortStr.IndexOf("," + nodeName + ",");
+            if (index == -1)
+            {
+                return nodeList.Count;
+            }
+            for (int i = 0; i < nodeList.Count; i++)
+            {
+                int other = sortStr.IndexOf("," + nodeList[i].NodeName + ",");
+                if (other == -1 || other > index)
+                {
+                    return i;
+                }
+            }
+            return nodeList.Count;
+        }
+
+        /// <summary>
+        /// 把课程资料（资料BBK、APPENDBBK）读入内存，之后各型号的树从内存取课程；只读一次
+        /// </summary>
+        public void GetMyTreeNodeFromH2MachineDataThread()
+        {
+            lock (memoryDataLock)
+            {
+                if (commonDown.allBBKFileDic.Count > 0)
+                {
+                    return;
+                }
+                GetDataToMemory getDataToMemory = new GetDataToMemory();
+                getDataToMemory.getContentBBKData("CONTENT");
+                getDataToMemory.getContentBBKData("EDITION");
+                getDataToMemory.getAllBBKData();
+                getDataToMemory.getLectureBBKData();
+            }
+        }
+
+        /// <summary>
+        /// 显示型号树的载入进度；到 100% 时把内存中的树加到该型号的根节点下并写上数量
+        /// </summary>
+        public void addToTreenode(string value, string xinghao, int count)
+        {
+            if (this.InvokeRequired)
+            {
+                while (!this.IsHandleCreated)
+                {
+                    Thread.Sleep(50);
+                }
+                this.BeginInvoke(new AddTreeNodeDelegate(addToTreenode), new object[] { value, xinghao, count });
+                return;
+            }
+            getProgressLabel().Text = value;
+            if (!value.Equals("100%") || !xinghaoMyTreeNode.ContainsKey(xinghao) || !treeViewDataList.Nodes.ContainsKey(xinghao))
+            {
+                return;
+            }
+            TreeNode rootNode = treeViewDataList.Nodes[xinghao];
+            diguiAddTreeNode(rootNode, xinghaoMyTreeNode[xinghao], xinghao);
+            AculateTreeNodeCount(rootNode, xinghaoMyTreeNode[xinghao]);
+            rootNode.Expand();
+            eventSelfDefiInfo.Set();
+        }
+
+        /// <summary>
+        /// ThreadAddTreenode 读完一个型号后（在界面线程上）：把课程按更新日期放进“最近更新”，
+        /// 正在显示的型号则画出树、列出课程并打开搜索
+        /// </summary>
+        internal void ThreadAddTreenodeFinished(string xinghao, int count, bool addTreeNodeFlag)
+        {
+            if (this.InvokeRequired)
+            {
+                while (!this.IsHandleCreated)
+                {
+                    Thread.Sleep(50);
+                }
+                this.BeginInvoke(new Action<string, int, bool>(ThreadAddTreenodeFinished), new object[] { xinghao, count, addTreeNodeFlag });
+                return;
+            }
+            if (UpdateDataMyTreeNodeDic.ContainsKey(xinghao) && xinghaoMyTreeNode.ContainsKey(xinghao))
+            {
+                List<MyTreeNode> buckets = UpdateDataMyTreeNodeDic[xinghao].SubNodeList;
+                foreach (SmartDownModel smd in xinghaoMyTreeNode[xinghao].getLeafUrlSmartDownDic().Values)
+                {
+                    DateTime addTime;
+                    if (smd.Course.AddTime == null || !DateTime.TryParse(smd.Course.AddTime, out addTime))
+                    {
+                        continue;
+                    }
+                    int days = (DateTime.Today - addTime.Date).Days;
+                    int[] limits = new int[] { 1, 2, 3, 7, 30 };
+                    for (int i = 0; i < buckets.Count && i < limits.Length; i++)
+                    {
+                        if (days < limits[i] && (i != 1 || days >= 1))
+                        {
+                            buckets[i].addUrlSmartDownToDic(smd, true);
+                        }
+                    }
+                }
+            }
+            if (!addTreeNodeFlag && !xinghao.Equals(nowXinghao))
+            {
+                return;
+            }
+            addToTreenode("100%", xinghao, count);
+            setCourseDetail(treeViewDataList.SelectedNode);
+            searchAble = true;
+            softMainForm.canSearch = true;
+            tabPanel.newTabEnable = true;
+            isFirstClckUpdate = true;
+            tabPanel.Refresh();
+            UpdateLblDataToShow();
+        }
+    }
+}

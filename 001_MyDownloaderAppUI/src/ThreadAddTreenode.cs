@@ -1,0 +1,190 @@
+using System;
+using System.Threading;
+using common;
+using MyDownloader.DownService;
+
+namespace MyDownloader.App.UI
+{
+    /// <summary>
+    /// 在后台线程里从型号的目录表（.EDBC）读出课程，填进该型号的 MyTreeNode 树；
+    /// 更新时只读取 DateSetArg.UpdateTime 以后加入的行
+    /// </summary>
+    public class ThreadAddTreenode
+    {
+        private DownloaderUserControl downloaderUserControl;
+        private bool updateFlag;
+        private MyTreeNode myTreeNode;
+        private bool addTreeNodeFlag;
+        private string xinghao;
+        private DateSetArg dateSetArg;
+        private Thread thread;
+        private volatile bool stopFlag = false;
+
+        public ThreadAddTreenode(DownloaderUserControl downloaderUserControl, bool updateFlag, MyTreeNode myTreeNode, bool addTreeNodeFlag, string xinghao, DateSetArg dateSetArg)
+        {
+            this.downloaderUserControl = downloaderUserControl;
+            this.updateFlag = updateFlag;
+            this.myTreeNode = myTreeNode;
+            this.addTreeNodeFlag = addTreeNodeFlag;
+            this.xinghao = xinghao;
+            this.dateSetArg = dateSetArg;
+        }
+
+        /// <summary>
+        /// 型号名
+        /// </summary>
+        public string Xinghao
+        {
+            get { return this.xinghao; }
+        }
+
+        /// <summary>
+        /// 读完后是否把树加到界面上
+        /// </summary>
+        public bool AddTreeNodeFlag
+        {
+            get { return this.addTreeNodeFlag; }
+            set { this.addTreeNodeFlag = value; }
+        }
+
+        public void StartThread()
+        {
+            this.thread = new Thread(new ThreadStart(this.AddTreeNode));
+            this.thread.IsBackground = true;
+            this.thread.Start();
+        }
+
+        public void StopThread()
+        {
+            this.stopFlag = true;
+        }
+
+        public bool isAlive()
+        {
+            return this.thread != null && this.thread.IsAlive;
+        }
+
+        private void AddTreeNode()
+        {
+            CommonDownClass commonDown = this.downloaderUserControl.commonDown;
+            int count = 0;
+            OleDbData oleDbData = null;
+            try
+            {
+                this.downloaderUserControl.GetMyTreeNodeFromH2MachineDataThread();
+                GetDataToMemory getDataToMemory = new GetDataToMemory(this.dateSetArg, this.updateFlag);
+                if (this.updateFlag)
+                {
+                    getDataToMemory.getAllBBKData();
+                }
+                getDataToMemory.getRemainBBKData(this.xinghao);
+                oleDbData = new ExcelOper().getMachineReader(this.dateSetArg.FileName, this.dateSetArg.SheetName, this.dateSetArg.UpdateTime);
+                System.Data.Common.DbDataReader reader = oleDbData.OleDbDataReader;
+                int total = oleDbData.Count;
+                int shown = 0;
+                while (reader.Read())
+                {
+                    if (this.stopFlag)
+                    {
+                        return;
+                    }
+                    if (this.AddRow(reader, commonDown))
+                    {
+                        count++;
+                    }
+                    if (this.addTreeNodeFlag && total > 0 && count * 10 / total > shown)
+                    {
+                        shown = count * 10 / total;
+                        if (shown < 10)
+                        {
+                            this.downloaderUserControl.addToTreenode(shown * 10 + "%", this.xinghao, count);
+                        }
+                    }
+                }
+            }
+            catch (Exception)
+            {
+            }
+            finally
+            {
+                if (oleDbData != null)
+                {
+                    oleDbData.closeCon();
+                }
+            }
+            if (!this.stopFlag)
+            {
+                this.downloaderUserControl.ThreadAddTreenodeFinished(this.xinghao, count, this.addTreeNodeFlag);
+            }
+        }
+
+        /// <summary>
+        /// 一行的课程挂到树上：NODE2..NODE5 依次为树的各层，课程挂在最深的非空层上；
+        /// 课程资料取自内存中的 allBBKFileDic
+        /// </summary>
+        private bool AddRow(System.Data.Common.DbDataReader reader, CommonDownClass commonDown)
+        {
+            string fileId = reader[5].ToString();
+            if (!commonDown.allBBKFileDic.ContainsKey(fileId))
+            {
+                return false;
+            }
+            SmartDownModel smartDown = NewSmartDownModel(reader, commonDown.allBBKFileDic[fileId], this.xinghao);
+            MyTreeNode parent = this.myTreeNode;
+            foreach (string nodeName in new string[] { smartDown.Node2, smartDown.Node3, smartDown.Node4, smartDown.Node5 })
+            {
+                if (nodeName.Equals(""))
+                {
+                    break;
+                }
+                MyTreeNode child = parent.findSubTreeNodeByNodeName(nodeName);
+                if (child == null)
+                {
+                    child = new MyTreeNode();
+                    child.NodeName = nodeName;
+                    child.ParentNode = parent;
+                    parent.SubNodeList.Add(child);
+                }
+                parent = child;
+            }
+            if (parent.SmartDownDic.ContainsKey(smartDown.Id))
+            {
+                parent.SmartDownList.RemoveAll(delegate(SmartDownModel old) { return old.Id.Equals(smartDown.Id); });
+            }
+            parent.SmartDownList.Add(smartDown);
+            parent.addSmartDownToDic(smartDown);
+            return true;
+        }
+
+        /// <summary>
+        /// 目录表的一行（NODE1..NODE5、FILEID、MACHINEPATH、SN、chapters_0..2）和它的课程组成一个下载项；
+        /// 节点名为半角，去掉换行，“;”换成“-”，空层以下为空
+        /// </summary>
+        internal static SmartDownModel NewSmartDownModel(System.Data.Common.DbDataReader reader, Course course, string xinghao)
+        {
+            SmartDownModel smartDown = new SmartDownModel();
+            smartDown.Course = course;
+            smartDown.Node1 = xinghao;
+            smartDown.MachinePath = reader[6].ToString();
+            smartDown.SN = reader[7].ToString();
+            smartDown.Chapters_0 = Util.ChapterStringOperator(reader[8].ToString());
+            smartDown.Chapters_1 = Util.ChapterStringOperator(reader[9].ToString());
+            smartDown.Chapters_2 = Util.ChapterStringOperator(reader[10].ToString());
+            string[] nodeNames = new string[] { "", "", "", "" };
+            for (int column = 1; column <= 4; column++)
+            {
+                string nodeName = Util.ToDBC(reader[column].ToString()).Trim().Replace("\r\n", "").Replace(";", "-");
+                if (nodeName.Equals(""))
+                {
+                    break;
+                }
+                nodeNames[column - 1] = nodeName;
+            }
+            smartDown.Node2 = nodeNames[0];
+            smartDown.Node3 = nodeNames[1];
+            smartDown.Node4 = nodeNames[2];
+            smartDown.Node5 = nodeNames[3];
+            return smartDown;
+        }
+    }
+}
