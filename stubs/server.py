@@ -2,9 +2,9 @@
 # Stand-in for the maker's servers: catalogue, course files, the xue999 web service, download log.
 """Serves stubs/server/ over HTTP on 127.0.0.1 and answers the program's service calls.
 
-    python3 stubs/server.py PORT [DATA_FOLDER]
+    python3 stubs/server.py PORT [DATA_FOLDER [ROOT_FOLDER]]
 
-GET/HEAD /<path>                          a file under stubs/server/ (Range: bytes=a-b gives 206)
+GET/HEAD /<path>                          a file under ROOT_FOLDER (default stubs/server/; Range: bytes=a-b gives 206)
 POST /servicedown/DataDownUploadForX.asmx SOAP 1.1: GetDate, UploadData, QueryResourcesXue999
 GET or POST /downlog                      download log: the fields are kept in downlog.jsonl
 POST /upload?machine=M&name=N             a file (raw body or multipart) kept in uploads/M/N
@@ -191,4 +191,6 @@ class Handler(BaseHTTPRequestHandler):
 if __name__ == '__main__':
     if len(sys.argv) > 2:
         DATA = os.path.abspath(sys.argv[2])
+    if len(sys.argv) > 3:
+        ROOT = os.path.abspath(sys.argv[3])
     ThreadingHTTPServer(('127.0.0.1', int(sys.argv[1])), Handler).serve_forever()

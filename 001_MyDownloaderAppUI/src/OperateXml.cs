@@ -27,6 +27,21 @@ namespace MyDownloader.App.UI
 		[DllImport("kernel32")]   
 		private static extern long WritePrivateProfileString(string section,string key,string val,string filePath);
 
+		//没有 kernel32（非 Windows）时，用 ReadSynIni 写同一个 INI
+		private static void WriteUpdateTimeIni(string section,string key,string val,string filePath)
+		{
+			try
+			{
+				WritePrivateProfileString(section,key,val,filePath);
+			}
+			catch(TypeLoadException)
+			{
+				ReadSynIni iniConfig = new ReadSynIni();
+				iniConfig.FFileName = filePath;
+				iniConfig.WriteIniKeys(section,key,val);
+			}
+		}
+
 		//xue999更新信息存储的数据集
 		static public List<common.SmartDownModel> UpdateSmartDownModeList = new List<common.SmartDownModel>();
 		//xue999 webservice
@@ -174,10 +189,10 @@ namespace MyDownloader.App.UI
 			// the event and never clears UpdateSmartDownModeList.
 			bool downXue999Success = false;
 			string lastUpdateDate ="";
-			string updateTimeFile = Application.StartupPath + "\\Config\\EDBLKData\\xue999.INI";
+			string updateTimeFile = Application.StartupPath + "/Config/EDBLKData/xue999.INI";
 			if (!File.Exists(updateTimeFile))	
 			{
-				WritePrivateProfileString("xue999Update","updatetime","",updateTimeFile);
+				WriteUpdateTimeIni("xue999Update","updatetime","",updateTimeFile);
 			}else{
 				ReadSynIni iniConfig = new ReadSynIni();      
 				iniConfig.FFileName = updateTimeFile;
@@ -195,7 +210,7 @@ namespace MyDownloader.App.UI
 					// The stored time is written before the query runs, so even if the query or
 					// parsing below fails, the next call asks only for changes after this server
 					// time.
-					WritePrivateProfileString("xue999Update","updatetime",downTime,updateTimeFile);
+					WriteUpdateTimeIni("xue999Update","updatetime",downTime,updateTimeFile);
 				}
 				//此处使用服务器时间，否则会出现相互矛盾的现象
 				

@@ -1,4 +1,5 @@
 // Stand-in for the maker's common library (ReadSynIni), written from this program's calls.
+using System;
 using System.IO;
 using System.Windows.Forms;
 
@@ -20,6 +21,26 @@ namespace common
         public string ReadIniKeys(string section, string key)
         {
             return IniFile.Read(this.fFileName, section, key);
+        }
+
+        /// <summary>
+        /// 写入键值（没有的文件、节、键都会建立）；写不进去时为 false，同 WritePrivateProfileString
+        /// </summary>
+        public bool WriteIniKeys(string section, string key, string value)
+        {
+            try
+            {
+                IniFile.Write(this.fFileName, section, key, value);
+                return true;
+            }
+            catch (IOException)
+            {
+                return false;
+            }
+            catch (UnauthorizedAccessException)
+            {
+                return false;
+            }
         }
     }
 }

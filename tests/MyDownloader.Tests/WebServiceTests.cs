@@ -1,20 +1,29 @@
 using System;
-using System.Data;
+using System.Collections.Generic;
+using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
-using GARSAVO.LM.Utilities.Helpers;
+using System.Windows.Forms;
+using common;
 using MyDownloader.App.com.garsavo;
+using MyDownloader.App.UI;
 using Xunit;
 
 namespace MyDownloader.Tests
 {
+    /// <summary>
+    /// stubs/server.py on a free port, serving files from Root, with the program's settings
+    /// (Config/ExcelPath.ini under the program folder, the web-service URL) pointing at it.
+    /// </summary>
     public class StandInServer : IDisposable
     {
         private readonly Process process;
         private readonly string dataFolder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+        private readonly string configFolder = Path.Combine(Application.StartupPath, "Config");
+        private readonly bool createdConfigFolder;
 
         public StandInServer()
         {
@@ -24,13 +33,24 @@ namespace MyDownloader.Tests
             {
                 root = Path.GetDirectoryName(root);
             }
+            Directory.CreateDirectory(this.Root);
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             this.Port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            ProcessStartInfo info = new ProcessStartInfo("python3", "\"" + Path.Combine(root, "stubs", "server.py") + "\" " + this.Port + " \"" + this.dataFolder + "\"");
+            ProcessStartInfo info = new ProcessStartInfo("python3", "\"" + Path.Combine(root, "stubs", "server.py") + "\" " + this.Port
+                                                         + " \"" + this.dataFolder + "\" \"" + this.Root + "\"");
             info.UseShellExecute = false;
             this.process = Process.Start(info);
+
+            // The program reads its settings from the folder it starts from: here the test host's.
+            this.createdConfigFolder = !Directory.Exists(this.configFolder);
+            Directory.CreateDirectory(this.configFolder);
+            File.WriteAllText(Path.Combine(this.configFolder, "ExcelPath.ini"), "[ExcelPath]\nServersDirectory=http://127.0.0.1:" + this.Port + "/\n");
+            ApplicationSettingsBase settings = (ApplicationSettingsBase)typeof(DataDownUploadForX).Assembly
+                .GetType("MyDownloader.App.Properties.Settings").GetProperty("Default").GetValue(null, null);
+            settings["MyDownloader_App_com_garsavo_DataDownUploadForX"] = "http://127.0.0.1:" + this.Port + "/servicedown/DataDownUploadForX.asmx";
+
             for (int i = 0; i < 100; i++)
             {
                 try
@@ -49,43 +69,79 @@ namespace MyDownloader.Tests
 
         public int Port { get; }
 
+        /// <summary>The folder the server serves files from.</summary>
+        public string Root { get; } = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+
         public void Dispose()
         {
             this.process.Kill();
             this.process.WaitForExit();
-            if (Directory.Exists(this.dataFolder))
+            foreach (string folder in new[] { this.dataFolder, this.Root })
             {
-                Directory.Delete(this.dataFolder, true);
+                if (Directory.Exists(folder))
+                {
+                    Directory.Delete(folder, true);
+                }
+            }
+            if (this.createdConfigFolder)
+            {
+                Directory.Delete(this.configFolder, true);
+            }
+            else
+            {
+                File.Delete(Path.Combine(this.configFolder, "ExcelPath.ini"));
             }
         }
     }
 
     public class WebServiceTests : IClassFixture<StandInServer>
     {
-        private readonly StandInServer server;
-
         public WebServiceTests(StandInServer server)
         {
-            this.server = server;
+        }
+
+        private static SmartDownModel Row(string id, string publisher)
+        {
+            SmartDownModel model = new SmartDownModel();
+            model.Node1 = "T900";
+            model.Node2 = "数学";
+            model.Course = new Course();
+            model.Course.Id = id;
+            model.Course.Url = "http://127.0.0.1/" + id + ".zip";
+            model.Course.FileName = id + ".zip";
+            model.Course.FileSize = "1024";
+            model.Course.Grade = "三年级";
+            model.Course.PublishNo = publisher;
+            model.Course.Edition.ContentText = "上册";
+            model.MachinePath = "/T900/";
+            model.Course.MachineIds = ",T900,";
+            return model;
         }
 
         [Fact]
-        public void UploadedRowComesBackOnlyFromAnEarlierDate()
+        public void UploadedRowsComeBackAndTheNextDownloadAsksOnlyForNewerOnes()
         {
-            DataDownUploadForX service = new DataDownUploadForX();
-            service.Url = "http://127.0.0.1:" + this.server.Port + "/servicedown/DataDownUploadForX.asmx";
-            string before = service.GetDate();
-            Thread.Sleep(10); // the server stamps rows to the millisecond
-            service.UploadData(new string[] { "42", "http://127.0.0.1/a.zip", "a.zip", "1024", null, "T900", "数学", "", "", "", "",
-                                              "三年级", "数学", "人教版", "978", "上册", "/T900/", ",T900," });
-            string after = service.GetDate();
+            OperateXml operateXml = new OperateXml();
+            int downloads = 0;
+            operateXml.downXue999SuccessEvent += (sender, e) => downloads++;
 
-            DataRow row = DataSetSurrogateHelper.GetDataSetFromGZipBytes(service.QueryResourcesXue999(before)).Tables[0].Rows[0];
-            Assert.Equal("42", row["Id"]);
-            Assert.Equal("人教版", row["Publisher"]);
-            Assert.Equal(",T900,", row["machineIds"]);
-            Assert.True(DateTime.Parse(row["UpdateTime"].ToString()) >= DateTime.Parse(before));
-            Assert.Empty(DataSetSurrogateHelper.GetDataSetFromGZipBytes(service.QueryResourcesXue999(after)).Tables[0].Rows);
+            operateXml.UpLoadBaiduFile(new List<SmartDownModel> { Row("42", "人教版") });
+            operateXml.DownLoadBaiduFile("xue999.TMPDOWNING");
+
+            Assert.Equal(1, downloads);
+            SmartDownModel model = Assert.Single(OperateXml.UpdateSmartDownModeList);
+            Assert.Equal("42", model.Course.Id);
+            Assert.Equal("T900", model.Node1);
+            Assert.Equal("人教版", model.Course.PublishNo);
+            Assert.Equal("上册", model.Course.Edition.ContentText);
+            Assert.Equal(",T900,", model.Course.MachineIds);
+
+            Thread.Sleep(10); // the server stamps rows to the millisecond
+            operateXml.UpLoadBaiduFile(new List<SmartDownModel> { Row("43", "北师大版") });
+            operateXml.DownLoadBaiduFile("xue999.TMPDOWNING");
+
+            Assert.Equal(2, downloads);
+            Assert.Equal("43", Assert.Single(OperateXml.UpdateSmartDownModeList).Course.Id);
         }
     }
 }
