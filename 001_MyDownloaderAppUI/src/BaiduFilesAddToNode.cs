@@ -119,7 +119,7 @@ namespace MyDownloader.App.UI
             {
                 try
                 {
-                    File.Copy(Application.StartupPath + "\\Config\\EDBLKData\\xue999.EDBC", fileName, true);
+                    File.Copy(Application.StartupPath + "/Config/EDBLKData/xue999.EDBC", fileName, true);
                 }
                 catch (Exception ex)
                 {

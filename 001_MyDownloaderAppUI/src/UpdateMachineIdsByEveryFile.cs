@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Threading;
 
 using MyDownloader.Core;
-using MyDownloader.Core.Collections;
-using MyDownloader.Core.UI;
 
 using MyDownloader.Extension.PersistedList;
 
@@ -185,7 +183,7 @@ namespace MyDownloader.App.UI
                             sql = "select machinepath from "
                                 + machineDictionary[machine]
                                 + " where fileid ='" + fileid.Replace("'", "''") + "' AND NODE2 IN ('精华中考课堂','精华高考课堂')";
-                            string path = fileDirectory + "\\" + machineDictionary[machine] + ".EDBC";
+                            string path = System.IO.Path.Combine(fileDirectory, machineDictionary[machine] + ".EDBC");
                             common.OleDBProviderHelper ph = new common.OleDBProviderHelper(path);
                             common.OleDbData od = null;
                             try
@@ -275,7 +273,7 @@ namespace MyDownloader.App.UI
                             sql = "select machinepath from "
                                 + machineDictionary[machine]
                                 + " where filepath ='" + downloadPath.Replace("'", "''") + "'";
-                            string path = fileDirectory + "\\" + machineDictionary[machine] + ".EDBC";
+                            string path = System.IO.Path.Combine(fileDirectory, machineDictionary[machine] + ".EDBC");
                             common.OleDBProviderHelper ph = new common.OleDBProviderHelper(path);
                             common.OleDbData od = null;
 

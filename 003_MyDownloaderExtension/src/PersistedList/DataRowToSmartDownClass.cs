@@ -1,5 +1,5 @@
-using BBKDepressLibrary;
-using PersistedListExtension;
+using GARRANIXDepressLibrary;
+using static MyDownloader.Extension.PersistedList.PersistedListExtension;
 
 namespace MyDownloader.Extension.PersistedList
 {

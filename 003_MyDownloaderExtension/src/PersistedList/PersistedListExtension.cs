@@ -219,7 +219,6 @@ namespace MyDownloader.Extension.PersistedList
                                         if (d.RemoteFileInfo.LastModified == dl.RemoteFileInfo.LastModified)
                                         {
                                             isFind = true;
-                                            break;
                                         }
                                         else
                                         {
@@ -229,12 +228,10 @@ namespace MyDownloader.Extension.PersistedList
                                             {
                                                 isFind = false;
                                                 downloaderDic.Remove(url);
-                                                break;
                                             }
                                             else
                                             {
                                                 isFind = true;
-                                                break;
                                             }
                                         }
 
@@ -300,7 +297,6 @@ namespace MyDownloader.Extension.PersistedList
                                         if (d.RemoteFileInfo.LastModified == dl.RemoteFileInfo.LastModified)
                                         {
                                             isFind = true;
-                                            break;
                                         }
                                         else
                                         {
@@ -310,12 +306,10 @@ namespace MyDownloader.Extension.PersistedList
                                             {
                                                 isFind = false;
                                                 downloaderDic.Remove(url);
-                                                break;
                                             }
                                             else
                                             {
                                                 isFind = true;
-                                                break;
                                             }
                                         }
 
@@ -497,7 +491,7 @@ namespace MyDownloader.Extension.PersistedList
                     string bakDB = baKDirectory + "downloads.EDBC";
                     string copySource = bakDB;
 
-                    string guidDB = Application.StartupPath + "\\Config\\EDBLKData\\";
+                    string guidDB = Application.StartupPath + "/Config/EDBLKData/";
 
                     bool copyFlag = false;
 
@@ -1440,7 +1434,7 @@ namespace MyDownloader.Extension.PersistedList
 
             #region 下载列表部分
 
-            string sql2 = "insert into DownloadItem(lf, segCnt , dt, sourceId , rub , subject ,fn ,grade, downLoeadeOpen ,  extendname , school, teacher , isbn , edtion , picPath , fileInformation , isFinished , machinePath , smartSize, fileNetUpdateTime ,NodeMachine ,NodeFunction , URL ,Authenticate ,Login ,Passwords ,ProtocolProviderType , AcceptRanges ,MimeType , FileSize , LastModified ,machineIds ,inputOutputFlag,segmentItemCount,Attribute1 ,Attribute2 ,Attribute3 ,Attribute4 ,sourceIds) values ('" + downloadItem.LocalFile.ToString() + "','" + downloadItem.requestedSegments.ToString() + "','" + downloadItem.createdDateTime.ToString("yyyy-MM-dd HH:mm:ss") + "','" + downloadItem.SourceId.ToString() + "','" + downloadItem.Rubbish.ToString() + "','" + downloadItem.Subject.ToString() + "','" + downloadItem.FileName.ToString() + "','" + downloadItem.Grade.ToString() + "','" + downloadItem.downLoeadeOpen.ToString() + "','" + downloadItem.SmartDownModelFromDown.Course.ExtName.ToString() + "','" + downloadItem.SmartDownModelFromDown.Course.School.ToString() + "','" + downloadItem.SmartDownModelFromDown.Course.TeacherName.ToString() + "','" + downloadItem.SmartDownModelFromDown.Course.ISBN.ToString() + "','" + downloadItem.SmartDownModelFromDown.Course.Edition.ContentText.ToString() + "','" + downloadItem.SmartDownModelFromDown.Course.Pic.ToString() + "','" + downloadItem.SmartDownModelFromDown.Course.Content.ContentText.ToString() + "','" + downloadItem.IsFinished.ToString() + "','" + downloadItem.SmartDownModelFromDown.MachinePath.ToString() + "','" + downloadItem.SmartDownModelFromDown.Course.FileSize.ToString() + "','" + downloadItem.SmartDownModelFromDown.Course.AddTime.ToString() + "','" + downloadItem.SmartDownModelFromDown.Node1.ToString() + "','" + downloadItem.SmartDownModelFromDown.Node2.ToString() + "','" + EncryptString(downloadItem.rl.URL.ToString()) + "','";
+            string sql2 = "insert into DownloadItem(lf, segCnt , dt, sourceId , rub , subject ,fn ,grade, downLoeadeOpen ,  extendname , school, teacher , isbn , edtion , picPath , fileInformation , isFinished , machinePath , smartSize, fileNetUpdateTime ,NodeMachine ,NodeFunction , URL ,Authenticate ,Login ,Passwords ,ProtocolProviderType , AcceptRanges ,MimeType , FileSize , LastModified ,machineIds ,inputOutputFlag,segmentItemCount,Attribute1 ,Attribute2 ,Attribute3 ,Attribute4 ,sourceIds) values ('" + downloadItem.LocalFile.ToString().Replace("'", "''") + "','" + downloadItem.requestedSegments.ToString() + "','" + downloadItem.createdDateTime.ToString("yyyy-MM-dd HH:mm:ss") + "','" + downloadItem.SourceId.ToString() + "','" + downloadItem.Rubbish.ToString() + "','" + downloadItem.Subject.ToString() + "','" + downloadItem.FileName.ToString().Replace("'", "''") + "','" + downloadItem.Grade.ToString() + "','" + downloadItem.downLoeadeOpen.ToString() + "','" + downloadItem.SmartDownModelFromDown.Course.ExtName.ToString() + "','" + downloadItem.SmartDownModelFromDown.Course.School.ToString() + "','" + downloadItem.SmartDownModelFromDown.Course.TeacherName.ToString() + "','" + downloadItem.SmartDownModelFromDown.Course.ISBN.ToString() + "','" + downloadItem.SmartDownModelFromDown.Course.Edition.ContentText.ToString() + "','" + downloadItem.SmartDownModelFromDown.Course.Pic.ToString() + "','" + downloadItem.SmartDownModelFromDown.Course.Content.ContentText.ToString() + "','" + downloadItem.IsFinished.ToString() + "','" + downloadItem.SmartDownModelFromDown.MachinePath.ToString() + "','" + downloadItem.SmartDownModelFromDown.Course.FileSize.ToString() + "','" + downloadItem.SmartDownModelFromDown.Course.AddTime.ToString() + "','" + downloadItem.SmartDownModelFromDown.Node1.ToString() + "','" + downloadItem.SmartDownModelFromDown.Node2.ToString() + "','" + EncryptString(downloadItem.rl.URL.ToString()) + "','";
 
             string isAuthente;
 

@@ -38,7 +38,7 @@ namespace MyDownloader.Extension.PersistedList
         /// </summary>
         public void SaveData(object obj)
         {
-            string mdbPath = EnvironmentDirectory.GetEnvironmentDirectory() + "draroro.EDBC";
+            string mdbPath = EnvironmentDirectory.GetEnvironmentDirectory() + "xue999.EDBC";
 
             List<SmartDownModel> smartDownList = obj as List<SmartDownModel>;
 
