@@ -76,7 +76,7 @@ namespace MyDownloader.App.UI
             
             if (!singleMachine.Equals("") && !singleMachine.Equals("AllMachines"))
             {
-                string metaPath = commonDown.excelPath.Substring(0, commonDown.excelPath.LastIndexOf("\\")) + "\\" + "MACHINETYPE" + ".EDBC";
+                string metaPath = commonDown.excelPath.Substring(0, commonDown.excelPath.LastIndexOf(Path.DirectorySeparatorChar)) + "/" + "MACHINETYPE" + ".EDBC";
                 Dictionary<string, string> mList = readXMLClass.LoadMachineTypeXML(metaPath);
                 if (mList != null && mList.Count > 0 && IsAllTableExist(mList))
                 {
@@ -944,7 +944,7 @@ namespace MyDownloader.App.UI
         {
                 // The metadata path here is built from excelDirectory, which must end with a
                 // separator; isExistXinghao builds it from excelPath instead.
-                string metaPath = commonDown.excelDirectory + "MachineType" + ".EDBC";
+                string metaPath = commonDown.excelDirectory + "MACHINETYPE" + ".EDBC";
             ReadXMLClass tempReadXMLClass = new ReadXMLClass();
                 string resultJson = tempReadXMLClass.GetMachineTypeNameFromMachineId(metaPath, downloadFileFromIEOneMachineClass.MachineId);
             selectXinghaoFromIE(resultJson);
@@ -952,7 +952,7 @@ namespace MyDownloader.App.UI
         }
         private bool isExistXinghao()
         {
-            string metaPath = commonDown.excelPath.Substring(0, commonDown.excelPath.LastIndexOf("\\")) + "\\" + "MACHINETYPE" + ".EDBC";
+            string metaPath = commonDown.excelPath.Substring(0, commonDown.excelPath.LastIndexOf(Path.DirectorySeparatorChar)) + "/" + "MACHINETYPE" + ".EDBC";
             Dictionary<string, string> mList = readXMLClass.LoadMachineTypeXML(metaPath);
             if (mList != null && mList.Count > 0 && IsAllTableExist(mList))
             {

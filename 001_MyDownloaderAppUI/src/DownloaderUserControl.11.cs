@@ -297,7 +297,7 @@ using System.Xml.XPath;
                 
                 // MACHINETYPE.EDBC is looked for in the same folder as commonDown.excelPath. A
                 // path with no backslash throws inside the try and gives false.
-                string resFileName = commonDown.excelPath.Substring(0, commonDown.excelPath.LastIndexOf("\\")) + "\\" + @"MACHINETYPE.EDBC";
+                string resFileName = commonDown.excelPath.Substring(0, commonDown.excelPath.LastIndexOf(Path.DirectorySeparatorChar)) + "/" + @"MACHINETYPE.EDBC";
                 Dictionary<string, string> resMachineTypes = readXMLClass.LoadMachineTypeXML(resFileName);
                 if (resMachineTypes != null && resMachineTypes.Count > 0)//目录中存在MACHINETYPE.EDBC
                 {

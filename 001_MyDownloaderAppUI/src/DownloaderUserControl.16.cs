@@ -580,7 +580,7 @@ namespace MyDownloader.App.UI
             }
             // The name is rebuilt from the folder of videopath, so the file read is 视频播放.EDBC in
             // that same folder.
-            videopath = videopath.Substring(0, videopath.LastIndexOf("\\")) + "\\视频播放.EDBC";
+            videopath = videopath.Substring(0, videopath.LastIndexOf(System.IO.Path.DirectorySeparatorChar)) + "/视频播放.EDBC";
             ReadXMLClass xr = new ReadXMLClass();
             videoList = xr.LoadVideoMachineDatasList(videopath);
         }
@@ -615,7 +615,7 @@ namespace MyDownloader.App.UI
             {
                 // SOFTTOOLS.EDBC is expected in the same folder as commonDown.excelPath.
                 string nodeName = commonDown.excelPath.Substring(0,
-                    commonDown.excelPath.LastIndexOf("\\")) + "\\SOFTTOOLS.EDBC";
+                    commonDown.excelPath.LastIndexOf(System.IO.Path.DirectorySeparatorChar)) + "/SOFTTOOLS.EDBC";
                 ReadXMLClass xr = new ReadXMLClass();
                 this.mySoftToolsTreeNode = xr.LoadSoftToolsList(nodeName);
             }
@@ -936,7 +936,7 @@ namespace MyDownloader.App.UI
                 //判断整个列表是否存在，存在显示，不存在则不显示
                 string otherNameSheet = getSheetByName(otherName);
 
-                string othernameDBC = Application.StartupPath + "\\Config\\EDBLKData\\" + otherNameSheet + ".EDBC";
+                string othernameDBC = Application.StartupPath + "/Config/EDBLKData/" + otherNameSheet + ".EDBC";
                 if (!System.IO.File.Exists(othernameDBC))
                 {
                     isAllExist = false;

@@ -39,7 +39,7 @@ namespace MyDownloader.App.UI
             // The catalog files sit in the same folder as commonDown.excelPath. For example,
             // "D:\data\main.EDBC" gives "D:\data\SINGLEMACHINETYPE.EDBC". If the path has no
             // backslash, LastIndexOf returns -1 and Substring throws.
-            string SINGLEMACHINETYPEPath = commonDown.excelPath.Substring(0, commonDown.excelPath.LastIndexOf("\\")) + "\\SINGLEMACHINETYPE.EDBC";
+            string SINGLEMACHINETYPEPath = commonDown.excelPath.Substring(0, commonDown.excelPath.LastIndexOf(Path.DirectorySeparatorChar)) + "/SINGLEMACHINETYPE.EDBC";
             ReadXMLClass readXmlClass = new ReadXMLClass();
             Dictionary<string, string> tblMachineDir = readXmlClass.LoadMachineTypeXML(SINGLEMACHINETYPEPath);
             // An empty single-model file leaves the tree and every dictionary untouched.
@@ -87,7 +87,7 @@ namespace MyDownloader.App.UI
                     TreeNode nt = this.treeViewDataList.Nodes.Add(singleTreeNode.NodeName);
                     nt.Name = singleTreeNode.NodeName;
                     //其它机型树节点
-                    string machineTypePath = commonDown.excelPath.Substring(0, commonDown.excelPath.LastIndexOf("\\")) + "\\MACHINETYPE.EDBC";
+                    string machineTypePath = commonDown.excelPath.Substring(0, commonDown.excelPath.LastIndexOf(Path.DirectorySeparatorChar)) + "/MACHINETYPE.EDBC";
                     Dictionary<string, string> tblMachine = readXmlClass.LoadMachineTypeXML(machineTypePath);
                     // The "other models" branch is only built when MACHINETYPE.EDBC has rows and
                     // IsAllTableExist accepts every entry.
@@ -512,7 +512,7 @@ namespace MyDownloader.App.UI
         //个推:读取xml机型配置文件，并加载excel到机型树节点
         public void LoadJixingExcel()
         {
-            string SINGLEMACHINETYPEPath = commonDown.excelPath.Substring(0, commonDown.excelPath.LastIndexOf("\\")) + "\\SINGLEMACHINETYPE.EDBC";
+            string SINGLEMACHINETYPEPath = commonDown.excelPath.Substring(0, commonDown.excelPath.LastIndexOf(Path.DirectorySeparatorChar)) + "/SINGLEMACHINETYPE.EDBC";
             // The presence of SINGLEMACHINETYPE.EDBC switches the whole tool into single-model
             // mode. The full catalog below is then skipped.
             if (System.IO.File.Exists(SINGLEMACHINETYPEPath))
@@ -534,9 +534,9 @@ namespace MyDownloader.App.UI
                 hollyNode = new MyTreeNode();
                 this.xinghaoMyTreeNode.Add("所有机型---", hollyNode);
                 commonDown.DownLoadDataFile(commonDown.excelPath);
-                common.CheckAndDownFile.DepressOtherZipFile(commonDown.excelPath.Substring(0, commonDown.excelPath.LastIndexOf("\\")));
+                common.CheckAndDownFile.DepressOtherZipFile(commonDown.excelPath.Substring(0, commonDown.excelPath.LastIndexOf(Path.DirectorySeparatorChar)));
                 Hashtable existMachinetHash = common.MachineTypeEDBC.GetExistMachine();
-                string machineTypePath = commonDown.excelPath.Substring(0, commonDown.excelPath.LastIndexOf("\\")) + "\\MACHINETYPE.EDBC";
+                string machineTypePath = commonDown.excelPath.Substring(0, commonDown.excelPath.LastIndexOf(Path.DirectorySeparatorChar)) + "/MACHINETYPE.EDBC";
                 ReadXMLClass readXmlClass = new ReadXMLClass();
                 Dictionary<string, string> tblMachine = readXmlClass.LoadMachineTypeXML(machineTypePath);
                 // On an empty catalog, the cache key stays registered with an empty node. Later
@@ -867,7 +867,7 @@ namespace MyDownloader.App.UI
                 {
                 }
 
-                string soflMain_xml_path = System.Windows.Forms.Application.StartupPath + "\\Config\\MainFormPic.xml";
+                string soflMain_xml_path = System.Windows.Forms.Application.StartupPath + "/Config/MainFormPic.xml";
                 //写入本次所选的机型及机型图片到本地xml文件单机版机型待用，
                 WriteLastMachineToXML(soflMain_xml_path, text, imgPath);
             }
@@ -982,7 +982,7 @@ namespace MyDownloader.App.UI
                 }
                 else
                 {
-                    string machineTypePath = commonDown.excelPath.Substring(0, commonDown.excelPath.LastIndexOf("\\")) + "\\MACHINETYPE.EDBC";
+                    string machineTypePath = commonDown.excelPath.Substring(0, commonDown.excelPath.LastIndexOf(Path.DirectorySeparatorChar)) + "/MACHINETYPE.EDBC";
                     Dictionary<string, string> tblMachine = readXMLClass.LoadMachineTypeXML(machineTypePath);
                     if (tblMachine != null && tblMachine.Count > 0 && IsAllTableExist(tblMachine))
                     {

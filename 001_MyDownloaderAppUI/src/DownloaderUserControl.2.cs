@@ -504,13 +504,13 @@ namespace MyDownloader.App.UI
                         // read from disk only once.
                         if (!imageDictionary.ContainsKey(nowHtml + "_png"))
                         {
-                            imageDictionary.Add(nowHtml + "_png", Image.FromFile(Application.StartupPath + "\\Config\\News\\" + nowHtml));
+                            imageDictionary.Add(nowHtml + "_png", Image.FromFile(Application.StartupPath + "/Config/News/" + nowHtml));
                         }
                         webNewsPanel.BackgroundImage = imageDictionary[nowHtml + "_png"];
                         // oldNewWebURL is set to the local file path, so it no longer equals
                         // newWebURL. As a result, the page is navigated again once the network
                         // returns.
-                        oldNewWebURL = Application.StartupPath + "\\Config\\News\\" + nowHtml;
+                        oldNewWebURL = Application.StartupPath + "/Config/News/" + nowHtml;
                     }
                     catch (Exception)
                     {
@@ -551,7 +551,7 @@ namespace MyDownloader.App.UI
                                 webNewsBrowser.Visible = false;
                                 // Resetting to the local path makes the next online pass call
                                 // LoadWebNewsBrowser again.
-                                oldNewWebURL = Application.StartupPath + "\\Config\\News\\" + nowHtml;
+                                oldNewWebURL = Application.StartupPath + "/Config/News/" + nowHtml;
                             }
                         }
                     }

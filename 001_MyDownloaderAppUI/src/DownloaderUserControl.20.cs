@@ -396,7 +396,7 @@ namespace MyDownloader.App.UI
                         // map to the same key.
                         if (dictonaryMachineLength.ContainsKey(d.NodeMachine.Replace(" ", "")))
                         {
-                            fi2 = fi.ToString().Substring(0, fi.LastIndexOf("\\")) + "\\" + fi.Substring(fi.LastIndexOf("\\") + 1, fi.LastIndexOf(".") - fi.LastIndexOf("\\") - 1) + fi.Substring(fi.LastIndexOf("."), fi.Length - fi.LastIndexOf("."));
+                            fi2 = fi.ToString().Substring(0, fi.LastIndexOf(Path.DirectorySeparatorChar)) + Path.DirectorySeparatorChar + fi.Substring(fi.LastIndexOf(Path.DirectorySeparatorChar) + 1, fi.LastIndexOf(".") - fi.LastIndexOf(Path.DirectorySeparatorChar) - 1) + fi.Substring(fi.LastIndexOf("."), fi.Length - fi.LastIndexOf("."));
                         }
 
                         // LocalFile is switched to the new name before the move. If both move

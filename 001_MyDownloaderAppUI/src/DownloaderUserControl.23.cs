@@ -97,7 +97,7 @@ namespace MyDownloader.App.UI
                             string str2 = d.SourceId.Replace(".0", "");
                             // Single quotes are doubled so that the id stays a single SQL literal.
                             sql = "select machinepath from " + machineDictionary[key] + " where fileid ='" + str2.Replace("'", "''") + "' AND NODE2 IN ('精华中考课堂','精华高考课堂')";
-                            string filePath = fileDirectory + "\\" + machineDictionary[key] + ".EDBC";
+                            string filePath = fileDirectory + "/" + machineDictionary[key] + ".EDBC";
                             edbc = new OleDBProviderHelper(filePath);
                             OleDbData oleDBData = null;
                             try
@@ -196,7 +196,7 @@ namespace MyDownloader.App.UI
                                 // The lookup is by the encrypted URL, with quotes doubled so it
                                 // stays one literal.
                                 sql = "select machinepath from " + machineDictionary[key] + " where filepath ='" + strUrl.Replace("'", "''") + "'";
-                                string filePath = fileDirectory + "\\" + machineDictionary[key] + ".EDBC";
+                                string filePath = fileDirectory + "/" + machineDictionary[key] + ".EDBC";
                                 edbc = new OleDBProviderHelper(filePath);
                                 OleDbData oleDbData = null;
                                 try

@@ -75,7 +75,7 @@ namespace MyDownloader.App.UI
             }
             // The material catalog sits in the same folder as the main catalog, so the path is
             // built from the main path's directory.
-            string materialExcelPath = commonDown.excelPath.Substring(0, commonDown.excelPath.LastIndexOf("\\")) + "\\资料BBK.EDBC";
+            string materialExcelPath = commonDown.excelPath.Substring(0, commonDown.excelPath.LastIndexOf(Path.DirectorySeparatorChar)) + "/资料BBK.EDBC";
             if (!machineExcelPath.ContainsKey(materialExcelPath))
             {
                 machineExcelPath.Add(materialExcelPath, DateTime.Now);
@@ -344,7 +344,7 @@ namespace MyDownloader.App.UI
 
         public string getImgSrc(common.SmartDownModel sdm)
         {
-            string videoDataPath = Application.StartupPath + "\\Config\\VideoData\\";
+            string videoDataPath = Application.StartupPath + "/Config/VideoData/";
             // An empty or missing picture name falls back to the placeholder image in the same
             // folder.
             if (sdm.Course.Pic == null || sdm.Course.Pic.Equals(""))
@@ -401,13 +401,13 @@ namespace MyDownloader.App.UI
                 return null;
             }
             string[] lastTimes = new string[2];
-            string statPath = fileName.Substring(0, fileName.LastIndexOf("\\")) + "\\Stat.EDBC";
+            string statPath = fileName.Substring(0, fileName.LastIndexOf(Path.DirectorySeparatorChar)) + "/Stat.EDBC";
             ReadXMLClass readXml = new ReadXMLClass();
             // The special sheets are looked up by a fixed code in Stat.EDBC. All other sheet names
             // are looked up as machine models.
             if (!sheetName.Equals("推荐课程") && !sheetName.Equals("选修课程") && !sheetName.Equals("校园版资料"))
             {
-                string machineTypePath = fileName.Substring(0, fileName.LastIndexOf("\\")) + "\\MACHINETYPE.EDBC";
+                string machineTypePath = fileName.Substring(0, fileName.LastIndexOf(Path.DirectorySeparatorChar)) + "/MACHINETYPE.EDBC";
                 lastTimes = readXml.GetUpdateLastTimeFromMachineName(statPath, machineTypePath, sheetName);
             }
             else if (sheetName.Equals("选修课程"))
@@ -744,7 +744,7 @@ namespace MyDownloader.App.UI
                                 if (askUser)
                                 {
                                     ReloadUpdateDataForm();
-                                    if (useChoose_AutoStartOrNoFlag.Equals("false"))
+                                    if (useChoose_AutoStartOrNoFlag.Equals("false", StringComparison.OrdinalIgnoreCase))
                                     {
                                         userRefused = true;
                                         break;

@@ -28,7 +28,7 @@ namespace MyDownloader.App.UI
             try
             {
                 SkinViewPath SkinView = new SkinViewPath();
-                picturePath = SkinView.GetDefaultViewPathShow() + "\\MyDownloader\\";
+                picturePath = SkinView.GetDefaultViewPathShow() + "/MyDownloader/";
                 Image img = Image.FromFile(picturePath + "panelBottomTop.png");
                 this.splitContainer2.BackgroundImage = img;
                 this.splitContainer1.BackgroundImage = img;
@@ -464,7 +464,7 @@ namespace MyDownloader.App.UI
                 // compete with the startup work.
                 Thread.Sleep(6 * 10000);
                 //加入最新课程资源
-                string path4SearchFileLib = commonDown.excelDirectory + "\\SearchFileLib.EDBC";
+                string path4SearchFileLib = commonDown.excelDirectory + "SearchFileLib.EDBC";
                 if (!machineExcelPath.ContainsKey(path4SearchFileLib))
                 {
                     machineExcelPath.Add(path4SearchFileLib, DateTime.Now);

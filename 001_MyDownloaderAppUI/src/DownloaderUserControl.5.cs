@@ -33,7 +33,7 @@ namespace MyDownloader.App.UI
             {
                 DownQueueSynSettingIni dqs = new DownQueueSynSettingIni();
                 string OrAuto = dqs.ReadSynIniKeys("DownloadFinishedSyn", "SynOrNo");
-                if (OrAuto.Equals("False"))
+                if (OrAuto.Equals("False", StringComparison.OrdinalIgnoreCase))
                 {
                     downFinishedSyn = false;
                 }

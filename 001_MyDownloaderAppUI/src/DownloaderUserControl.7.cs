@@ -259,7 +259,7 @@ namespace MyDownloader.App.UI
             {
                 try
                 {
-                    File.Copy(System.Windows.Forms.Application.StartupPath + "\\Config\\EDBLKData\\xue999.EDBC", strConn, true);
+                    File.Copy(System.Windows.Forms.Application.StartupPath + "/Config/EDBLKData/xue999.EDBC", strConn, true);
                 }
                 catch (Exception)
                 {

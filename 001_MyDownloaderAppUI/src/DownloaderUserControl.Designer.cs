@@ -532,7 +532,7 @@ namespace MyDownloader.App.UI
                             else
                             {
                                 //获取可用机型
-                                string xinghao = System.Windows.Forms.Application.StartupPath+"\\Config\\EDBLKData\\SINGLEMACHINETYPE.EDBC";
+                                string xinghao = System.Windows.Forms.Application.StartupPath+"/Config/EDBLKData/SINGLEMACHINETYPE.EDBC";
                                 string machineId = "";
                                 #region 比较当前可用机型
                                 if (System.IO.File.Exists(xinghao))
