@@ -887,9 +887,8 @@ namespace MyDownloader.App.UI
                 {
                     if ((row.TableModel.Rows[j] != null) && (row.TableModel.Rows[j].Cells[0].Enabled))
                     {
-                        // Index 10 goes beyond the ten columns built in setTableHeader, so this
-                        // relies on the row having more cells than that.
-                        string text = row.TableModel.Rows[j].Cells[10].Text;
+                        // The teacher is the last of the ten columns built in setTableHeader.
+                        string text = row.TableModel.Rows[j].Cells[9].Text;
                         if (text == "")
                         {
                             getTeacherbPanel().Visible = false;

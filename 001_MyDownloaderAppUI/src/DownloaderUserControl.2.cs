@@ -212,6 +212,7 @@ namespace MyDownloader.App.UI
                 this.xpProgressBar1.Location = new Point(325, 11);
             }
 
+            setContextMenu();
             // The timer is disabled, disposed and set to null, so this handler stays one-shot.
             // InitTimeRefresh is the only place it is created.
             this.tmrInitControl.Enabled = false;
