@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using MyDownloader.App.UI.Controller;
 using MyDownloader.Core.Extensions;
 
 namespace MyDownloader.App.UI

@@ -168,11 +168,11 @@ namespace MyDownloader.App.UI
         {
             SmartDownModel myTreeNode_SmartDown = new SmartDownModel();
             String fileid = row["FILEID"].ToString();
-            if (!commonDown.allGARRANIXFileDic.ContainsKey(fileid))
+            if (!commonDown.allBBKFileDic.ContainsKey(fileid))
             {
                 return;
             }
-            Course tag = commonDown.allGARRANIXFileDic[fileid];
+            Course tag = commonDown.allBBKFileDic[fileid];
             myTreeNode_SmartDown.Course = tag;
             try
             {

@@ -336,7 +336,7 @@ namespace MyDownloader.App.UI
         {
 
             string courseId = row[5].ToString();
-            if (!commonDown.allGARRANIXFileDic.ContainsKey(courseId))
+            if (!commonDown.allBBKFileDic.ContainsKey(courseId))
             {
                 return;
             }
@@ -348,7 +348,7 @@ namespace MyDownloader.App.UI
                 myTreeNode.SmartDownDic.Remove(courseId);
             }
             SmartDownModel smartDownModel = new SmartDownModel();
-            smartDownModel.Course = commonDown.allGARRANIXFileDic[courseId];
+            smartDownModel.Course = commonDown.allBBKFileDic[courseId];
             try
             {
                 string url = smartDownModel.Course.Url;
@@ -382,12 +382,12 @@ namespace MyDownloader.App.UI
                 // "3".
                 smartDownModel.SN = (myTreeNode.SmartDownList.Count + 1).ToString();
 
-                string dname = commonDown.allGARRANIXFileDic[courseId].FileName;
+                string dname = commonDown.allBBKFileDic[courseId].FileName;
                 // Adds the "第N讲  " prefix only when both markers are missing, so a repeat load
                 // does not prefix twice.
                 if (!dname.StartsWith("第") || !dname.Contains("讲  "))
                 {
-                    commonDown.allGARRANIXFileDic[courseId].FileName = "第" + smartDownModel.SN + "讲  " + dname;
+                    commonDown.allBBKFileDic[courseId].FileName = "第" + smartDownModel.SN + "讲  " + dname;
                 }
 
                 // Node4 is set only when the node path has four parts. Otherwise it stays null,
@@ -405,10 +405,10 @@ namespace MyDownloader.App.UI
                 }
 
                 string subjectTemp;
-                if (commonDown.allGARRANIXFileDic[courseId].Subject.Equals(""))
+                if (commonDown.allBBKFileDic[courseId].Subject.Equals(""))
                 {
-                    subjectTemp = Util.FindSubjectTostring(smartDownModel.Node3, smartDownModel.Node4, smartDownModel.Node5, commonDown.allGARRANIXFileDic[courseId].FileName);
-                    commonDown.allGARRANIXFileDic[courseId].Subject = subjectTemp;
+                    subjectTemp = Util.FindSubjectTostring(smartDownModel.Node3, smartDownModel.Node4, smartDownModel.Node5, commonDown.allBBKFileDic[courseId].FileName);
+                    commonDown.allBBKFileDic[courseId].Subject = subjectTemp;
                 }
 
                 smartDownModel.MachinePath = row[4].ToString();

@@ -35,7 +35,7 @@ namespace MyDownloader.Extension.SpeedLimit
 
         public IUIExtension UIExtension
         {
-            get { return null; }
+            get { return new SpeedLimitUIExtension(this.parameters); }
         }
 
         private void ProtocolProviderFactory_ResolvingProtocolProvider(object sender, ResolvingProtocolProviderEventArgs e)

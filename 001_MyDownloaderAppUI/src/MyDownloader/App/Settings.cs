@@ -3,7 +3,7 @@ namespace MyDownloader.App
     using System.Configuration;
 
     /// <summary>
-    /// The user's proxy and speed-limit options.
+    /// The user's proxy, speed-limit and save-folder options.
     /// </summary>
     internal sealed class Settings : ApplicationSettingsBase
     {
@@ -76,6 +76,17 @@ namespace MyDownloader.App
         {
             get { return (bool)this["EnabledLimit"]; }
             set { this["EnabledLimit"] = value; }
+        }
+
+        /// <summary>
+        /// 下载文件的保存目录；空为默认目录
+        /// </summary>
+        [UserScopedSetting]
+        [DefaultSettingValue("")]
+        public string SaveFolder
+        {
+            get { return (string)this["SaveFolder"]; }
+            set { this["SaveFolder"] = value; }
         }
 
         /// <summary>

@@ -5,13 +5,11 @@ using common;
 using System.Windows.Forms;
 using System.Web;
 
-using MyDownloader.App.Controls;
 using MyDownloader.Core;
 using MyDownloader.Extension;
 using MyDownloader.Core.UI;
 using MyDownloader.Core.Common;
 using MyDownloader.App.UI;
-using MyDownloader.Core.Downloaders;
 
 namespace MyDownloader.App
 {
@@ -66,7 +64,7 @@ namespace MyDownloader.App
             localFile = pathHelper.GetWithBackslash(pathHelper.GetWithBackslash(SaveFolder)) + subSavedFolder + SavedFolder + fileName;
 
             //处理路径分隔符
-            localFile = localFile.Replace("/", "\\").Replace("\\\\", "\\");
+            localFile = localFile.Replace("/", "\\").Replace("\\\\", "\\").Replace('\\', Path.DirectorySeparatorChar);
 
 
             //修改_DOWNLOADING_时

@@ -244,6 +244,37 @@ namespace MyDownloader.Core
             }
         }
 
+        public void OnNewFileDownloadThread()
+        {
+            this.Raise(this.NewFileDownloadThread);
+        }
+
+        public void OnAutoStartThreadNotWait()
+        {
+            this.Raise(this.AutoStartThreadNotWait);
+        }
+
+        public void OnMessageBoxSynError(string section, string text)
+        {
+            EventHandler<MessageBoxErrorEventArgs> handler = this.MessageBoxSynError;
+            if (handler != null)
+            {
+                handler(this, new MessageBoxErrorEventArgs(section, text));
+            }
+        }
+
+        /// <summary>
+        /// Asks the download screen to move the course between the "我的下载" lists.
+        /// </summary>
+        public void OnRemoveFromHasDowningMyTreeNode(Downloader downloader, string operName)
+        {
+            EventHandler<CommonDownEventArgs> handler = this.RemoveFromHasDowningMyTreeNode;
+            if (handler != null)
+            {
+                handler(this, new CommonDownEventArgs(downloader, operName));
+            }
+        }
+
         internal void OnDownloadEnded(Downloader downloader)
         {
             this.Raise(this.DownloadEnded, new DownloaderEventArgs(downloader));
@@ -270,6 +301,14 @@ namespace MyDownloader.Core
             e.AllocLocalFileFlag = false;
             e.AllocalFileInfo = allocalFileInfo;
             this.Raise(this.AllocFileSizeFailed, e);
+        }
+
+        private void Raise(EventHandler handler)
+        {
+            if (handler != null)
+            {
+                handler(this, EventArgs.Empty);
+            }
         }
 
         private void Raise(EventHandler<DownloaderEventArgs> handler, DownloaderEventArgs e)

@@ -1,6 +1,6 @@
 using System;
 
-namespace MyDownloader.App.UI 
+namespace MyDownloader.DownService
 {
     public class EnumClass
     {
@@ -41,7 +41,18 @@ namespace MyDownloader.App.UI
         /// <summary>
         /// Last member, used for any state not listed above.
         /// </summary>
-        OtherState
+        OtherState,
+
+        // 下载列表各行的状态标记（行的Tag）
+        ERROR, COMMIT, MENGMENG, FINISHD, WAIT, DOWN, PAUSE,
+        UnDownloadDelete, DownloadedDelete, DownLoading, WillDownload, OnPause, Download, PlayDown,
+        FreeDisk, DownloadWrong, WillPause, Willstart, Downing, Completed, PlayStateMode,
+        stateDowning, stateDownError, stateDownForce, stateDownLate, stateWaitingDown, statePlayError,
+        stateDontRun, stateDownEnd, stateDownFinished, stateCanPlay,
+        已停止且预览图片有推荐状态直接打开, 已停止且预览图片没有推荐状态,
+        加载完成且预览图片有推荐状态直接打开, 加载完成且预览图片没有推荐状态,
+        正在下载且预览图片有推荐状态且状态图片可旋转, 正在下载且预览图片没有推荐状态且状态图片可旋转,
+        等待中且预览图片没有推荐状态WD, 暂停正在下载
     }
     #endregion
   
@@ -58,7 +69,15 @@ namespace MyDownloader.App.UI
         /// <summary>
         /// Marks a purchase operation.
         /// </summary>
-        BUY=2
+        BUY=2,
+        None,
+        /// <summary>
+        /// 浏览资料库
+        /// </summary>
+        Add,
+        download,
+        searchfile,
+        初始化
     }
   
     #endregion
@@ -81,7 +100,14 @@ namespace MyDownloader.App.UI
         /// 如果是移除操作，在下载成功服务停止都会提示
         /// </summary>
         ENDOPERATOR = 2,
-
+        /// <summary>
+        /// 下载完成
+        /// </summary>
+        END = 3,
+        /// <summary>
+        /// 停在暂停列表中（如数据出错后重置）
+        /// </summary>
+        STOP = 4
     }
    
     #endregion
@@ -125,7 +151,11 @@ namespace MyDownloader.App.UI
         /// <summary>
         /// 打开目录
         /// </summary>
-        Opendir=8
+        Opendir=8,
+
+        // 按操作挑选列表中的行（getSelectedSmartdownByOperator）
+        BATCHRESTARTDOWNLOAD, BATCHRESUMEDOWNLOAD, DOWNLOAD, PAUSE, PLAY, RESTART, ERROR, SELFDOWNLOAD,
+        Reload, Pause, Delete, Resume, Play, Syn, OpenFile, DownloadPriority, OpenDirectory, AddToMoveTo
     }
     #endregion
   
@@ -180,7 +210,21 @@ namespace MyDownloader.App.UI
         /// <summary>
         /// 换机器打开软件
         /// </summary>
-        TurnMachine=2
+        TurnMachine=2,
+        dontUpdateTip,
+        firstTimeTipMode
+    }
+    #endregion
+
+    #region 下载来源
+    /// <summary>
+    /// 下载是用户在本程序中开始的，还是下载助手（机器端）请求的
+    /// </summary>
+    public enum DownloadFromType
+    {
+        init,
+        Defalult,
+        DowlaodHelp
     }
     #endregion
 }

@@ -2,13 +2,17 @@ using System.Collections.Generic;
 using System.IO;
 using common;
 
-namespace MyDownloader.App.UI
+namespace MyDownloader.DownService
 {
     /// <summary>
     /// Process-wide lists shared by the download UI; none of them is guarded by a lock.
     /// </summary>
     public static class DownloadGlobalStaticClass
     {
+        /// <summary>
+        /// 程序唯一的下载控制
+        /// </summary>
+        public static CommonDownClass commonDown = new CommonDownClass();
 
         /// <summary>
         /// 磁盘列表

@@ -1,7 +1,8 @@
 using System;
 using System.Collections.Generic;
+using common;
 
-namespace MyDownloader.App.UI
+namespace MyDownloader.DownService
 {
     /// <summary>
     /// Carries the total download rate as text that is ready to display.
@@ -57,6 +58,28 @@ namespace MyDownloader.App.UI
         {
             get { return downloaderUserControlHashtable; }
             set { downloaderUserControlHashtable = value; }
+        }
+        /// <summary>
+        /// 已删除文件的Id（字典的键）
+        /// </summary>
+        public List<string> DeleteFileIdList
+        {
+            get { return new List<string>(downloaderUserControlHashtable.Keys); }
+        }
+    }
+    /// <summary>
+    /// Carries the course whose download has finished, for the download log.
+    /// </summary>
+    public class UpDownInfoEventArgs : EventArgs
+    {
+        private SmartDownModel smartdown;
+        public UpDownInfoEventArgs(SmartDownModel smartdown)
+        {
+            this.smartdown = smartdown;
+        }
+        public SmartDownModel Smartdown
+        {
+            get { return smartdown; }
         }
     }
 }
