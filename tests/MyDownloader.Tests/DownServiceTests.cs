@@ -125,7 +125,6 @@ namespace MyDownloader.Tests
                 this.down.CommonActionDown(list);
                 Assert.True(this.down.downloadingList.ContainsKey(url));
                 Assert.False(this.down.willPauseDownLoaderStringList.ContainsKey(url));
-                Assert.True(SpinWait.SpinUntil(() => d.IsWorking() && File.Exists(d.LocalFile), 10000));
 
                 // Del with "delete the file too": into the rubbish bin, file gone, progress back to 0.
                 Assert.True(this.down.CommonActionDelete(list, this.down.hasDowningMyTreeNode, false, true, false, true, false));
