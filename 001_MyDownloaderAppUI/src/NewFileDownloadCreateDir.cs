@@ -4,6 +4,7 @@ using System.IO;
 using System.Text;
 using MyDownloader.Core;
 using MyDownloader.Extension.Protocols;
+using MyDownloader.Core.UI;
 using MyDownloader.App.UI;
 using BBKEDUSoftApp;
 using XPTable.Models;

@@ -7,6 +7,8 @@ using System.Web;
 
 using MyDownloader.Core;
 using MyDownloader.Extension;
+using MyDownloader.Core.UI;
+using MyDownloader.Core.Common;
 using MyDownloader.App.UI;
 
 namespace MyDownloader.App
@@ -62,7 +64,7 @@ namespace MyDownloader.App
             localFile = pathHelper.GetWithBackslash(pathHelper.GetWithBackslash(SaveFolder)) + subSavedFolder + SavedFolder + fileName;
 
             //处理路径分隔符
-            localFile = localFile.Replace("/", "\\").Replace("\\\\", "\\");
+            localFile = localFile.Replace("/", "\\").Replace("\\\\", "\\").Replace('\\', Path.DirectorySeparatorChar);
 
 
             //修改_DOWNLOADING_时
