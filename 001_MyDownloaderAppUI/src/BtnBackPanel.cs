@@ -126,7 +126,7 @@ namespace MyDownloader.App {
             // The sprite holds three 74x33 frames side by side: normal at x 0, hover at 74 and
             // pressed at 148. The file is loaded relative to the startup folder, and
             // Image.FromFile throws if it is absent.
-            backImage = System.Drawing.Image.FromFile(System.Windows.Forms.Application.StartupPath + @"\Skins\default\MyDownloader\tab\control_back_74X33-1.png");
+            backImage = System.Drawing.Image.FromFile(System.Windows.Forms.Application.StartupPath + "/Skins/default/MyDownloader/tab/control_back_74X33-1.png");
 
             imageAttrib = new System.Drawing.Imaging.ImageAttributes();
             imageAttrib.SetWrapMode(System.Drawing.Drawing2D.WrapMode.TileFlipX);

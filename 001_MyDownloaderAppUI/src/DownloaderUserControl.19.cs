@@ -1049,6 +1049,7 @@ namespace MyDownloader.App.UI
         /// </summary>
         private bool TableImageStateNeedPause(TableImageState actionName)
         {
+            actionName = StateOf(actionName);
             switch (actionName)
             {
                 case TableImageState.stateDowning:
@@ -1063,6 +1064,7 @@ namespace MyDownloader.App.UI
         }
         private bool TableImageStateNeedResume(TableImageState actionName)
         {
+            actionName = StateOf(actionName);
             // Only stopped or ended rows can be resumed.
             if ((actionName == TableImageState.stateDontRun) || (actionName == TableImageState.stateDownEnd))
                 return true;
@@ -1075,12 +1077,14 @@ namespace MyDownloader.App.UI
         }
         private bool TableImageStateNeedPlay(TableImageState actionName)
         {
+            actionName = StateOf(actionName);
             if (actionName == TableImageState.stateCanPlay)
                 return true;
             return false;
         }
         private bool TableImageStateNeedStart(TableImageState actionName)
         {
+            actionName = StateOf(actionName);
             // States listed here cannot be started; all others can.
             switch (actionName)
             {
@@ -1096,12 +1100,14 @@ namespace MyDownloader.App.UI
         }
         private bool TableImageStateNeedSyn(TableImageState actionName)
         {
+            actionName = StateOf(actionName);
             if ((actionName == TableImageState.stateDownFinished))
                 return true;
             return false;
         }
         private bool TableImageStateNeedOpendir(TableImageState actionName)
         {
+            actionName = StateOf(actionName);
             // Only these states have a file to open in its folder.
             switch (actionName)
             {

@@ -32,6 +32,7 @@ namespace MyDownloader.App.UI
             List<SmartDownModel> smartDownModelList = new List<SmartDownModel>();
             try
             {
+                actionName = SelectionOf(actionName);
                 #region 全部开始DownLoad
 
                 if (actionName == MyDownloader.DownService.ActionDownloaderOperator.BATCHRESTARTDOWNLOAD)

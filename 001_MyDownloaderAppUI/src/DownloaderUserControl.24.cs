@@ -8,6 +8,7 @@ using System.Xml;
 using common;
 using GARRANIXDepressLibrary;
 using MyDownloader.App.SingleInstancing;
+using MyDownloader.DownService;
 
 namespace MyDownloader.App.UI
 {
@@ -204,6 +205,77 @@ namespace MyDownloader.App.UI
             isFirstClckUpdate = true;
             tabPanel.Refresh();
             UpdateLblDataToShow();
+        }
+
+        /// <summary>
+        /// 调用处用的动作名对应到 getSelectedSmartdownByOperator 里挑选行的各段
+        /// </summary>
+        private static ActionDownloaderOperator SelectionOf(ActionDownloaderOperator action)
+        {
+            switch (action)
+            {
+                case ActionDownloaderOperator.Reload:
+                    return ActionDownloaderOperator.RESTART;
+                case ActionDownloaderOperator.Pause:
+                case ActionDownloaderOperator.DownloadPriority:
+                    return ActionDownloaderOperator.PAUSE;
+                case ActionDownloaderOperator.Delete:
+                    return ActionDownloaderOperator.DOWNLOAD;
+                case ActionDownloaderOperator.Resume:
+                    return ActionDownloaderOperator.BATCHRESUMEDOWNLOAD;
+                case ActionDownloaderOperator.Play:
+                    return ActionDownloaderOperator.PLAY;
+                case ActionDownloaderOperator.Syn:
+                case ActionDownloaderOperator.OpenFile:
+                case ActionDownloaderOperator.AddToMoveTo:
+                    return ActionDownloaderOperator.BATCHRESTARTDOWNLOAD;
+                case ActionDownloaderOperator.OpenDirectory:
+                    return ActionDownloaderOperator.SELFDOWNLOAD;
+            }
+            return action;
+        }
+
+        /// <summary>
+        /// 行的状态标记在列表刷新、状态图片和双击处各用一套名字；挑选行时归到 state* 这一套
+        /// </summary>
+        private static TableImageState StateOf(TableImageState state)
+        {
+            switch (state)
+            {
+                case TableImageState.DownLoading:
+                case TableImageState.DOWN:
+                case TableImageState.Downing:
+                case TableImageState.正在下载且预览图片有推荐状态且状态图片可旋转:
+                case TableImageState.正在下载且预览图片没有推荐状态且状态图片可旋转:
+                    return TableImageState.stateDowning;
+                case TableImageState.WillDownload:
+                case TableImageState.Willstart:
+                case TableImageState.等待中且预览图片没有推荐状态WD:
+                    return TableImageState.stateWaitingDown;
+                case TableImageState.Download:
+                case TableImageState.WAIT:
+                case TableImageState.Completed:
+                case TableImageState.加载完成且预览图片没有推荐状态:
+                    return TableImageState.stateDownFinished;
+                case TableImageState.PlayDown:
+                case TableImageState.FINISHD:
+                case TableImageState.PlayStateMode:
+                case TableImageState.加载完成且预览图片有推荐状态直接打开:
+                    return TableImageState.stateCanPlay;
+                case TableImageState.UnDownloadDelete:
+                case TableImageState.MENGMENG:
+                case TableImageState.已停止且预览图片没有推荐状态:
+                    return TableImageState.stateDontRun;
+                case TableImageState.DownloadedDelete:
+                case TableImageState.COMMIT:
+                case TableImageState.已停止且预览图片有推荐状态直接打开:
+                    return TableImageState.stateDownEnd;
+                case TableImageState.ERROR:
+                case TableImageState.DownloadWrong:
+                case TableImageState.FreeDisk:
+                    return TableImageState.stateDownError;
+            }
+            return state;
         }
     }
 }

@@ -31,8 +31,8 @@ namespace MyDownloader.App
 
 				// Image.FromFile throws if either skin file is missing, so the panel cannot be
 				// built without both images.
-				backImage = Image.FromFile(Application.StartupPath + "\\Skins\\default\\MyDownloader\\tab\\tab2_button_no.png");
-				image = Image.FromFile(Application.StartupPath + "\\Skins\\default\\MyDownloader\\tab\\tab2_button_yes.png");
+				backImage = Image.FromFile(Application.StartupPath + "/Skins/default/MyDownloader/tab/tab2_button_no.png");
+				image = Image.FromFile(Application.StartupPath + "/Skins/default/MyDownloader/tab/tab2_button_yes.png");
             // Source rows in the unselected image, one per tab, 28 px apart.
             backImgDic.Add(0, new Rectangle(0, 0, 29, 28));
             backImgDic.Add(1, new Rectangle(0, 28, 29, 28));

@@ -82,8 +82,8 @@ namespace MyDownloader.App
             format.LineAlignment = StringAlignment.Center;
             // Both images load at construction. A missing skin file throws here, and GDI+ keeps
             // the files open while the images exist.
-            backImage = Image.FromFile(Application.StartupPath + "\\Skins\\default\\MyDownloader\\tab\\tab_back.png");
-            image = Image.FromFile(Application.StartupPath + "\\Skins\\default\\MyDownloader\\tab\\tab_images.png");
+            backImage = Image.FromFile(Application.StartupPath + "/Skins/default/MyDownloader/tab/tab_back.png");
+            image = Image.FromFile(Application.StartupPath + "/Skins/default/MyDownloader/tab/tab_images.png");
 
             backImgDic.Add(0, new Rectangle(0, 0, 17, 25));
             backImgDic.Add(1, new Rectangle(17, 0, 80, 25));
