@@ -657,6 +657,7 @@ namespace MyDownloader.App.UI
                 UpdateDataDownLoadingState();
 
                 UpdateListThread("autoStart");
+                autoStartMessage?.Set();
             }
 
             Isrefreshdownhelp = true;
