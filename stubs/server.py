@@ -7,6 +7,7 @@
 GET/HEAD /<path>                          a file under ROOT_FOLDER (default stubs/server/; Range: bytes=a-b gives 206)
 POST /servicedown/DataDownUploadForX.asmx SOAP 1.1: GetDate, UploadData, QueryResourcesXue999
 GET or POST /downlog                      download log: the fields are kept in downlog.jsonl
+GET /search?key=K&machine=M               web-resource search over ROOT_FOLDER/web/index.xml (SearchNetForm)
 POST /upload?machine=M&name=N             a file (raw body or multipart) kept in uploads/M/N
 DATA_FOLDER (default stubs/server/data/) holds what the program sends.
 """
@@ -128,6 +129,8 @@ class Handler(BaseHTTPRequestHandler):
         url = urllib.parse.urlsplit(self.path)
         if url.path == '/downlog':
             return self.downlog(url.query)
+        if url.path == '/search':
+            return self.search(urllib.parse.parse_qs(url.query))
         path = os.path.normpath(os.path.join(ROOT, urllib.parse.unquote(url.path).lstrip('/')))
         if not path.startswith(ROOT + os.sep) or not os.path.isfile(path):
             return self.send(404, b'Not found')
@@ -172,6 +175,18 @@ class Handler(BaseHTTPRequestHandler):
         with LOCK, open(data_path('downlog.jsonl'), 'a', encoding='utf-8') as f:
             f.write(json.dumps(entry, ensure_ascii=False) + '\n')
         self.send(200, b'OK')
+
+    def search(self, query):
+        """The web files whose name, nodes or description hold every word of key, for the machine (if given)."""
+        words = query.get('key', [''])[-1].lower().split()
+        machine = query.get('machine', [''])[-1]
+        found = ET.Element('Files')
+        for f in ET.parse(os.path.join(ROOT, 'web', 'index.xml')).getroot().iter('File'):
+            text = ' '.join(f.get(a, '') for a in ('FileName', 'Node2', 'Node3', 'Node4', 'Node5', 'Node6', 'FileContext')).lower()
+            if all(w in text for w in words) and (not machine or machine in f.get('MachineIds', '').split('|')):
+                e = ET.SubElement(found, 'File', f.attrib)
+                e.set('FileUrl', 'http://%s/%s' % (self.headers.get('Host'), urllib.parse.quote(f.get('FileUrl'))))
+        self.send(200, ET.tostring(found, encoding='utf-8'), 'text/xml; charset=utf-8')
 
     def upload(self, query, body):
         name = query.get('name', [''])[-1]
