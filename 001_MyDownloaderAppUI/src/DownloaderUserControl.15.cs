@@ -37,6 +37,7 @@ namespace MyDownloader.App.UI
             string[] myNodeNames = nodeName.Split(new char[] { ';'}, StringSplitOptions.RemoveEmptyEntries);
             if (nodeName.StartsWith("下载DownLoad"))
             {
+                typeOfDown = OperatorCommand.download;
                 addSmartDownList(commonDown.hasDowningMyTreeNode, myNodeNames, 1);
             }
             else if (nodeName.StartsWith("最近更新"))

@@ -1101,7 +1101,7 @@ namespace MyDownloader.App.UI
         private bool TableImageStateNeedSyn(TableImageState actionName)
         {
             actionName = StateOf(actionName);
-            if ((actionName == TableImageState.stateDownFinished))
+            if ((actionName == TableImageState.stateDownFinished) || actionName == TableImageState.stateCanPlay)
                 return true;
             return false;
         }

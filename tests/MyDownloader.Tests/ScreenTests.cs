@@ -1,0 +1,394 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Windows.Forms;
+using BBKEDUSoftApp;
+using common;
+using Mono.Data.Sqlite;
+using MyDownloader.App.SingleInstancing;
+using MyDownloader.App.UI;
+using MyDownloader.Core;
+using MyDownloader.Core.UI;
+using MyDownloader.DownService;
+using XPTable.Models;
+using Xunit;
+
+namespace MyDownloader.Tests
+{
+    /// <summary>
+    /// The download screen as the main form holds it, over a small catalogue (model T900, courses
+    /// 11 and 12 under 同步课堂;一年级;语文) whose course packages an HttpListener serves.
+    /// </summary>
+    [Collection("UserData")]
+    public class ScreenTests : IDisposable
+    {
+        private readonly string home = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+        private readonly HttpListener listener = new HttpListener();
+        private readonly string prefix;
+        private readonly byte[] package;
+        private readonly CommonDownClass down = DownloadGlobalStaticClass.commonDown;
+        private readonly List<DownloaderUserControl> screens = new List<DownloaderUserControl>();
+        private readonly System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer();
+
+        public ScreenTests()
+        {
+            Environment.SetEnvironmentVariable("HOME", this.home);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(this.home, ".config"));
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(this.home, ".local"));
+            // The screen loads its art from the program folder: here the test host's.
+            string bin = Path.GetDirectoryName(new Uri(typeof(ScreenTests).Assembly.CodeBase).LocalPath);
+            CopyFolder(Path.Combine(bin, "Skins"), Path.Combine(Application.StartupPath, "Skins"));
+            new CommonSetSavePath().SetSaveFolder(Path.Combine(this.home, "files"));
+
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            this.prefix = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+            probe.Stop();
+            this.listener.Prefixes.Add(this.prefix);
+            this.listener.Start();
+            new Thread(this.Serve) { IsBackground = true }.Start();
+            using (MemoryStream stream = new MemoryStream())
+            {
+                using (ZipArchive zip = new ZipArchive(stream, ZipArchiveMode.Create, true))
+                using (Stream entry = zip.CreateEntry("lesson/lesson.txt").Open())
+                {
+                    byte[] text = new byte[300000];
+                    new Random(3).NextBytes(text);
+                    entry.Write(text, 0, text.Length);
+                }
+                this.package = stream.ToArray();
+            }
+
+            string catalogue = Path.Combine(this.home, "catalogue") + Path.DirectorySeparatorChar;
+            Directory.CreateDirectory(catalogue);
+            File.WriteAllText(catalogue + "MACHINETYPE.EDBC", "<MachineTypes><MachineType><No>1</No><Type>点读机</Type><Code>1001</Code><Name>T900</Name></MachineType></MachineTypes>");
+            URLDESOperClass des = new URLDESOperClass();
+            string added = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+            Database(catalogue + "资料BBK.EDBC",
+                "create table 资料BBK (FILENAME text, FILEID text, FILESIZE text, ADDTIME text, TEACHERNAME text, FILEPATH text, ISOVERRIDE text, GRADE text, PUBLISHNO text, SUBJECT text, ISDEL text, INNERFILENAME text, ISBN text, EDITION text, CONTENT text, MACHINES text)",
+                "insert into 资料BBK values ('第一课','11','300K','" + added + "','0','" + des.EncryptString(this.prefix + "c/one.zip") + "','0','1','1','1','0','','','','','T900')",
+                "insert into 资料BBK values ('第二课','12','300K','" + added + "','0','" + des.EncryptString(this.prefix + "c/two.zip") + "','0','1','1','1','0','','','','','T900')",
+                "create table LectureUrl (FILEID text, LectureUrl text)");
+            Database(catalogue + "APPENDBBK.EDBC", "create table CONTENT (ID text, CONTENT text)", "create table EDITION (ID text, EDITION text)");
+            Database(catalogue + "T900.EDBC",
+                "create table T900 (NODE1 text, NODE2 text, NODE3 text, NODE4 text, NODE5 text, FILEID text, MACHINEPATH text, SN text, chapters_0 text, chapters_1 text, chapters_2 text, ADDTIME text, FILEPATH text)",
+                "insert into T900 values ('T900','同步课堂','一年级','语文','','11','同步课堂','1','','','','2020-01-01','" + des.EncryptString(this.prefix + "c/one.zip") + "')",
+                "insert into T900 values ('T900','同步课堂','一年级','语文','','12','同步课堂','2','','','','2020-01-01','" + des.EncryptString(this.prefix + "c/two.zip") + "')");
+            this.down.allBBKFileDic.Clear();
+            foreach (MyTreeNode list in this.down.hasDowningMyTreeNode.SubNodeList)
+            {
+                list.SmartDownList.Clear();
+                list.SmartDownDic.Clear();
+            }
+            this.down.excelDirectory = catalogue;
+            this.down.excelPath = catalogue + "BBKDownloadSum.EDBC";
+
+            // Questions the screen asks (MyMessageBox) are answered yes.
+            this.answer.Interval = 100;
+            this.answer.Tick += (s, e) =>
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+                {
+                    if (form is CommControl.MyMessageBox && form.Visible)
+                    {
+                        ((Button)form.AcceptButton).PerformClick();
+                    }
+                }
+            };
+            this.answer.Start();
+        }
+
+        public void Dispose()
+        {
+            this.answer.Dispose();
+            foreach (DownloaderUserControl screen in this.screens)
+            {
+                Detach(screen);
+            }
+            this.listener.Close();
+            try
+            {
+                Directory.Delete(this.home, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+
+        [Fact]
+        public void ChoosingAModelFillsItsTreeFromTheCatalogue()
+        {
+            DownloaderUserControl screen = this.ChooseT900();
+
+            TreeNode model = screen.TreeViewDataList.Nodes["T900"];
+            Assert.Equal("T900（2）", model.Text);
+            Assert.Equal("同步课堂（2）", model.Nodes["T900;同步课堂"].Text);
+            Assert.Equal(new[] { "一年级" }, model.Nodes["T900;同步课堂"].Nodes.Cast<TreeNode>().Select(n => screen.getNodeTextByNodeText(n.Text)));
+        }
+
+        [Fact]
+        public void SelectingANodeListsItsCourses()
+        {
+            DownloaderUserControl screen = this.ChooseT900();
+            TreeNode grade = screen.TreeViewDataList.Nodes["T900"].Nodes["T900;同步课堂"].Nodes[0];
+
+            screen.setCourseDetail(grade);
+
+            Assert.Equal(new[] { "11", "12" }, Rows(screen).Select(r => r.Tag.ToString()));
+        }
+
+        [Fact]
+        public void TwoDownloadsBothEndInDownloaded()
+        {
+            DownloaderUserControl screen = this.ChooseT900();
+            this.Download(screen);
+
+            screen.setTabTableCourse("下载DownLoad;已下载");
+
+            Assert.Equal(new[] { "11", "12" }, Rows(screen).Select(r => r.Tag.ToString()).OrderBy(t => t));
+            foreach (Downloader d in this.Downloads())
+            {
+                Assert.Equal(this.package, File.ReadAllBytes(d.LocalFile));
+            }
+        }
+
+        [Fact]
+        public void FinishedCoursesAreTheOnesPickedForSync()
+        {
+            DownloaderUserControl screen = this.ChooseT900();
+            this.Download(screen);
+            screen.setTabTableCourse("下载DownLoad;已下载");
+
+            // The list is rebuilt when a finished course is unpacked: the rows are ticked again
+            // until the picking sees them.
+            List<SmartDownModel> picked = null;
+            Pump(() =>
+            {
+                Check(screen);
+                picked = screen.getSelectedSmartdownByOperator(ActionDownloaderOperator.Syn);
+                return picked.Count == 2;
+            }, 5000);
+
+            Assert.Equal(new[] { "11", "12" }, picked.Select(m => m.Course.Id).OrderBy(id => id));
+        }
+
+        [Fact]
+        public void DeleteAndRestoreMoveTheCourses()
+        {
+            DownloaderUserControl screen = this.ChooseT900();
+            this.Download(screen);
+            screen.setTabTableCourse("下载DownLoad;已下载");
+            Check(screen);
+
+            screen.RemoveWithFileSelections(false);
+            Pump(() => this.down.hasDowningMyTreeNode.SubNodeList[2].SmartDownList.Count == 2, 10000);
+            Assert.Empty(this.down.hasDowningMyTreeNode.SubNodeList[1].SmartDownList);
+
+            screen.setTabTableCourse("下载DownLoad;垃圾箱");
+            Check(screen);
+            screen.ResumeSelectionData();
+            Pump(() => this.down.hasDowningMyTreeNode.SubNodeList[1].SmartDownList.Count == 2, 10000);
+            Assert.Empty(this.down.hasDowningMyTreeNode.SubNodeList[2].SmartDownList);
+        }
+
+        [Fact]
+        public void ABrowserRequestReachesTheRunningScreenAndQueuesTheCourse()
+        {
+            DownloaderUserControl screen = this.ChooseT900();
+            DownloaderUserControl.autoStartMessage.Set();
+
+            ISingleInstanceEnforcer enforcer = ((SoftMainForm)screen.ParentForm).GetEnforcer();
+            enforcer.OnMessageReceived(new MessageEventArgs(new[] { "course://download/?machineId=1001&fileIds=12" }));
+
+            Pump(() => this.down.hasDowningMyTreeNode.SubNodeList.Take(2).Any(n => n.SmartDownList.Count > 0), 15000);
+            Assert.Same(screen, enforcer);
+            Assert.Equal(new[] { "12" }, this.down.hasDowningMyTreeNode.SubNodeList.Take(2).SelectMany(n => n.SmartDownList).Select(m => m.Course.Id));
+        }
+
+        private DownloaderUserControl ChooseT900()
+        {
+            SoftMainForm form;
+            DownloaderUserControl screen = this.Screen(out form);
+            screen.LoadJixingExcel();
+            screen.selectXinghao("T900");
+            Pump(() => screen.TreeViewDataList.Nodes.ContainsKey("T900") && screen.TreeViewDataList.Nodes["T900"].Nodes.Count > 0 && Rows(screen).Count() == 2, 15000);
+            return screen;
+        }
+
+        /// <summary>
+        /// Checks both courses in the catalogue view and starts them; returns when both are in 已下载.
+        /// </summary>
+        private void Download(DownloaderUserControl screen)
+        {
+            Check(screen);
+            screen.StartSelections(null);
+            // Done when both are in 已下载 and known to suit T900 (their MachineIds).
+            Pump(() => this.down.hasDowningMyTreeNode.SubNodeList[1].SmartDownList.Count == 2
+                && this.Downloads().Count(d => ("|" + d.MachineIds + "|").Contains("|T900|")) == 2, 30000);
+            Assert.Equal(2, this.down.hasDowningMyTreeNode.SubNodeList[1].SmartDownList.Count);
+            Assert.Empty(this.down.hasDowningMyTreeNode.SubNodeList[0].SmartDownList);
+        }
+
+        private DownloaderUserControl Screen(out SoftMainForm form)
+        {
+            form = new SoftMainForm();
+            DownloaderUserControl screen = new DownloaderUserControl();
+            screen.SoftMainForm = form;
+            screen.Dock = DockStyle.Fill;
+            form.Controls.Add(screen);
+            form.Show();
+            this.screens.Add(screen);
+            screen.initDownloadValue();
+            Pump(() => false, 300);
+            return screen;
+        }
+
+        private IEnumerable<Downloader> Downloads()
+        {
+            return DownloadManager.Instance.Downloads.Where(d => d.ResourceLocation.URL.StartsWith(this.prefix));
+        }
+
+        private static IEnumerable<Row> Rows(DownloaderUserControl screen)
+        {
+            return screen.table.TableModel.Rows.Cast<Row>().Where(r => r.Tag != null);
+        }
+
+        private static void Check(DownloaderUserControl screen)
+        {
+            foreach (Row row in Rows(screen))
+            {
+                row.Cells[0].Checked = true;
+            }
+        }
+
+        private static void Pump(Func<bool> done, int milliseconds)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+            while (DateTime.Now < end && !done())
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+        }
+
+        /// <summary>
+        /// A screen left behind by a test no longer answers the download engine's events or ticks.
+        /// </summary>
+        private static void Detach(DownloaderUserControl screen)
+        {
+            foreach (object source in new object[] { DownloadManager.Instance, DownloadGlobalStaticClass.commonDown, null })
+            {
+                Type type = source == null ? typeof(GARRANIXDepressLibrary.DepressInterface) : source.GetType();
+                foreach (EventInfo info in type.GetEvents(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static))
+                {
+                    FieldInfo field = type.GetField(info.Name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static);
+                    Delegate handlers = field == null ? null : (Delegate)field.GetValue(source);
+                    if (handlers == null)
+                    {
+                        continue;
+                    }
+                    foreach (Delegate handler in handlers.GetInvocationList().Where(h => h.Target == screen))
+                    {
+                        info.RemoveEventHandler(source, handler);
+                    }
+                }
+            }
+            ((System.Threading.Timer)typeof(DownloaderUserControl).GetField("tmrRefreshU", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen)).Dispose();
+        }
+
+        private static void CopyFolder(string from, string to)
+        {
+            Directory.CreateDirectory(to);
+            foreach (string file in Directory.GetFiles(from))
+            {
+                string target = Path.Combine(to, Path.GetFileName(file));
+                if (!File.Exists(target))
+                {
+                    File.Copy(file, target);
+                }
+            }
+            foreach (string folder in Directory.GetDirectories(from))
+            {
+                CopyFolder(folder, Path.Combine(to, Path.GetFileName(folder)));
+            }
+        }
+
+        private static void Database(string file, params string[] statements)
+        {
+            using (SqliteConnection connection = new SqliteConnection("Data Source=" + file))
+            {
+                connection.Open();
+                foreach (string sql in statements)
+                {
+                    using (SqliteCommand command = new SqliteCommand(sql, connection))
+                    {
+                        command.ExecuteNonQuery();
+                    }
+                }
+            }
+        }
+
+        private void Serve()
+        {
+            while (this.listener.IsListening)
+            {
+                HttpListenerContext context;
+                try
+                {
+                    context = this.listener.GetContext();
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+                ThreadPool.QueueUserWorkItem(_ => this.Answer(context));
+            }
+        }
+
+        private void Answer(HttpListenerContext context)
+        {
+            HttpListenerResponse response = context.Response;
+            try
+            {
+                long start = 0;
+                long end = this.package.Length - 1;
+                Match range = Regex.Match(context.Request.Headers["Range"] ?? "", @"bytes=(\d+)-(\d*)");
+                if (range.Success)
+                {
+                    start = long.Parse(range.Groups[1].Value);
+                    if (range.Groups[2].Value.Length > 0)
+                    {
+                        end = Math.Min(end, long.Parse(range.Groups[2].Value));
+                    }
+                    response.StatusCode = 206;
+                    response.AddHeader("Content-Range", "bytes " + start + "-" + end + "/" + this.package.Length);
+                }
+                response.ContentLength64 = end - start + 1;
+                if (context.Request.HttpMethod != "HEAD")
+                {
+                    response.OutputStream.Write(this.package, (int)start, (int)(end - start + 1));
+                }
+            }
+            catch (Exception)
+            {
+            }
+            finally
+            {
+                try
+                {
+                    response.Close();
+                }
+                catch (Exception)
+                {
+                }
+            }
+        }
+    }
+}
