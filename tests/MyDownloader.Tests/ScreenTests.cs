@@ -239,13 +239,9 @@ namespace MyDownloader.Tests
         private DownloaderUserControl Screen(out SoftMainForm form)
         {
             form = new SoftMainForm();
-            DownloaderUserControl screen = new DownloaderUserControl();
-            screen.SoftMainForm = form;
-            screen.Dock = DockStyle.Fill;
-            form.Controls.Add(screen);
+            DownloaderUserControl screen = (DownloaderUserControl)form.GetEnforcer();
             form.Show();
             this.screens.Add(screen);
-            screen.initDownloadValue();
             Pump(() => false, 300);
             return screen;
         }

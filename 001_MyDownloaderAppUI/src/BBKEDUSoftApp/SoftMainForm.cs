@@ -55,6 +55,7 @@ namespace BBKEDUSoftApp
             this.StartPosition = FormStartPosition.CenterScreen;
             this.InitializeComponent();
             this.InitUsbInfo();
+            this.InitDownloaderUserControl();
         }
 
         private void InitializeComponent()
