@@ -25,6 +25,11 @@ namespace MyDownloader.App.UI
         private static readonly object memoryDataLock = new object();
 
         /// <summary>
+        /// 课程资料是否已载入内存（推荐课程也放进 allBBKFileDic，不能以其数量判断）
+        /// </summary>
+        private bool isLoadBBKData;
+
+        /// <summary>
         /// 节点文字去掉末尾的数量，如“同步课堂（12）”得“同步课堂”
         /// </summary>
         public string getNodeTextByNodeText(string nodeText)
@@ -119,7 +124,7 @@ namespace MyDownloader.App.UI
         {
             lock (memoryDataLock)
             {
-                if (commonDown.allBBKFileDic.Count > 0)
+                if (this.isLoadBBKData)
                 {
                     return;
                 }
@@ -128,6 +133,7 @@ namespace MyDownloader.App.UI
                 getDataToMemory.getContentBBKData("EDITION");
                 getDataToMemory.getAllBBKData();
                 getDataToMemory.getLectureBBKData();
+                this.isLoadBBKData = true;
             }
         }
 

@@ -103,7 +103,7 @@ namespace MyDownloader.App.UI
         /// <summary>
         /// 检测的不到的用户副本课程列表
         /// </summary>
-        private List<SmartDownModel> videoList = new List<SmartDownModel>();
+        private List<SmartDownModel> videoList = null;
 
         /// <summary>
         /// 用户是否右键点击

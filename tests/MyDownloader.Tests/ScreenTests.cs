@@ -42,9 +42,11 @@ namespace MyDownloader.Tests
             Environment.SetEnvironmentVariable("HOME", this.home);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(this.home, ".config"));
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(this.home, ".local"));
-            // The screen loads its art from the program folder: here the test host's.
+            // The screen loads its art and gallery from the program folder: here the test host's.
             string bin = Path.GetDirectoryName(new Uri(typeof(ScreenTests).Assembly.CodeBase).LocalPath);
             CopyFolder(Path.Combine(bin, "Skins"), Path.Combine(Application.StartupPath, "Skins"));
+            Directory.CreateDirectory(Path.Combine(Application.StartupPath, "Config"));
+            File.Copy(Path.Combine(bin, "Config", "MainFormPic.xml"), Path.Combine(Application.StartupPath, "Config", "MainFormPic.xml"), true);
             new CommonSetSavePath().SetSaveFolder(Path.Combine(this.home, "files"));
 
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
