@@ -240,6 +240,8 @@ namespace MyDownloader.Tests
 
         private DownloaderUserControl Screen(out SoftMainForm form)
         {
+            // As at a program start: the screen before this one's software loader reset it.
+            SoftMainForm.eventAddSoftNode.Set();
             form = new SoftMainForm();
             DownloaderUserControl screen = (DownloaderUserControl)form.GetEnforcer();
             form.Show();
