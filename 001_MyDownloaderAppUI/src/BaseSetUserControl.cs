@@ -31,7 +31,7 @@ namespace MyDownloader.App.UI
             try
             {
                 SkinViewPath svp = new SkinViewPath();
-                string filepath = svp.GetDefaultViewPathShow() + @"\MyDownloader\";
+                string filepath = svp.GetDefaultViewPathShow() + "/MyDownloader/";
                 this.panel1.BackgroundImage = Image.FromFile(filepath + "settile.png");
             }
             catch (Exception)

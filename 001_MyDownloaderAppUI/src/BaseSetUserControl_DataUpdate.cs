@@ -15,7 +15,7 @@ namespace MyDownloader.App.UI
             try
             {
                 common.SkinViewPath svp = new common.SkinViewPath();
-                string imgPath = svp.GetDefaultViewPathShow() + "\\MyDownloader\\";
+                string imgPath = svp.GetDefaultViewPathShow() + "/MyDownloader/";
                 panel1.BackgroundImage = System.Drawing.Image.FromFile(imgPath + "settile.png");
             }
             catch (Exception)

@@ -358,6 +358,7 @@ using System.Xml.XPath;
                 Image triangle = imageDictionary["triangle_png"];//小菜单覆盖图，只为显示用的。
               
                 Dictionary<diskInfromation, DriveInfo> ourMachine = new Dictionary<diskInfromation, DriveInfo>();
+                Dictionary<diskInfromation, string> diskLetters = new Dictionary<diskInfromation, string>();
                 List<string> realnewDisks = new List<string>();
                 List<string> removeDisks = new List<string>();
                 // Cards are first listed as stand-alone. Any card that is the linked drive of a
@@ -374,15 +375,16 @@ using System.Xml.XPath;
                 {
                     foreach (string newDisk in softMainForm.usbInfo.UsbDiskLink.Keys)
                     {
-                        DriveInfo di = new DriveInfo(softMainForm.usbInfo.UsbDiskLink[newDisk]);
+                        DriveInfo di = new DriveInfo(SynWork.DiskFolder(softMainForm.usbInfo.UsbDiskLink[newDisk]));
                         diskInfromation DI = new diskInfromation();
                         DI.diskRealName = softMainForm.usbInfo.OurUSBDisk[newDisk];
-                        DriveInfo diDisk = new DriveInfo(newDisk);
+                        DriveInfo diDisk = new DriveInfo(SynWork.DiskFolder(newDisk));
                         DI.disk = diDisk;
                         // Each new diskInfromation is a fresh key, so Add never meets a duplicate
                         // here. The indexer on OurUSBDisk above throws if a linked key is absent,
                         // and the catch then makes the whole method return false.
                         ourMachine.Add(DI, di);
+                        diskLetters.Add(DI, newDisk);
                         if (softMainForm.usbInfo.OurUSBDisk.ContainsKey(newDisk))
                         {
                             realnewDisks.Remove(newDisk);
@@ -402,9 +404,9 @@ using System.Xml.XPath;
 
                     DriveInfo newDi = ourMachine[dr];
                     List<diskShowForSyn> diskShowList = new List<diskShowForSyn>();
-                    ToolStripMenuItem tsmItem = new ToolStripMenuItem(  dr.diskRealName + "(" + dr.disk.Name.Replace("\\", "") + ")");
-                    string tsmText = dr.diskRealName + "(" + dr.disk.Name.Replace("\\", "") + ")";
-                    string tsmText2 = "外接卡(" + newDi.Name.Replace("\\", "") + ")";
+                    ToolStripMenuItem tsmItem = new ToolStripMenuItem(  dr.diskRealName + "(" + diskLetters[dr] + ":" + ")");
+                    string tsmText = dr.diskRealName + "(" + diskLetters[dr] + ":" + ")";
+                    string tsmText2 = "外接卡(" + softMainForm.usbInfo.UsbDiskLink[diskLetters[dr]] + ":" + ")";
                     diskShowForSyn ds = new diskShowForSyn(1);
                     ds.showDiskName = m_SendDiskName;
                     ds.userControl = this;
@@ -415,7 +417,7 @@ using System.Xml.XPath;
                     // by zero and gives a value that cannot be cast to a real percentage.
                     int imageIndex = (int)(((float)(dr.disk.TotalSize - dr.disk.AvailableFreeSpace)) / dr.disk.TotalSize * 100d);
                     ds.setAllOther(tsmShowText, info, "righttouch_menu_images_03.png", imageIndex);
-                    ds.Tag = dr.disk.Name;
+                    ds.Tag = diskLetters[dr] + ":\\";
                     diskShowList.Add(ds);
                     ds = new diskShowForSyn(2);
                     ds.showDiskName = m_SendDiskName;
@@ -424,7 +426,7 @@ using System.Xml.XPath;
                     info = "可用空间：" + ByteFormatter.convertFileSize(newDi.AvailableFreeSpace) + ";总空间：" + ByteFormatter.convertFileSize(newDi.TotalSize);
                     imageIndex = (int)(((float)(newDi.TotalSize - newDi.AvailableFreeSpace)) / newDi.TotalSize * 100d);
                     ds.setAllOther(tsmShowText, info, "righttouch_menu_images_02.png", imageIndex);
-                    ds.Tag = newDi.Name;
+                    ds.Tag = softMainForm.usbInfo.UsbDiskLink[diskLetters[dr]] + ":\\";
                     ds.pictureBoxForSelect.VisibleChanged += new EventHandler(pictureBoxForSelect_VisibleChanged);
                     diskShowList.Add(ds);
 
@@ -435,7 +437,7 @@ using System.Xml.XPath;
                     {
                         listDiskSyn.Add(tsmText, diskShowList);
                     }
-                    zm = new ZMenuItem(null, Font, dr.diskRealName + "(" + dr.disk.Name.Replace("\\", "") + ")", null, itemBackColor, 32, false, triangle);
+                    zm = new ZMenuItem(null, Font, dr.diskRealName + "(" + diskLetters[dr] + ":" + ")", null, itemBackColor, 32, false, triangle);
                     zm.Tag = tsmText;
                     zm.MouseEnter += new EventHandler(zitem_MouseEnter);
                     zm.MouseLeave += new EventHandler(zitem_MouseLeave);
@@ -455,11 +457,11 @@ using System.Xml.XPath;
                     ds.showDiskName = m_SendDiskName;
                     ds.userControl = this;
                     string tsmShowText = "同步至" + tsmText;
-                    DriveInfo ddr = new DriveInfo(realnewDisks[i]);
+                    DriveInfo ddr = new DriveInfo(SynWork.DiskFolder(realnewDisks[i]));
                     string info = "可用空间：" + ByteFormatter.convertFileSize(ddr.AvailableFreeSpace) + ";总空间：" + ByteFormatter.convertFileSize(ddr.TotalSize);
                     int imageIndex = (int)(((float)(ddr.TotalSize - ddr.AvailableFreeSpace)) / ddr.TotalSize * 100d);
                     ds.setAllOther(tsmShowText, info, "righttouch_menu_images_03.png", imageIndex);
-                    ds.Tag = ddr.Name;
+                    ds.Tag = realnewDisks[i] + ":\\";
                     ds.pictureBoxForSelect.VisibleChanged += new EventHandler(pictureBoxForSelect_VisibleChanged);
                     diskShowList.Add(ds);
                     tsmItem.Tag = softMainForm.usbInfo.OurUSBDisk[realnewDisks[i]];
@@ -481,7 +483,7 @@ using System.Xml.XPath;
                 {
                     ToolStripMenuItem tsmItem = null;
                     string tsmText = null;
-                    DriveInfo dri = new DriveInfo(removeDisks[i]);
+                    DriveInfo dri = new DriveInfo(SynWork.DiskFolder(removeDisks[i]));
 
                     tsmText = "外接卡(" + removeDisks[i] + ")";
                     tsmItem = new ToolStripMenuItem(tsmText);
@@ -494,7 +496,7 @@ using System.Xml.XPath;
                     string info = "可用空间：" + ByteFormatter.convertFileSize(dri.AvailableFreeSpace) + ";总空间：" + ByteFormatter.convertFileSize(dri.TotalSize);
                     int imageIndex = (int)(((float)(dri.TotalSize - dri.AvailableFreeSpace)) / dri.TotalSize * 100d);
                     ds.setAllOther(tsmShowText, info, "righttouch_menu_images_02.png", imageIndex);
-                    ds.Tag = dri.Name;
+                    ds.Tag = removeDisks[i] + ":\\";
                     ds.pictureBoxForSelect.VisibleChanged += new EventHandler(pictureBoxForSelect_VisibleChanged);
                     diskShowList.Add(ds);
                     if (!listDiskSyn.ContainsKey(tsmText))

@@ -487,7 +487,7 @@ namespace MyDownloader.App.UI
                         {
                             if (softMainForm.usbInfo.OurUSBDisk[s].Equals(getXinghao()))
                             {
-                                diskDriveInfo = new DriveInfo(s);
+                                diskDriveInfo = new DriveInfo(SynWork.DiskFolder(s));
                                 di.disk = diskDriveInfo;
                                 di.diskRealName = softMainForm.usbInfo.OurUSBDisk[s];
                                 xhFlag = true;
@@ -498,7 +498,7 @@ namespace MyDownloader.App.UI
                         {
                             foreach (string s in softMainForm.usbInfo.OurUSBDisk.Keys)
                             {
-                                diskDriveInfo = new DriveInfo(s);
+                                diskDriveInfo = new DriveInfo(SynWork.DiskFolder(s));
                                 di.disk = diskDriveInfo;
                                 di.diskRealName = softMainForm.usbInfo.OurUSBDisk[s];
                                 break;

@@ -58,7 +58,7 @@ namespace MyDownloader.App.UI
                 SkinViewPath skinViewPath = new SkinViewPath();
                 
                 //初始化皮肤路径
-                picturePath = skinViewPath.GetDefaultViewPathShow() + "\\MyDownloader\\";
+                picturePath = skinViewPath.GetDefaultViewPathShow() + "/MyDownloader/";
 
                 //背景图片
                 bit = new Bitmap(picturePath + "optionborder.png");

@@ -1,0 +1,279 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using BBKEDUSoftApp;
+using common;
+using CommControl;
+using MyDownloader.App.UI;
+using MyDownloader.Core.UI;
+using MyDownloader.DownService;
+using Xunit;
+
+namespace MyDownloader.Tests
+{
+    /// <summary>
+    /// Jobs run from the download screen as the main form holds it: the device disk picker and
+    /// chart, the options dialog, the download log and the shutdown question. Courses come from
+    /// stubs/server.py; devices are folders under the folder named in Config/Syn.ini.
+    /// </summary>
+    [Collection("UserData")]
+    public class JobTests : IClassFixture<StandInServer>, IDisposable
+    {
+        private readonly StandInServer server;
+        private readonly string home = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+        private readonly string devices;
+        private readonly string synIni = Path.Combine(Application.StartupPath, "Config", "Syn.ini");
+        private readonly string oldFolder;
+        private readonly bool hadSynIni;
+        private readonly CommonDownClass down = DownloadGlobalStaticClass.commonDown;
+        private readonly List<DownloaderUserControl> screens = new List<DownloaderUserControl>();
+        private readonly System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer();
+        private readonly List<string> asked = new List<string>();
+        private bool answerYes = true;
+
+        public JobTests(StandInServer server)
+        {
+            this.server = server;
+            Environment.SetEnvironmentVariable("HOME", this.home);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(this.home, ".config"));
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(this.home, ".local"));
+            string bin = Path.GetDirectoryName(new Uri(typeof(JobTests).Assembly.CodeBase).LocalPath);
+            CopyFolder(Path.Combine(bin, "Skins"), Path.Combine(Application.StartupPath, "Skins"));
+            new CommonSetSavePath().SetSaveFolder(Path.Combine(this.home, "files"));
+            this.devices = Path.Combine(this.home, "devices");
+            this.hadSynIni = File.Exists(this.synIni);
+            this.oldFolder = new ReadSynIni().ReadIniKeys("Device", "Folder");
+            new ReadSynIni().WriteIniKeys("Device", "Folder", this.devices);
+
+            string catalogue = Path.Combine(this.home, "catalogue") + Path.DirectorySeparatorChar;
+            Directory.CreateDirectory(catalogue);
+            File.WriteAllText(catalogue + "MACHINETYPE.EDBC", "<MachineTypes><MachineType><No>1</No><Type>点读机</Type><Code>1001</Code><Name>T900</Name></MachineType></MachineTypes>");
+            this.down.excelDirectory = catalogue;
+            this.down.excelPath = catalogue + "BBKDownloadSum.EDBC";
+            foreach (MyTreeNode list in this.down.hasDowningMyTreeNode.SubNodeList)
+            {
+                list.SmartDownList.Clear();
+                list.SmartDownDic.Clear();
+            }
+
+            this.answer.Interval = 100;
+            this.answer.Tick += (s, e) =>
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+                {
+                    if (form is MyMessageBox && form.Visible)
+                    {
+                        this.asked.Add(form.Controls[0].Text);
+                        ((Button)(this.answerYes ? form.AcceptButton : form.CancelButton)).PerformClick();
+                    }
+                }
+            };
+            this.answer.Start();
+        }
+
+        public void Dispose()
+        {
+            this.answer.Dispose();
+            foreach (DownloaderUserControl screen in this.screens)
+            {
+                Detach(screen);
+            }
+            if (this.hadSynIni)
+            {
+                new ReadSynIni().WriteIniKeys("Device", "Folder", this.oldFolder);
+            }
+            else
+            {
+                File.Delete(this.synIni);
+            }
+            try
+            {
+                Directory.Delete(this.home, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+
+        [Fact]
+        public void TheDiskPickerAndChartShowTheDeviceFolders()
+        {
+            Device("G", "T900");
+            Device("H", "T800");
+            DownloaderUserControl screen = this.Screen(out _);
+
+            typeof(DownloaderUserControl).GetMethod("zCMDiskShow", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, new object[] { 200, 300, 230, 8, 304, 0 });
+            screen.showDiskShow();
+
+            Dictionary<string, List<diskShowForSyn>> picker = (Dictionary<string, List<diskShowForSyn>>)Field(screen, "listDiskSyn");
+            Assert.NotNull(picker);
+            Assert.Equal(new[] { "T800(H)", "T900(G)" }, picker.Keys.OrderBy(k => k));
+            Assert.Equal("G:\\", picker["T900(G)"].Single().Tag);
+            Disk_pieChart chart = (Disk_pieChart)Field(screen, "disk_pieChart");
+            Assert.InRange(chart.AllDisk, 1, new DriveInfo(this.devices).TotalSize);
+        }
+
+        [Fact]
+        public void OkInTheOptionsDialogAppliesTheQueueSize()
+        {
+            DownloaderUserControl screen = this.Screen(out _);
+            this.down.AddDownloadingList("http://127.0.0.1/queued");
+            System.Windows.Forms.Timer ok = new System.Windows.Forms.Timer();
+            ok.Interval = 200;
+            ok.Tick += (s, e) =>
+            {
+                OptionsForm options = Application.OpenForms.OfType<OptionsForm>().FirstOrDefault(f => f.Visible);
+                if (options != null)
+                {
+                    ok.Stop();
+                    ((NumericUpDown)options.Controls.Find("nUDMaxCount", true)[0]).Value = 1;
+                    typeof(OptionsForm).GetMethod("btnOK_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(options, new object[] { null, null });
+                }
+            };
+            ok.Start();
+
+            screen.btnOption_Click(null, null);
+
+            ok.Dispose();
+            Assert.True(this.down.IsThisFileStartNow());
+            this.down.PauseRemoveEndTurnOther("http://127.0.0.1/queued", PauseRemoveEndOperator.REMOVEOPERATOR);
+        }
+
+        [Fact]
+        public void AFinishedDownloadIsLoggedOnTheServer()
+        {
+            DownloaderUserControl screen = this.Screen(out _);
+            screen.LoadJixingExcel();
+            screen.selectXinghao("T900");
+
+            this.DownloadOne("31");
+
+            string log = Path.Combine((string)typeof(StandInServer).GetField("dataFolder", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(this.server), "downlog.jsonl");
+            Pump(() => File.Exists(log) && File.ReadAllText(log).Contains("\"31\""), 10000);
+            string entry = File.ReadAllLines(log).Last(l => l.Contains("\"downid\": \"31\""));
+            Assert.Contains("\"prodid\": \"1001\"", entry);
+            Assert.Contains("\"downcount\": \"1\"", entry);
+        }
+
+        [Fact]
+        public void ShutdownIsAskedWhenTheLastDownloadEndsAndNoClearsTheBox()
+        {
+            SoftMainForm form;
+            DownloaderUserControl screen = this.Screen(out form);
+            form.ChkBoxAutoClose.Checked = true;
+            this.answerYes = false;
+            string question = new ReadSynIni().ReadIniKeys("DownloadModel", "ShutMachineContent");
+
+            this.DownloadOne("32");
+
+            Pump(() => !form.ChkBoxAutoClose.Checked, 15000);
+            Assert.False(form.ChkBoxAutoClose.Checked);
+            Assert.Contains(question, this.asked);
+        }
+
+        /// <summary>
+        /// Queues one course package served by the stand-in server and waits until it is in 已下载.
+        /// </summary>
+        private void DownloadOne(string id)
+        {
+            string name = "c" + id + ".zip";
+            using (ZipArchive zip = ZipFile.Open(Path.Combine(this.server.Root, name), ZipArchiveMode.Create))
+            using (Stream entry = zip.CreateEntry("lesson/lesson.txt").Open())
+            {
+                entry.Write(new byte[100000], 0, 100000);
+            }
+            SmartDownModel model = new SmartDownModel();
+            model.Course = new Course();
+            model.Node1 = "T900";
+            model.Node2 = "同步课堂";
+            model.Course.Id = id;
+            model.Course.FileName = "课程" + id;
+            model.Course.FileSize = "100000";
+            model.Course.Url = "http://127.0.0.1:" + this.server.Port + "/" + name;
+
+            this.down.CommonActionDown(new List<SmartDownModel> { model });
+
+            Pump(() => this.down.hasDowningMyTreeNode.SubNodeList[1].SmartDownList.Any(m => m.Course.Id == id), 30000);
+            Assert.Contains(id, this.down.hasDowningMyTreeNode.SubNodeList[1].SmartDownList.Select(m => m.Course.Id));
+        }
+
+        private void Device(string letter, string model)
+        {
+            Directory.CreateDirectory(Path.Combine(this.devices, letter));
+            File.WriteAllText(Path.Combine(this.devices, letter, "model.txt"), model);
+        }
+
+        private DownloaderUserControl Screen(out SoftMainForm form)
+        {
+            form = new SoftMainForm();
+
+            DownloaderUserControl screen = (DownloaderUserControl)form.GetEnforcer();
+            form.Show();
+            this.screens.Add(screen);
+            Pump(() => Field(screen, "tmrInitControl") == null, 10000);
+            return screen;
+        }
+
+        /// <summary>
+        /// A screen left behind by a test no longer answers the download engine's events or ticks.
+        /// </summary>
+        private static void Detach(DownloaderUserControl screen)
+        {
+            foreach (object source in new object[] { MyDownloader.Core.DownloadManager.Instance, DownloadGlobalStaticClass.commonDown, null })
+            {
+                Type type = source == null ? typeof(GARRANIXDepressLibrary.DepressInterface) : source.GetType();
+                foreach (EventInfo info in type.GetEvents(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static))
+                {
+                    FieldInfo field = type.GetField(info.Name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static);
+                    Delegate handlers = field == null ? null : (Delegate)field.GetValue(source);
+                    if (handlers == null)
+                    {
+                        continue;
+                    }
+                    foreach (Delegate handler in handlers.GetInvocationList().Where(h => h.Target == screen))
+                    {
+                        info.RemoveEventHandler(source, handler);
+                    }
+                }
+            }
+            ((System.Threading.Timer)Field(screen, "tmrRefreshU")).Dispose();
+        }
+
+        private static object Field(object owner, string name)
+        {
+            return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        private static void Pump(Func<bool> done, int milliseconds)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+            while (DateTime.Now < end && !done())
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+        }
+
+        private static void CopyFolder(string from, string to)
+        {
+            Directory.CreateDirectory(to);
+            foreach (string file in Directory.GetFiles(from))
+            {
+                string target = Path.Combine(to, Path.GetFileName(file));
+                if (!File.Exists(target))
+                {
+                    File.Copy(file, target);
+                }
+            }
+            foreach (string folder in Directory.GetDirectories(from))
+            {
+                CopyFolder(folder, Path.Combine(to, Path.GetFileName(folder)));
+            }
+        }
+    }
+}
