@@ -7,6 +7,7 @@
 GET/HEAD /<path>                          a file under ROOT_FOLDER (default stubs/server/; Range: bytes=a-b gives 206)
 POST /servicedown/DataDownUploadForX.asmx SOAP 1.1: GetDate, UploadData, QueryResourcesXue999
 GET or POST /downlog                      download log: the fields are kept in downlog.jsonl
+POST /suggest                             feedback (意见反馈): the fields are kept in suggest.jsonl
 GET /search?key=K&machine=M               web-resource search over ROOT_FOLDER/web/index.xml (SearchNetForm)
 POST /upload?machine=M&name=N             a file (raw body or multipart) kept in uploads/M/N
 DATA_FOLDER (default stubs/server/data/) holds what the program sends.
@@ -154,8 +155,8 @@ class Handler(BaseHTTPRequestHandler):
 
     def do_POST(self):
         url = urllib.parse.urlsplit(self.path)
-        if url.path == '/downlog':
-            return self.downlog(url.query + '&' + self.body().decode('utf-8'))
+        if url.path in ('/downlog', '/suggest'):
+            return self.downlog(url.query + '&' + self.body().decode('utf-8'), url.path[1:] + '.jsonl')
         if url.path == '/upload':
             return self.upload(urllib.parse.parse_qs(url.query), self.body())
         if url.path.lower() != '/servicedown/datadownuploadforx.asmx':
@@ -169,10 +170,10 @@ class Handler(BaseHTTPRequestHandler):
             inner = '<soap:Fault><faultcode>soap:Server</faultcode><faultstring>%s</faultstring></soap:Fault>' % escape(repr(e))
             self.send(500, envelope(inner), 'text/xml; charset=utf-8')
 
-    def downlog(self, query):
+    def downlog(self, query, name='downlog.jsonl'):
         entry = {k: v[-1] for k, v in urllib.parse.parse_qs(query, keep_blank_values=True).items()}
         entry['time'] = now()
-        with LOCK, open(data_path('downlog.jsonl'), 'a', encoding='utf-8') as f:
+        with LOCK, open(data_path(name), 'a', encoding='utf-8') as f:
             f.write(json.dumps(entry, ensure_ascii=False) + '\n')
         self.send(200, b'OK')
 
