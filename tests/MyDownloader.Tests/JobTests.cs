@@ -79,7 +79,7 @@ namespace MyDownloader.Tests
             this.answer.Dispose();
             foreach (DownloaderUserControl screen in this.screens)
             {
-                Detach(screen);
+                ScreenTests.Detach(screen);
             }
             if (this.hadSynIni)
             {
@@ -189,31 +189,6 @@ namespace MyDownloader.Tests
             this.screens.Add(screen);
             Pump(() => Field(screen, "tmrInitControl") == null, 10000);
             return screen;
-        }
-
-        /// <summary>
-        /// A screen left behind by a test no longer answers the download engine's events or ticks.
-        /// </summary>
-        private static void Detach(DownloaderUserControl screen)
-        {
-            foreach (object source in new object[] { MyDownloader.Core.DownloadManager.Instance, DownloadGlobalStaticClass.commonDown, null })
-            {
-                Type type = source == null ? typeof(GARRANIXDepressLibrary.DepressInterface) : source.GetType();
-                foreach (EventInfo info in type.GetEvents(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static))
-                {
-                    FieldInfo field = type.GetField(info.Name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static);
-                    Delegate handlers = field == null ? null : (Delegate)field.GetValue(source);
-                    if (handlers == null)
-                    {
-                        continue;
-                    }
-                    foreach (Delegate handler in handlers.GetInvocationList().Where(h => h.Target == screen))
-                    {
-                        info.RemoveEventHandler(source, handler);
-                    }
-                }
-            }
-            ((System.Threading.Timer)Field(screen, "tmrRefreshU")).Dispose();
         }
 
         private static object Field(object owner, string name)

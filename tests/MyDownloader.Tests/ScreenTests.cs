@@ -281,7 +281,7 @@ namespace MyDownloader.Tests
         /// <summary>
         /// A screen left behind by a test no longer answers the download engine's events or ticks.
         /// </summary>
-        private static void Detach(DownloaderUserControl screen)
+        internal static void Detach(DownloaderUserControl screen)
         {
             foreach (object source in new object[] { DownloadManager.Instance, DownloadGlobalStaticClass.commonDown, null })
             {

@@ -169,6 +169,7 @@ namespace MyDownloader.Tests
         {
             using (SoftMainForm form = new SoftMainForm())
             {
+                ScreenTests.Detach((MyDownloader.App.UI.DownloaderUserControl)form.GetEnforcer());
                 Assert.Equal("", form.usbInfo.AllUSBDisk);
 
                 Directory.CreateDirectory(Path.Combine(this.devices, "H"));
