@@ -44,7 +44,7 @@ namespace MyDownloader.Tests
             probe.Stop();
             this.listener.Prefixes.Add(this.prefix);
             this.listener.Start();
-            new Thread(this.Serve) { IsBackground = true }.Start();
+            TestHttp.Serve(this.listener, this.Answer);
 
             this.down = new CommonDownClass();
             this.down.UpDownInfo += (s, e) => this.reported.Add(e.Smartdown.Course.Id);
@@ -192,23 +192,6 @@ namespace MyDownloader.Tests
         private Downloader Find(SmartDownModel course)
         {
             return new List<Downloader>(DownloadManager.Instance.Downloads).Find(d => d.ResourceLocation.URL == course.Course.Url);
-        }
-
-        private void Serve()
-        {
-            while (this.listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = this.listener.GetContext();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                ThreadPool.QueueUserWorkItem(_ => this.Answer(context));
-            }
         }
 
         private void Answer(HttpListenerContext context)

@@ -33,7 +33,7 @@ namespace MyDownloader.Tests
             this.prefix = "http://127.0.0.1:" + port + "/";
             this.listener.Prefixes.Add(this.prefix);
             this.listener.Start();
-            new Thread(this.Serve) { IsBackground = true }.Start();
+            TestHttp.Serve(this.listener, this.Answer);
             Directory.CreateDirectory(this.folder);
         }
 
@@ -185,23 +185,6 @@ namespace MyDownloader.Tests
             byte[] bytes = new byte[count];
             new Random(count).NextBytes(bytes);
             return bytes;
-        }
-
-        private void Serve()
-        {
-            while (this.listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = this.listener.GetContext();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                ThreadPool.QueueUserWorkItem(_ => this.Answer(context));
-            }
         }
 
         private void Answer(HttpListenerContext context)

@@ -55,7 +55,7 @@ namespace MyDownloader.Tests
             probe.Stop();
             this.listener.Prefixes.Add(this.prefix);
             this.listener.Start();
-            new Thread(this.Serve) { IsBackground = true }.Start();
+            TestHttp.Serve(this.listener, this.Answer);
             using (MemoryStream stream = new MemoryStream())
             {
                 using (ZipArchive zip = new ZipArchive(stream, ZipArchiveMode.Create, true))
@@ -332,23 +332,6 @@ namespace MyDownloader.Tests
                         command.ExecuteNonQuery();
                     }
                 }
-            }
-        }
-
-        private void Serve()
-        {
-            while (this.listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = this.listener.GetContext();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                ThreadPool.QueueUserWorkItem(_ => this.Answer(context));
             }
         }
 
