@@ -27,7 +27,7 @@ namespace MyDownloader.Tests
     /// 11 and 12 under 同步课堂;一年级;语文) whose course packages an HttpListener serves.
     /// </summary>
     [Collection("UserData")]
-    public class ScreenTests : IDisposable
+    public partial class ScreenTests : IDisposable
     {
         private readonly string home = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
         private readonly HttpListener listener = new HttpListener();
