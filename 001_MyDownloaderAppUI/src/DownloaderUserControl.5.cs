@@ -93,9 +93,8 @@ namespace MyDownloader.App.UI
 
                         SmartDownModel itemNode = null;
 
-                        // The row is matched to its model only in search mode. In every other mode
-                        // itemNode stays null when it reaches LblDownLoadTipShow.
-                        if (typeOfDown == OperatorCommand.searchfile)
+                        // The row is matched to its model in every list mode.
+                        if (typeOfDown != OperatorCommand.None)
                         {
                             for (int i = 0; i < commonDown.selectedSmartDownList.Count; i++)
                             {

@@ -47,6 +47,7 @@ namespace MyDownloader.Tests
             CopyFolder(Path.Combine(bin, "Skins"), Path.Combine(Application.StartupPath, "Skins"));
             Directory.CreateDirectory(Path.Combine(Application.StartupPath, "Config"));
             File.Copy(Path.Combine(bin, "Config", "MainFormPic.xml"), Path.Combine(Application.StartupPath, "Config", "MainFormPic.xml"), true);
+            CopyFolder(Path.Combine(bin, "Config", "VideoData"), Path.Combine(Application.StartupPath, "Config", "VideoData"));
             new CommonSetSavePath().SetSaveFolder(Path.Combine(this.home, "files"));
 
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
@@ -75,10 +76,10 @@ namespace MyDownloader.Tests
             string added = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
             Database(catalogue + "资料BBK.EDBC",
                 "create table 资料BBK (FILENAME text, FILEID text, FILESIZE text, ADDTIME text, TEACHERNAME text, FILEPATH text, ISOVERRIDE text, GRADE text, PUBLISHNO text, SUBJECT text, ISDEL text, INNERFILENAME text, ISBN text, EDITION text, CONTENT text, MACHINES text)",
-                "insert into 资料BBK values ('第一课','11','300K','" + added + "','0','" + des.EncryptString(this.prefix + "c/one.zip") + "','0','1','1','1','0','','','','','T900')",
+                "insert into 资料BBK values ('第一课','11','300K','" + added + "','0','" + des.EncryptString(this.prefix + "c/one.zip") + "','0','1','1','1','0','','','','c11','T900')",
                 "insert into 资料BBK values ('第二课','12','300K','" + added + "','0','" + des.EncryptString(this.prefix + "c/two.zip") + "','0','1','1','1','0','','','','','T900')",
                 "create table LectureUrl (FILEID text, LectureUrl text)");
-            Database(catalogue + "APPENDBBK.EDBC", "create table CONTENT (ID text, CONTENT text)", "create table EDITION (ID text, EDITION text)");
+            Database(catalogue + "APPENDBBK.EDBC", "create table CONTENT (ID text, CONTENT text)", "insert into CONTENT values ('c11', '课文朗读')", "create table EDITION (ID text, EDITION text)");
             Database(catalogue + "T900.EDBC",
                 "create table T900 (NODE1 text, NODE2 text, NODE3 text, NODE4 text, NODE5 text, FILEID text, MACHINEPATH text, SN text, chapters_0 text, chapters_1 text, chapters_2 text, ADDTIME text, FILEPATH text)",
                 "insert into T900 values ('T900','同步课堂','一年级','语文','','11','同步课堂','1','','','','2020-01-01','" + des.EncryptString(this.prefix + "c/one.zip") + "')",
@@ -113,6 +114,7 @@ namespace MyDownloader.Tests
             foreach (DownloaderUserControl screen in this.screens)
             {
                 Detach(screen);
+                screen.ParentForm.Dispose();
             }
             this.listener.Close();
             try
@@ -211,7 +213,7 @@ namespace MyDownloader.Tests
 
             Pump(() => this.down.hasDowningMyTreeNode.SubNodeList.Take(2).Any(n => n.SmartDownList.Count > 0), 15000);
             Assert.Same(screen, enforcer);
-            Assert.Equal(new[] { "12" }, this.down.hasDowningMyTreeNode.SubNodeList.Take(2).SelectMany(n => n.SmartDownList).Select(m => m.Course.Id));
+            Assert.Equal(new[] { "12" }, this.down.hasDowningMyTreeNode.SubNodeList.Take(2).SelectMany(n => n.SmartDownList.ToArray()).Select(m => m.Course.Id));
         }
 
         private DownloaderUserControl ChooseT900()
