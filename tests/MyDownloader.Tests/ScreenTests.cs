@@ -47,6 +47,8 @@ namespace MyDownloader.Tests
             CopyFolder(Path.Combine(bin, "Skins"), Path.Combine(Application.StartupPath, "Skins"));
             Directory.CreateDirectory(Path.Combine(Application.StartupPath, "Config"));
             File.Copy(Path.Combine(bin, "Config", "MainFormPic.xml"), Path.Combine(Application.StartupPath, "Config", "MainFormPic.xml"), true);
+            Directory.CreateDirectory(Path.Combine(Application.StartupPath, "Config", "EDBLKData"));
+            File.Copy(Path.Combine(bin, "Config", "EDBLKData", "xue999.EDBC"), Path.Combine(Application.StartupPath, "Config", "EDBLKData", "xue999.EDBC"), true);
             new CommonSetSavePath().SetSaveFolder(Path.Combine(this.home, "files"));
 
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);

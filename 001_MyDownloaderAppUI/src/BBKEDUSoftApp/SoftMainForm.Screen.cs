@@ -37,6 +37,7 @@ namespace BBKEDUSoftApp
             this.downloaderUserControl.DataUpdateTipChanged += new EventHandler<DownloadDataUpdateTipEventArgs>(this.downloaderUserControl_DataUpdateTipChanged);
             this.downloaderUserControl.RefreshDownHelper += new EventHandler<EventArgs>(this.downloaderUserControl_RefreshDownHelper);
             this.ChkBoxAutoClose.CheckedChanged += new EventHandler(this.ChkBoxAutoClose_CheckedChanged);
+            this.txtSearch.KeyDown += new KeyEventHandler(this.txtSearch_KeyDown);
             this.Load += new EventHandler(this.SoftMainForm_Load);
         }
 
@@ -53,6 +54,17 @@ namespace BBKEDUSoftApp
         private void ChkBoxAutoClose_CheckedChanged(object sender, EventArgs e)
         {
             this.downloaderUserControl.IsFinishedShutDownMachine = this.ChkBoxAutoClose.Checked;
+        }
+
+        /// <summary>
+        /// 检索文字框中回车：在当前型号的课程中检索
+        /// </summary>
+        private void txtSearch_KeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.KeyCode == Keys.Enter && this.canSearch)
+            {
+                this.downloaderUserControl.setTableModel();
+            }
         }
 
         private void downloaderUserControl_TotalRateChanged(object sender, DownloadTotalRateEventArgs e)
