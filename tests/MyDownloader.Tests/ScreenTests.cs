@@ -48,6 +48,8 @@ namespace MyDownloader.Tests
             Directory.CreateDirectory(Path.Combine(Application.StartupPath, "Config"));
             File.Copy(Path.Combine(bin, "Config", "MainFormPic.xml"), Path.Combine(Application.StartupPath, "Config", "MainFormPic.xml"), true);
             CopyFolder(Path.Combine(bin, "Config", "VideoData"), Path.Combine(Application.StartupPath, "Config", "VideoData"));
+            Directory.CreateDirectory(Path.Combine(Application.StartupPath, "Config", "EDBLKData"));
+            File.Copy(Path.Combine(bin, "Config", "EDBLKData", "xue999.EDBC"), Path.Combine(Application.StartupPath, "Config", "EDBLKData", "xue999.EDBC"), true);
             new CommonSetSavePath().SetSaveFolder(Path.Combine(this.home, "files"));
 
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
