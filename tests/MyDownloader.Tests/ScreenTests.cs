@@ -48,8 +48,7 @@ namespace MyDownloader.Tests
             Directory.CreateDirectory(Path.Combine(Application.StartupPath, "Config"));
             File.Copy(Path.Combine(bin, "Config", "MainFormPic.xml"), Path.Combine(Application.StartupPath, "Config", "MainFormPic.xml"), true);
             CopyFolder(Path.Combine(bin, "Config", "VideoData"), Path.Combine(Application.StartupPath, "Config", "VideoData"));
-            Directory.CreateDirectory(Path.Combine(Application.StartupPath, "Config", "EDBLKData"));
-            File.Copy(Path.Combine(bin, "Config", "EDBLKData", "xue999.EDBC"), Path.Combine(Application.StartupPath, "Config", "EDBLKData", "xue999.EDBC"), true);
+            CopyFolder(Path.Combine(bin, "Config", "EDBLKData"), Path.Combine(Application.StartupPath, "Config", "EDBLKData"));
             new CommonSetSavePath().SetSaveFolder(Path.Combine(this.home, "files"));
 
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
@@ -163,6 +162,35 @@ namespace MyDownloader.Tests
             {
                 Assert.Equal(this.package, File.ReadAllBytes(d.LocalFile));
             }
+        }
+
+        [Fact]
+        public void FinishedDownloadsAreSavedToTheUsersDownloadDatabase()
+        {
+            DownloaderUserControl screen = this.ChooseT900();
+            this.Download(screen);
+
+            string database = EnvironmentDirectory.GetEnvironmentDirectory() + "downloads.EDBC";
+            List<string> saved = new List<string>();
+            Pump(() =>
+            {
+                saved.Clear();
+                using (SqliteConnection connection = new SqliteConnection("Data Source=" + database))
+                using (SqliteCommand command = new SqliteCommand("select sourceId from DownloadItem where lf not like '%_DOWNLOADING_%'", connection))
+                {
+                    connection.Open();
+                    using (SqliteDataReader reader = command.ExecuteReader())
+                    {
+                        while (reader.Read())
+                        {
+                            saved.Add(reader.GetString(0));
+                        }
+                    }
+                }
+                return saved.Count == 2;
+            }, 10000);
+
+            Assert.Equal(new[] { "11", "12" }, saved.OrderBy(id => id));
         }
 
         [Fact]

@@ -13,6 +13,7 @@ namespace BBKEDUSoftApp
         private DownloaderUserControl downloaderUserControl;
         private Label lblRate;
         private Label lblDataUpdateTip;
+        private Button btnOption;
 
         private void InitDownloaderUserControl()
         {
@@ -32,6 +33,12 @@ namespace BBKEDUSoftApp
             this.lblDataUpdateTip.Location = new System.Drawing.Point(this.bottomPanel.Width - 200, 7);
             this.bottomPanel.Controls.Add(this.lblRate);
             this.bottomPanel.Controls.Add(this.lblDataUpdateTip);
+            this.btnOption = new Button();
+            this.btnOption.Text = "设置";
+            this.btnOption.Location = new System.Drawing.Point(720, 32);
+            this.btnOption.Size = new System.Drawing.Size(75, 23);
+            this.btnOption.Click += new EventHandler(this.downloaderUserControl.btnOption_Click);
+            this.topPanel.Controls.Add(this.btnOption);
 
             this.downloaderUserControl.TotalRateChanged += new EventHandler<DownloadTotalRateEventArgs>(this.downloaderUserControl_TotalRateChanged);
             this.downloaderUserControl.DataUpdateTipChanged += new EventHandler<DownloadDataUpdateTipEventArgs>(this.downloaderUserControl_DataUpdateTipChanged);

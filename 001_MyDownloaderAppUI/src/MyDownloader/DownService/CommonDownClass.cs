@@ -586,6 +586,8 @@ namespace MyDownloader.DownService
         {
             ResourceLocation rl = new ResourceLocation();
             rl.URL = smartDownModel.Course.Url;
+            rl.Login = "";
+            rl.Password = "";
             rl.ProtocolProviderType = HttpProtocolProvider;
             string localFile = new UpdateLocalFile().GetNewLocalFile(smartDownModel);
             string attribute1 = new URLDESOperClass().EncryptString(rl.URL);
