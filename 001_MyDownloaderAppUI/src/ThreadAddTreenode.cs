@@ -112,6 +112,16 @@ namespace MyDownloader.App.UI
                     oleDbData.closeCon();
                 }
             }
+            // 推荐机型的树挂上推荐课程（等推荐课程读完），与 loadXinghaoTree 取缓存时一样
+            RecommandCourseHelp recommand = this.downloaderUserControl.RecommandCourseHelp;
+            if (recommand != null && this.downloaderUserControl.recommandXinghaoStr.ToUpper().Contains("," + this.xinghao.ToUpper() + ","))
+            {
+                commonDown.recommandLoadOver.WaitOne();
+                if (recommand.MyRootTreeNode.SubNodeList.Count > 0 && !this.myTreeNode.SubNodeList.Contains(recommand.MyRootTreeNode.SubNodeList[0]))
+                {
+                    this.myTreeNode.SubNodeList.Add(recommand.MyRootTreeNode.SubNodeList[0]);
+                }
+            }
             if (!this.stopFlag)
             {
                 this.downloaderUserControl.ThreadAddTreenodeFinished(this.xinghao, count, this.addTreeNodeFlag);
