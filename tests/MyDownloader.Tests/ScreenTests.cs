@@ -117,6 +117,12 @@ namespace MyDownloader.Tests
                 Detach(screen);
                 screen.ParentForm.Dispose();
             }
+            // This test's downloads leave the queue, so a later test does not see them restart.
+            foreach (Downloader d in this.Downloads().ToArray())
+            {
+                this.down.PauseRemoveEndTurnOther(d.ResourceLocation.URL, PauseRemoveEndOperator.REMOVEOPERATOR);
+                DownloadManager.Instance.RemoveDownloadFromRubbish(d, false);
+            }
             this.listener.Close();
             try
             {

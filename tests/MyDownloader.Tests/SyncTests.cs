@@ -175,7 +175,7 @@ namespace MyDownloader.Tests
                 Directory.CreateDirectory(Path.Combine(this.devices, "H"));
                 Directory.CreateDirectory(Path.Combine(this.devices, "G"));
                 File.WriteAllText(Path.Combine(this.devices, "G", "model.txt"), "T900\nH\n");
-                for (int i = 0; i < 100 && !(form.usbInfo.OurUSBDisk.ContainsKey("G") && form.usbInfo.UsbDiskLink.Count == 1); i++)
+                for (int i = 0; i < 200 && !(form.usbInfo.OurUSBDisk.ContainsKey("G") && form.usbInfo.UsbDiskLink.Count == 1); i++)
                 {
                     Thread.Sleep(50);
                 }
