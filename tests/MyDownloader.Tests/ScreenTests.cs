@@ -36,6 +36,7 @@ namespace MyDownloader.Tests
         private readonly CommonDownClass down = DownloadGlobalStaticClass.commonDown;
         private readonly List<DownloaderUserControl> screens = new List<DownloaderUserControl>();
         private readonly System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer();
+        private int failures;
 
         public ScreenTests()
         {
@@ -168,6 +169,20 @@ namespace MyDownloader.Tests
             {
                 Assert.Equal(this.package, File.ReadAllBytes(d.LocalFile));
             }
+        }
+
+        [Fact]
+        public void DownloadsTheServerRefusedEndWhenStartedAgain()
+        {
+            DownloaderUserControl screen = this.ChooseT900();
+            this.failures = int.MaxValue;
+            Check(screen);
+            screen.StartSelections(null);
+            Pump(() => this.Downloads().Count(d => d.State == DownloaderState.Error) == 2, 15000);
+            Assert.Equal(2, this.Downloads().Count(d => d.State == DownloaderState.Error));
+
+            this.failures = 0;
+            this.Download(screen);
         }
 
         [Fact]
@@ -378,6 +393,11 @@ namespace MyDownloader.Tests
             HttpListenerResponse response = context.Response;
             try
             {
+                if (Interlocked.Decrement(ref this.failures) >= 0)
+                {
+                    response.StatusCode = 500;
+                    return;
+                }
                 long start = 0;
                 long end = this.package.Length - 1;
                 Match range = Regex.Match(context.Request.Headers["Range"] ?? "", @"bytes=(\d+)-(\d*)");
