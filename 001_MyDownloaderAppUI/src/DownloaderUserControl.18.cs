@@ -236,6 +236,7 @@ namespace MyDownloader.App.UI
                 commonDown.baiduLoadOver = new ManualResetEvent(false);
             }
             catch (Exception) {}
+            addUpdateTimeToDic(xinghao, xinghao);
             nowAddTreeNodeThread = new ThreadAddTreenode(this,updateFlag, xinghaoMyTreeNode[xinghao], addTreeNodeFlag, xinghao, new DateSetArg(tongbushijian, excelPath, ""));
             nowAddTreeNodeThread.StartThread();
         }

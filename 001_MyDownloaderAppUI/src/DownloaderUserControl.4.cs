@@ -528,7 +528,7 @@ namespace MyDownloader.App.UI
                             if (xinghaoMyTreeNode.ContainsKey(xinghao))//是机型文件
                             {
                                 ///重新获取最新的一些数据：基本信息树，机型的树分类
-                                ThreadAddTreenode AddTreenode = new ThreadAddTreenode(this, true, xinghaoMyTreeNode[xinghao], false, xinghao, new DateSetArg(dbSheetName, edbcFileName, SheetNewLastUpdateTime[1].ToString("yyyy-MM-dd HH:mm:ss")));
+                                ThreadAddTreenode AddTreenode = new ThreadAddTreenode(this, true, xinghaoMyTreeNode[xinghao], false, xinghao, new DateSetArg(dbSheetName, edbcFileName, sheetLastUpdateTimes[1].ToString("yyyy-MM-dd HH:mm:ss")));
                                 AddTreenode.StartThread();
                             }
                             else

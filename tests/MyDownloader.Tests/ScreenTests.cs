@@ -27,8 +27,9 @@ namespace MyDownloader.Tests
     /// 11 and 12 under 同步课堂;一年级;语文) whose course packages an HttpListener serves.
     /// </summary>
     [Collection("UserData")]
-    public class ScreenTests : IDisposable
+    public class ScreenTests : IClassFixture<StandInServer>, IDisposable
     {
+        private readonly StandInServer server;
         private readonly string home = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
         private readonly HttpListener listener = new HttpListener();
         private readonly string prefix;
@@ -37,8 +38,9 @@ namespace MyDownloader.Tests
         private readonly List<DownloaderUserControl> screens = new List<DownloaderUserControl>();
         private readonly System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer();
 
-        public ScreenTests()
+        public ScreenTests(StandInServer server)
         {
+            this.server = server;
             Environment.SetEnvironmentVariable("HOME", this.home);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(this.home, ".config"));
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(this.home, ".local"));
@@ -212,6 +214,28 @@ namespace MyDownloader.Tests
             Pump(() => this.down.hasDowningMyTreeNode.SubNodeList.Take(2).Any(n => n.SmartDownList.Count > 0), 15000);
             Assert.Same(screen, enforcer);
             Assert.Equal(new[] { "12" }, this.down.hasDowningMyTreeNode.SubNodeList.Take(2).SelectMany(n => n.SmartDownList).Select(m => m.Course.Id));
+        }
+
+        [Fact]
+        public void ANewerCatalogueOnTheServerAddsItsCourseToTheOpenTree()
+        {
+            DownloaderUserControl screen = this.ChooseT900();
+            string local = this.down.excelDirectory + "T900.EDBC";
+            string serverCopy = Path.Combine(this.server.Root, "T900.EDBC");
+            File.Copy(local, serverCopy, true);
+            Database(serverCopy, "insert into T900 values ('T900','同步课堂','一年级','语文','','13','同步课堂','3','','','','2020-01-02','')");
+            Database(this.down.excelDirectory + "资料BBK.EDBC", "insert into 资料BBK values ('第三课','13','300K','2020-01-02','0','','0','1','1','1','0','','','','','T900')");
+            using (ZipArchive zip = ZipFile.Open(Path.Combine(this.server.Root, "T900.ZIP"), ZipArchiveMode.Create))
+            {
+                zip.CreateEntryFromFile(serverCopy, "T900.EDBC");
+            }
+            File.SetLastWriteTimeUtc(local, DateTime.UtcNow.AddHours(-1));
+
+            // The update asks the server about 20 s after the start's loaders are done.
+            Pump(() => Rows(screen).Count() == 3, 90000);
+
+            Assert.Equal(new[] { "11", "12", "13" }, Rows(screen).Select(r => r.Tag.ToString()));
+            Assert.Equal("T900（3）", screen.TreeViewDataList.Nodes["T900"].Text);
         }
 
         private DownloaderUserControl ChooseT900()
