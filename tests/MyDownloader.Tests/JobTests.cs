@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -17,8 +18,8 @@ namespace MyDownloader.Tests
 {
     /// <summary>
     /// Jobs run from the download screen as the main form holds it: the device disk picker and
-    /// chart, the options dialog and feedback (stubs/server.py). Devices are folders under the
-    /// folder named in Config/Syn.ini.
+    /// chart, the options dialog, feedback, the download log and the shutdown question. Courses come
+    /// from stubs/server.py; devices are folders under the folder named in Config/Syn.ini.
     /// </summary>
     [Collection("UserData")]
     public class JobTests : IClassFixture<StandInServer>, IDisposable
@@ -33,6 +34,7 @@ namespace MyDownloader.Tests
         private readonly List<DownloaderUserControl> screens = new List<DownloaderUserControl>();
         private readonly System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer();
         private readonly List<string> asked = new List<string>();
+        private bool answerYes = true;
 
         public JobTests(StandInServer server)
         {
@@ -67,7 +69,7 @@ namespace MyDownloader.Tests
                     if (form is MyMessageBox && form.Visible)
                     {
                         this.asked.Add(form.Controls[0].Text);
-                        ((Button)form.AcceptButton).PerformClick();
+                        ((Button)(this.answerYes ? form.AcceptButton : form.CancelButton)).PerformClick();
                     }
                 }
             };
@@ -164,6 +166,65 @@ namespace MyDownloader.Tests
             Assert.Contains("谢谢您的意见！", this.asked);
             string log = Path.Combine(this.DataFolder(), "suggest.jsonl");
             Assert.Contains("\"content\": \"同步太慢\"", File.ReadAllText(log));
+        }
+
+        [Fact]
+        public void AFinishedDownloadIsLoggedOnTheServer()
+        {
+            DownloaderUserControl screen = this.Screen(out _);
+            screen.LoadJixingExcel();
+            screen.selectXinghao("T900");
+
+            this.DownloadOne("31");
+
+            string log = Path.Combine(this.DataFolder(), "downlog.jsonl");
+            Pump(() => File.Exists(log) && File.ReadAllText(log).Contains("\"downid\": \"31\""), 10000);
+            string entry = File.ReadAllLines(log).Last(l => l.Contains("\"downid\": \"31\""));
+            Assert.Contains("\"prodid\": \"1001\"", entry);
+            Assert.Contains("\"downcount\": \"1\"", entry);
+        }
+
+        [Fact]
+        public void ShutdownIsAskedWhenTheLastDownloadEndsAndNoClearsTheBox()
+        {
+            SoftMainForm form;
+            this.Screen(out form);
+            form.ChkBoxAutoClose.Checked = true;
+            this.answerYes = false;
+            string question = new ReadSynIni().ReadIniKeys("DownloadModel", "ShutMachineContent");
+
+            this.DownloadOne("32");
+
+            // The question comes 5 s after the download ends.
+            Pump(() => !form.ChkBoxAutoClose.Checked, 15000);
+            Assert.False(form.ChkBoxAutoClose.Checked);
+            Assert.Contains(question, this.asked);
+        }
+
+        /// <summary>
+        /// Queues one course package served by the stand-in server and waits until it is in 已下载.
+        /// </summary>
+        private void DownloadOne(string id)
+        {
+            string name = "c" + id + ".zip";
+            using (ZipArchive zip = ZipFile.Open(Path.Combine(this.server.Root, name), ZipArchiveMode.Create))
+            using (Stream entry = zip.CreateEntry("lesson/lesson.txt").Open())
+            {
+                entry.Write(new byte[100000], 0, 100000);
+            }
+            SmartDownModel model = new SmartDownModel();
+            model.Course = new Course();
+            model.Node1 = "T900";
+            model.Node2 = "同步课堂";
+            model.Course.Id = id;
+            model.Course.FileName = "课程" + id;
+            model.Course.FileSize = "100000";
+            model.Course.Url = "http://127.0.0.1:" + this.server.Port + "/" + name;
+
+            this.down.CommonActionDown(new List<SmartDownModel> { model });
+
+            Pump(() => this.down.hasDowningMyTreeNode.SubNodeList[1].SmartDownList.Any(m => m.Course.Id == id), 30000);
+            Assert.Contains(id, this.down.hasDowningMyTreeNode.SubNodeList[1].SmartDownList.Select(m => m.Course.Id));
         }
 
         /// <summary>
