@@ -47,24 +47,21 @@ namespace MyDownloader.Tests
         [Fact]
         public void TheWebListGoesUpToTheServiceAndComesBackDown()
         {
-            using (new StandInServer())
+            DownloaderUserControl screen = this.ChooseT900();
+            AddWebFile(screen, "32", "第四课");
+            Pump(() => screen.TreeViewDataList.Nodes.ContainsKey(screen.baiduSearStr), 15000);
+
+            screen.table_ButtonUpClick(null, null);
+            // Another computer's list: here the local one, emptied.
+            File.Delete(EnvironmentDirectory.GetEnvironmentDirectory() + "xue999.EDBC");
+            Pump(() =>
             {
-                DownloaderUserControl screen = this.ChooseT900();
-                AddWebFile(screen, "32", "第四课");
-                Pump(() => screen.TreeViewDataList.Nodes.ContainsKey(screen.baiduSearStr), 15000);
+                screen.table_ButtonDownClick(null, null);
+                Pump(() => false, 1000);
+                return StoredWebIds().Contains("X32");
+            }, 20000);
 
-                screen.table_ButtonUpClick(null, null);
-                // Another computer's list: here the local one, emptied.
-                File.Delete(EnvironmentDirectory.GetEnvironmentDirectory() + "xue999.EDBC");
-                Pump(() =>
-                {
-                    screen.table_ButtonDownClick(null, null);
-                    Pump(() => false, 1000);
-                    return StoredWebIds().Contains("X32");
-                }, 20000);
-
-                Assert.Equal(new[] { "X32" }, StoredWebIds());
-            }
+            Assert.Equal(new[] { "X32" }, StoredWebIds());
         }
 
         /// <summary>
