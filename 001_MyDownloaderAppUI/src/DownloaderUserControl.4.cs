@@ -169,8 +169,8 @@ namespace MyDownloader.App.UI
                         DateTime time = (DateTime)machineExcelPath[machineName];
                         TimeSpan ts = DateTime.Now - time;
                         // Entries with an empty name are skipped. Only files older than
-                        // ReloadDataUpdateTick minutes are refreshed.
-                        if (!machineName.Equals("") && ts.TotalMinutes >= ReloadDataUpdateTick)
+                        // ReloadDataUpdateTick seconds are refreshed.
+                        if (!machineName.Equals("") && ts.TotalSeconds >= ReloadDataUpdateTick)
                         {
                             allMachineExTimeTable.Add(machineName, DateTime.Now);
                             //---强制更新EXCEL文件名
