@@ -121,7 +121,8 @@ namespace MyDownloader.Tests
         [Fact]
         public void OkInTheOptionsDialogAppliesTheQueueSize()
         {
-            DownloaderUserControl screen = this.Screen(out _);
+            SoftMainForm form;
+            this.Screen(out form);
             this.down.AddDownloadingList("http://127.0.0.1/queued");
             System.Windows.Forms.Timer ok = new System.Windows.Forms.Timer();
             ok.Interval = 200;
@@ -137,7 +138,7 @@ namespace MyDownloader.Tests
             };
             ok.Start();
 
-            screen.btnOption_Click(null, null);
+            ((Button)form.Controls.Find("btnOption", true)[0]).PerformClick();
 
             ok.Dispose();
             Assert.True(this.down.IsThisFileStartNow());

@@ -34,6 +34,7 @@ namespace BBKEDUSoftApp
             this.bottomPanel.Controls.Add(this.lblRate);
             this.bottomPanel.Controls.Add(this.lblDataUpdateTip);
             this.btnOption = new Button();
+            this.btnOption.Name = "btnOption";
             this.btnOption.Text = "设置";
             this.btnOption.Location = new System.Drawing.Point(720, 32);
             this.btnOption.Size = new System.Drawing.Size(75, 23);
