@@ -33,7 +33,7 @@ namespace MyDownloader.Tests
             Directory.Delete(this.home, true);
         }
 
-        private static string CreateDatabase(string file, params string[] statements)
+        internal static string CreateDatabase(string file, params string[] statements)
         {
             using (SqliteConnection connection = new SqliteConnection("Data Source=" + file))
             {
@@ -49,7 +49,7 @@ namespace MyDownloader.Tests
             return file;
         }
 
-        private static List<string> Column(string file, string sql)
+        internal static List<string> Column(string file, string sql)
         {
             List<string> values = new List<string>();
             OleDbData data = new OleDBProviderHelper(file).ExecuteQueryReturnReader(sql);

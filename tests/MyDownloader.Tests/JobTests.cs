@@ -43,7 +43,7 @@ namespace MyDownloader.Tests
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(this.home, ".config"));
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(this.home, ".local"));
             string bin = Path.GetDirectoryName(new Uri(typeof(JobTests).Assembly.CodeBase).LocalPath);
-            CopyFolder(Path.Combine(bin, "Skins"), Path.Combine(Application.StartupPath, "Skins"));
+            ScreenTests.CopyFolder(Path.Combine(bin, "Skins"), Path.Combine(Application.StartupPath, "Skins"));
             new CommonSetSavePath().SetSaveFolder(Path.Combine(this.home, "files"));
             this.devices = Path.Combine(this.home, "devices");
             this.hadSynIni = File.Exists(this.synIni);
@@ -110,11 +110,11 @@ namespace MyDownloader.Tests
             typeof(DownloaderUserControl).GetMethod("zCMDiskShow", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, new object[] { 200, 300, 230, 8, 304, 0 });
             screen.showDiskShow();
 
-            Dictionary<string, List<diskShowForSyn>> picker = (Dictionary<string, List<diskShowForSyn>>)Field(screen, "listDiskSyn");
+            Dictionary<string, List<diskShowForSyn>> picker = ScreenTests.Member<Dictionary<string, List<diskShowForSyn>>>(screen, "listDiskSyn");
             Assert.NotNull(picker);
             Assert.Equal(new[] { "T800(H)", "T900(G)" }, picker.Keys.OrderBy(k => k));
             Assert.Equal("G:\\", picker["T900(G)"].Single().Tag);
-            Disk_pieChart chart = (Disk_pieChart)Field(screen, "disk_pieChart");
+            Disk_pieChart chart = ScreenTests.Member<Disk_pieChart>(screen, "disk_pieChart");
             Assert.InRange(chart.AllDisk, 1, new DriveInfo(this.devices).TotalSize);
         }
 
@@ -179,7 +179,7 @@ namespace MyDownloader.Tests
             this.DownloadOne("31");
 
             string log = Path.Combine(this.DataFolder(), "downlog.jsonl");
-            Pump(() => File.Exists(log) && File.ReadAllText(log).Contains("\"downid\": \"31\""), 10000);
+            ScreenTests.Pump(() => File.Exists(log) && File.ReadAllText(log).Contains("\"downid\": \"31\""), 10000);
             string entry = File.ReadAllLines(log).Last(l => l.Contains("\"downid\": \"31\""));
             Assert.Contains("\"prodid\": \"1001\"", entry);
             Assert.Contains("\"downcount\": \"1\"", entry);
@@ -197,7 +197,7 @@ namespace MyDownloader.Tests
             this.DownloadOne("32");
 
             // The question comes 5 s after the download ends.
-            Pump(() => !form.ChkBoxAutoClose.Checked, 15000);
+            ScreenTests.Pump(() => !form.ChkBoxAutoClose.Checked, 15000);
             Assert.False(form.ChkBoxAutoClose.Checked);
             Assert.Contains(question, this.asked);
         }
@@ -224,7 +224,7 @@ namespace MyDownloader.Tests
 
             this.down.CommonActionDown(new List<SmartDownModel> { model });
 
-            Pump(() => this.down.hasDowningMyTreeNode.SubNodeList[1].SmartDownList.Any(m => m.Course.Id == id), 30000);
+            ScreenTests.Pump(() => this.down.hasDowningMyTreeNode.SubNodeList[1].SmartDownList.Any(m => m.Course.Id == id), 30000);
             Assert.Contains(id, this.down.hasDowningMyTreeNode.SubNodeList[1].SmartDownList.Select(m => m.Course.Id));
         }
 
@@ -249,40 +249,8 @@ namespace MyDownloader.Tests
             DownloaderUserControl screen = (DownloaderUserControl)form.GetEnforcer();
             form.Show();
             this.screens.Add(screen);
-            Pump(() => Field(screen, "tmrInitControl") == null, 10000);
+            ScreenTests.Pump(() => ScreenTests.Member<object>(screen, "tmrInitControl") == null, 10000);
             return screen;
-        }
-
-        private static object Field(object owner, string name)
-        {
-            return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-        }
-
-        private static void Pump(Func<bool> done, int milliseconds)
-        {
-            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
-            while (DateTime.Now < end && !done())
-            {
-                Application.DoEvents();
-                Thread.Sleep(20);
-            }
-        }
-
-        private static void CopyFolder(string from, string to)
-        {
-            Directory.CreateDirectory(to);
-            foreach (string file in Directory.GetFiles(from))
-            {
-                string target = Path.Combine(to, Path.GetFileName(file));
-                if (!File.Exists(target))
-                {
-                    File.Copy(file, target);
-                }
-            }
-            foreach (string folder in Directory.GetDirectories(from))
-            {
-                CopyFolder(folder, Path.Combine(to, Path.GetFileName(folder)));
-            }
         }
     }
 }

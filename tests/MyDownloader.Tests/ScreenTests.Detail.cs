@@ -20,13 +20,13 @@ namespace MyDownloader.Tests
         {
             DownloaderUserControl screen = this.ChooseT900();
             // The detail label is built by the start timer, two seconds after the screen.
-            Pump(() => Field<Label>(screen, "lblDataName") != null, 5000);
+            Pump(() => Member<Label>(screen, "lblDataName") != null, 5000);
 
             Click(screen.table, Rows(screen).First(r => r.Tag.ToString() == "11"));
 
-            Assert.Equal("同步课堂 ＞ 一年级 ＞ 语文 ＞ 第一课", Field<Label>(screen, "lblDataName").Text);
+            Assert.Equal("同步课堂 ＞ 一年级 ＞ 语文 ＞ 第一课", Member<Label>(screen, "lblDataName").Text);
             Assert.Equal("课文朗读", screen.getTxtDataDescription().Text);
-            Assert.EndsWith("Config/VideoData/test.png", Field<PictureBox>(screen, "picBoxData").ImageLocation);
+            Assert.EndsWith("Config/VideoData/test.png", Member<PictureBox>(screen, "picBoxData").ImageLocation);
         }
 
         /// <summary>
@@ -63,11 +63,6 @@ namespace MyDownloader.Tests
                 }
                 return screen.getSelectedSmartdownByOperator(action).Count == count;
             }, 5000);
-        }
-
-        private static T Field<T>(DownloaderUserControl screen, string name)
-        {
-            return (T)typeof(DownloaderUserControl).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen);
         }
 
         /// <summary>

@@ -176,7 +176,7 @@ namespace MyDownloader.Tests
             typeof(Control).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { e });
         }
 
-        private static T Member<T>(DownloaderUserControl screen, string name)
+        internal static T Member<T>(DownloaderUserControl screen, string name)
         {
             return (T)typeof(DownloaderUserControl).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen);
         }

@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Windows.Forms;
 using BBKEDUSoftApp;
 using common;
-using Mono.Data.Sqlite;
 using MyDownloader.App.UI;
 using WebBrowerForm;
 using Xunit;
@@ -69,24 +68,8 @@ namespace MyDownloader.Tests
         /// </summary>
         private static List<string> StoredWebIds()
         {
-            List<string> ids = new List<string>();
             string file = EnvironmentDirectory.GetEnvironmentDirectory() + "xue999.EDBC";
-            if (File.Exists(file))
-            {
-                using (SqliteConnection connection = new SqliteConnection("Data Source=" + file))
-                using (SqliteCommand command = new SqliteCommand("select Id from TB_Resources", connection))
-                {
-                    connection.Open();
-                    using (SqliteDataReader reader = command.ExecuteReader())
-                    {
-                        while (reader.Read())
-                        {
-                            ids.Add(reader.GetString(0));
-                        }
-                    }
-                }
-            }
-            return ids;
+            return File.Exists(file) ? DatabaseTests.Column(file, "select Id from TB_Resources") : new List<string>();
         }
 
         /// <summary>

@@ -11,7 +11,6 @@ using System.Threading;
 using System.Windows.Forms;
 using BBKEDUSoftApp;
 using common;
-using Mono.Data.Sqlite;
 using MyDownloader.App.SingleInstancing;
 using MyDownloader.App.UI;
 using MyDownloader.Core;
@@ -78,13 +77,13 @@ namespace MyDownloader.Tests
             File.WriteAllText(catalogue + "MACHINETYPE.EDBC", "<MachineTypes><MachineType><No>1</No><Type>点读机</Type><Code>1001</Code><Name>T900</Name></MachineType></MachineTypes>");
             URLDESOperClass des = new URLDESOperClass();
             string added = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-            Database(catalogue + "资料BBK.EDBC",
+            DatabaseTests.CreateDatabase(catalogue + "资料BBK.EDBC",
                 "create table 资料BBK (FILENAME text, FILEID text, FILESIZE text, ADDTIME text, TEACHERNAME text, FILEPATH text, ISOVERRIDE text, GRADE text, PUBLISHNO text, SUBJECT text, ISDEL text, INNERFILENAME text, ISBN text, EDITION text, CONTENT text, MACHINES text)",
                 "insert into 资料BBK values ('第一课','11','300K','" + added + "','0','" + des.EncryptString(this.prefix + "c/one.zip") + "','0','1','1','1','0','','','','c11','T900')",
                 "insert into 资料BBK values ('第二课','12','300K','" + added + "','0','" + des.EncryptString(this.prefix + "c/two.zip") + "','0','1','1','1','0','','','','','T900')",
                 "create table LectureUrl (FILEID text, LectureUrl text)");
-            Database(catalogue + "APPENDBBK.EDBC", "create table CONTENT (ID text, CONTENT text)", "insert into CONTENT values ('c11', '课文朗读')", "create table EDITION (ID text, EDITION text)");
-            Database(catalogue + "T900.EDBC",
+            DatabaseTests.CreateDatabase(catalogue + "APPENDBBK.EDBC", "create table CONTENT (ID text, CONTENT text)", "insert into CONTENT values ('c11', '课文朗读')", "create table EDITION (ID text, EDITION text)");
+            DatabaseTests.CreateDatabase(catalogue + "T900.EDBC",
                 "create table T900 (NODE1 text, NODE2 text, NODE3 text, NODE4 text, NODE5 text, FILEID text, MACHINEPATH text, SN text, chapters_0 text, chapters_1 text, chapters_2 text, ADDTIME text, FILEPATH text)",
                 "insert into T900 values ('T900','同步课堂','一年级','语文','','11','同步课堂','1','','','','2020-01-01','" + des.EncryptString(this.prefix + "c/one.zip") + "')",
                 "insert into T900 values ('T900','同步课堂','一年级','语文','','12','同步课堂','2','','','','2020-01-01','" + des.EncryptString(this.prefix + "c/two.zip") + "')");
@@ -201,24 +200,8 @@ namespace MyDownloader.Tests
             this.Download(screen);
 
             string database = EnvironmentDirectory.GetEnvironmentDirectory() + "downloads.EDBC";
-            List<string> saved = new List<string>();
-            Pump(() =>
-            {
-                saved.Clear();
-                using (SqliteConnection connection = new SqliteConnection("Data Source=" + database))
-                using (SqliteCommand command = new SqliteCommand("select sourceId from DownloadItem where lf not like '%_DOWNLOADING_%'", connection))
-                {
-                    connection.Open();
-                    using (SqliteDataReader reader = command.ExecuteReader())
-                    {
-                        while (reader.Read())
-                        {
-                            saved.Add(reader.GetString(0));
-                        }
-                    }
-                }
-                return saved.Count == 2;
-            }, 10000);
+            List<string> saved = null;
+            Pump(() => (saved = DatabaseTests.Column(database, "select sourceId from DownloadItem where lf not like '%_DOWNLOADING_%'")).Count == 2, 10000);
 
             Assert.Equal(new[] { "11", "12" }, saved.OrderBy(id => id));
         }
@@ -283,8 +266,8 @@ namespace MyDownloader.Tests
             string local = this.down.excelDirectory + "T900.EDBC";
             string serverCopy = Path.Combine(this.server.Root, "T900.EDBC");
             File.Copy(local, serverCopy, true);
-            Database(serverCopy, "insert into T900 values ('T900','同步课堂','一年级','语文','','13','同步课堂','3','','','','2020-01-02','')");
-            Database(this.down.excelDirectory + "资料BBK.EDBC", "insert into 资料BBK values ('第三课','13','300K','2020-01-02','0','','0','1','1','1','0','','','','','T900')");
+            DatabaseTests.CreateDatabase(serverCopy, "insert into T900 values ('T900','同步课堂','一年级','语文','','13','同步课堂','3','','','','2020-01-02','')");
+            DatabaseTests.CreateDatabase(this.down.excelDirectory + "资料BBK.EDBC", "insert into 资料BBK values ('第三课','13','300K','2020-01-02','0','','0','1','1','1','0','','','','','T900')");
             using (ZipArchive zip = ZipFile.Open(Path.Combine(this.server.Root, "T900.ZIP"), ZipArchiveMode.Create))
             {
                 zip.CreateEntryFromFile(serverCopy, "T900.EDBC");
@@ -352,7 +335,7 @@ namespace MyDownloader.Tests
             }
         }
 
-        private static void Pump(Func<bool> done, int milliseconds)
+        internal static void Pump(Func<bool> done, int milliseconds)
         {
             DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
             while (DateTime.Now < end && !done())
@@ -387,7 +370,7 @@ namespace MyDownloader.Tests
             ((System.Threading.Timer)typeof(DownloaderUserControl).GetField("tmrRefreshU", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen)).Dispose();
         }
 
-        private static void CopyFolder(string from, string to)
+        internal static void CopyFolder(string from, string to)
         {
             Directory.CreateDirectory(to);
             foreach (string file in Directory.GetFiles(from))
@@ -401,21 +384,6 @@ namespace MyDownloader.Tests
             foreach (string folder in Directory.GetDirectories(from))
             {
                 CopyFolder(folder, Path.Combine(to, Path.GetFileName(folder)));
-            }
-        }
-
-        private static void Database(string file, params string[] statements)
-        {
-            using (SqliteConnection connection = new SqliteConnection("Data Source=" + file))
-            {
-                connection.Open();
-                foreach (string sql in statements)
-                {
-                    using (SqliteCommand command = new SqliteCommand(sql, connection))
-                    {
-                        command.ExecuteNonQuery();
-                    }
-                }
             }
         }
 
