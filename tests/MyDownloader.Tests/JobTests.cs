@@ -42,8 +42,7 @@ namespace MyDownloader.Tests
             Environment.SetEnvironmentVariable("HOME", this.home);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(this.home, ".config"));
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(this.home, ".local"));
-            string bin = Path.GetDirectoryName(new Uri(typeof(JobTests).Assembly.CodeBase).LocalPath);
-            ScreenTests.CopyFolder(Path.Combine(bin, "Skins"), Path.Combine(Application.StartupPath, "Skins"));
+            ScreenTests.ProgramFolder();
             new CommonSetSavePath().SetSaveFolder(Path.Combine(this.home, "files"));
             this.devices = Path.Combine(this.home, "devices");
             this.hadSynIni = File.Exists(this.synIni);

@@ -44,13 +44,7 @@ namespace MyDownloader.Tests
             Environment.SetEnvironmentVariable("HOME", this.home);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(this.home, ".config"));
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(this.home, ".local"));
-            // The screen loads its art and gallery from the program folder: here the test host's.
-            string bin = Path.GetDirectoryName(new Uri(typeof(ScreenTests).Assembly.CodeBase).LocalPath);
-            CopyFolder(Path.Combine(bin, "Skins"), Path.Combine(Application.StartupPath, "Skins"));
-            Directory.CreateDirectory(Path.Combine(Application.StartupPath, "Config"));
-            File.Copy(Path.Combine(bin, "Config", "MainFormPic.xml"), Path.Combine(Application.StartupPath, "Config", "MainFormPic.xml"), true);
-            CopyFolder(Path.Combine(bin, "Config", "VideoData"), Path.Combine(Application.StartupPath, "Config", "VideoData"));
-            CopyFolder(Path.Combine(bin, "Config", "EDBLKData"), Path.Combine(Application.StartupPath, "Config", "EDBLKData"));
+            ProgramFolder();
             new CommonSetSavePath().SetSaveFolder(Path.Combine(this.home, "files"));
 
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
@@ -368,6 +362,20 @@ namespace MyDownloader.Tests
                 }
             }
             ((System.Threading.Timer)typeof(DownloaderUserControl).GetField("tmrRefreshU", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen)).Dispose();
+        }
+
+        /// <summary>
+        /// The main form and the screen load their art, gallery and catalogue from the program
+        /// folder: here the test host's. Every test that creates them calls this first.
+        /// </summary>
+        internal static void ProgramFolder()
+        {
+            string bin = Path.GetDirectoryName(new Uri(typeof(ScreenTests).Assembly.CodeBase).LocalPath);
+            CopyFolder(Path.Combine(bin, "Skins"), Path.Combine(Application.StartupPath, "Skins"));
+            Directory.CreateDirectory(Path.Combine(Application.StartupPath, "Config"));
+            File.Copy(Path.Combine(bin, "Config", "MainFormPic.xml"), Path.Combine(Application.StartupPath, "Config", "MainFormPic.xml"), true);
+            CopyFolder(Path.Combine(bin, "Config", "VideoData"), Path.Combine(Application.StartupPath, "Config", "VideoData"));
+            CopyFolder(Path.Combine(bin, "Config", "EDBLKData"), Path.Combine(Application.StartupPath, "Config", "EDBLKData"));
         }
 
         internal static void CopyFolder(string from, string to)

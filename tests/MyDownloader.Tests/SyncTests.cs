@@ -167,6 +167,7 @@ namespace MyDownloader.Tests
         [Fact]
         public void ADeviceFolderAddedUnderTheSettingsFolderAppearsWithItsModel()
         {
+            ScreenTests.ProgramFolder();
             using (SoftMainForm form = new SoftMainForm())
             {
                 ScreenTests.Detach((MyDownloader.App.UI.DownloaderUserControl)form.GetEnforcer());
