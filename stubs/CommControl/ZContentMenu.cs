@@ -7,8 +7,9 @@ using System.Windows.Forms;
 namespace CommControl
 {
     /// <summary>
-    /// 自画的下拉列表。ZList 的各项从上往下排（上下各留 3 像素），高度随项数变；
-    /// 只锚定在下边的菜单向上长。宿主把 MouseMove / MouseDown 的坐标交给 move / down。
+    /// 自画的下拉列表。ZList 的各项从上往下排（上下各留 3 像素），高度随项数变（菜单建好后
+    /// 才加的项在画时算进去）；只锚定在下边的菜单向上长，显示时不出父控件。
+    /// 宿主把 MouseMove / MouseDown 的坐标交给 move / down。
     /// </summary>
     public class ZContentMenu : Control
     {
@@ -83,6 +84,7 @@ namespace CommControl
 
         protected override void OnPaint(PaintEventArgs e)
         {
+            this.FitItems();
             e.Graphics.Clear(this.BackColor);
             if (this.zList != null)
             {
@@ -141,12 +143,16 @@ namespace CommControl
                 }
             }
             int height = total + 2 * Pad;
-            int bottom = this.Bottom;
-            this.Height = height;
+            int top = this.Top;
             if ((this.Anchor & AnchorStyles.Bottom) != 0 && (this.Anchor & AnchorStyles.Top) == 0)
             {
-                this.Top = bottom - height;
+                top = this.Bottom - height;
             }
+            if (this.Visible && this.Parent != null)
+            {
+                top = Math.Max(0, Math.Min(top, this.Parent.ClientSize.Height - height));
+            }
+            this.SetBounds(0, top, 0, height, BoundsSpecified.Y | BoundsSpecified.Height);
             if (this.zList != null)
             {
                 int below = total + Pad;

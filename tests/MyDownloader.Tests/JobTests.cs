@@ -169,6 +169,26 @@ namespace MyDownloader.Tests
         }
 
         [Fact]
+        public void TheNewsPanelIsHandedTheNewsPageWhenOnline()
+        {
+            File.WriteAllText(Path.Combine(this.server.Root, "news.html"), "<title>新闻</title>");
+            string url = "http://127.0.0.1:" + this.server.Port + "/news.html";
+            string oldUrl = new ReadSynIni().ReadIniKeys("DownloadModel", "wwwNewsURL");
+            new ReadSynIni().WriteIniKeys("DownloadModel", "wwwNewsURL", url);
+            try
+            {
+                DownloaderUserControl screen = this.Screen(out _);
+
+                ScreenTests.Pump(() => ScreenTests.Member<string>(screen, "oldNewWebURL") == url, 5000);
+                Assert.Equal(url, ScreenTests.Member<string>(screen, "oldNewWebURL"));
+            }
+            finally
+            {
+                new ReadSynIni().WriteIniKeys("DownloadModel", "wwwNewsURL", oldUrl);
+            }
+        }
+
+        [Fact]
         public void AFinishedDownloadIsLoggedOnTheServer()
         {
             DownloaderUserControl screen = this.Screen(out _);

@@ -54,6 +54,7 @@ namespace BBKEDUSoftApp
         /// </summary>
         private void SoftMainForm_Load(object sender, EventArgs e)
         {
+            this.downloaderUserControl.IsNetConnection = common.CInternet.ConnectedToInternet();
             this.downloaderUserControl.initDownloadValue();
             this.downloaderUserControl.RecommandCourseHelp = new RecommandCourseHelp(this.downloaderUserControl);
             this.downloaderUserControl.LeftTreeViewDataShow();
