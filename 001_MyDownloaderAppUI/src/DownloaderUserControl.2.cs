@@ -284,6 +284,7 @@ namespace MyDownloader.App.UI
             initTreeViewAndXPTable();
             InitTimeRefresh();
             table.SizeChanged += new EventHandler(table_SizeChanged);
+            table.VisibleChanged += new EventHandler(table_VisibleChanged);
             table.GotFocus += new EventHandler(table_GotFocus);
             table.LostFocus += new EventHandler(table_LostFocus);
             table.BtnClick += new XPTable.Events.BtnClickEventHandler(table_BtnClick);
@@ -605,6 +606,18 @@ namespace MyDownloader.App.UI
                 return;
             }
             treeViewDataList_GotFocus();
+        }
+
+        /// <summary>
+        /// Mono lays out no hidden control: a table hidden behind the model gallery misses the
+        /// window's layout, so when shown it ends again just above the toolbar, as designed.
+        /// </summary>
+        private void table_VisibleChanged(object sender, EventArgs e)
+        {
+            if (table.Visible)
+            {
+                table.Height = btnBackPanel.Top + 1 - table.Top;
+            }
         }
 
         private void table_SizeChanged(object sender, EventArgs e)

@@ -128,6 +128,10 @@ namespace MyDownloader.App.UI
                 {
                     return;
                 }
+                // 课程的教师编号在 getAllBBKData 里按 teacherDic 查出学校和姓名，详细信息面板按 teacherInfoDic 查
+                ReadXMLClass readXml = new ReadXMLClass();
+                commonDown.teacherDic = readXml.LoadTeacherList(commonDown.excelDirectory + "TeacherDescribe.EDBC");
+                commonDown.teacherInfoDic = readXml.LoadTeacherDescribesList(commonDown.excelDirectory + "TeacherDescribe.EDBC");
                 GetDataToMemory getDataToMemory = new GetDataToMemory();
                 getDataToMemory.getContentBBKData("CONTENT");
                 getDataToMemory.getContentBBKData("EDITION");

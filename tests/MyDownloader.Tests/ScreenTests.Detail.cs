@@ -1,8 +1,10 @@
 using System;
 using System.ComponentModel;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using CommControl;
 using MyDownloader.App.UI;
 using MyDownloader.DownService;
 using XPTable.Models;
@@ -27,6 +29,20 @@ namespace MyDownloader.Tests
             Assert.Equal("同步课堂 ＞ 一年级 ＞ 语文 ＞ 第一课", Member<Label>(screen, "lblDataName").Text);
             Assert.Equal("课文朗读", screen.getTxtDataDescription().Text);
             Assert.EndsWith("Config/VideoData/test.png", Member<PictureBox>(screen, "picBoxData").ImageLocation);
+        }
+
+        [Fact]
+        public void ClickingACourseWithATeacherShowsTheTeacher()
+        {
+            File.WriteAllText(this.down.excelDirectory + "TeacherDescribe.EDBC", "<TeacherDescribes><TeacherDescribe><ID>7</ID><NAME>王明</NAME><SCHOOL>黄冈中学</SCHOOL><B/><D/><P/><S/><G/><J/></TeacherDescribe></TeacherDescribes>");
+            DatabaseTests.CreateDatabase(this.down.excelDirectory + "资料BBK.EDBC", "update 资料BBK set TEACHERNAME = '7' where FILEID = '11'");
+            DownloaderUserControl screen = this.ChooseT900();
+            Pump(() => Member<Label>(screen, "lblDataName") != null, 5000);
+
+            Click(screen.table, Rows(screen).First(r => r.Tag.ToString() == "11"));
+
+            Assert.True(screen.getTeacherbPanel().Visible);
+            Assert.Equal("王明    黄冈中学", typeof(TeacherbPanel).GetField("title", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen.getTeacherbPanel()));
         }
 
         /// <summary>

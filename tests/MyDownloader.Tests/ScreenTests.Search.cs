@@ -28,6 +28,18 @@ namespace MyDownloader.Tests
         }
 
         [Fact]
+        public void TheSearchBoxWorksAfterAReturnToTheGalleryAndANewChoice()
+        {
+            DownloaderUserControl screen = this.ChooseT900();
+            screen.returnJixingPic_Click(null, EventArgs.Empty);
+            screen.selectXinghao("T900");
+            Pump(() => Rows(screen).Count() == 2, 15000);
+
+            Assert.True(((SoftMainForm)screen.ParentForm).NowTextBox().Enabled);
+            Assert.Equal(new[] { "12" }, Search(screen, "第二课"));
+        }
+
+        [Fact]
         public void AFileAddedFromTheWebSearchIsStoredAndShownUnderTheWebNode()
         {
             DownloaderUserControl screen = this.ChooseT900();

@@ -120,12 +120,18 @@ namespace BBKEDUSoftApp
 
         #region 检索条件
         /// <summary>
-        /// 显示当前的型号和机型
+        /// 显示当前的型号和机型；检索框停用（回到型号图时显示“请先选择型号”提示）的话，启用并清去提示
         /// </summary>
         public void setXinghao(string xinghao, string jixing)
         {
             this.lblXinghao.Text = xinghao + "（" + jixing + "）";
             this.lblXinghao.ForeColor = this.ForeColor;
+            if (!this.txtSearch.Enabled)
+            {
+                this.txtSearch.Enabled = true;
+                this.txtSearch.ForeColor = SystemColors.WindowText;
+                this.txtSearch.Text = "";
+            }
         }
 
         /// <summary>
