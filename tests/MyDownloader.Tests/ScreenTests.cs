@@ -37,6 +37,7 @@ namespace MyDownloader.Tests
         private readonly List<DownloaderUserControl> screens = new List<DownloaderUserControl>();
         private readonly System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer();
         private int failures;
+        private int delay;
 
         public ScreenTests(StandInServer server)
         {
@@ -275,6 +276,67 @@ namespace MyDownloader.Tests
             Assert.Equal("T900（3）", screen.TreeViewDataList.Nodes["T900"].Text);
         }
 
+        [Fact]
+        public void ADownloadPausedWhileTheScreenRefreshesEndsPausedAndStartsAgain()
+        {
+            DownloaderUserControl screen = this.ChooseT900();
+            this.delay = 200;
+            Check(screen);
+            screen.StartSelections(null);
+            Pump(() => this.Downloads().Count(d => d.Rate > 0) == 2, 15000);
+            screen.setTabTableCourse("下载DownLoad;正下载");
+            Check(screen);
+
+            // 暂停 refreshes the rows at once; the timer's refreshes follow.
+            screen.Pause();
+            Pump(() =>
+            {
+                screen.UpdateListThread(null);
+                return this.Downloads().All(d => d.State == DownloaderState.Paused && d.GetMainThread() != null && !d.GetMainThread().IsAlive);
+            }, 10000);
+            Assert.All(this.Downloads(), d => Assert.Equal(DownloaderState.Paused, d.State));
+
+            this.delay = 0;
+            this.Download(screen);
+        }
+
+        [Fact]
+        public void TheRubbishBinIsKeptWhenTheMainFormClosesAndTheProgramStartsAgain()
+        {
+            DownloaderUserControl screen = this.ChooseT900();
+            // Slow enough that the courses end after their models are added, as they do from a real server.
+            this.delay = 50;
+            this.Download(screen);
+            screen.setTabTableCourse("下载DownLoad;已下载");
+            Check(screen);
+            screen.RemoveWithFileSelections(false);
+            Pump(() => this.down.hasDowningMyTreeNode.SubNodeList[2].SmartDownList.Count == 2, 10000);
+            screen.setTabTableCourse("下载DownLoad;垃圾箱");
+            Rows(screen).First(r => r.Tag.ToString() == "12").Cells[0].Checked = true;
+            screen.ResumeSelectionData();
+            Pump(() => this.down.hasDowningMyTreeNode.SubNodeList[1].SmartDownList.Count == 1, 10000);
+
+            screen.ParentForm.Close();
+            this.screens.Remove(screen);
+            Detach(screen);
+            // A new start: an empty queue, then the list saved in downloads.EDBC.
+            foreach (Downloader d in this.Downloads().ToArray())
+            {
+                DownloadManager.Instance.RemoveDownloadFromRubbish(d, false);
+            }
+            foreach (MyTreeNode list in this.down.hasDowningMyTreeNode.SubNodeList)
+            {
+                list.SmartDownList.Clear();
+                list.SmartDownDic.Clear();
+            }
+            this.ChooseT900();
+            new MyDownloader.Extension.PersistedList.PersistedListExtension();
+
+            Pump(() => this.down.hasDowningMyTreeNode.SubNodeList.Sum(n => n.SmartDownList.Count) == 2, 15000);
+            Assert.Equal(new[] { "11" }, this.down.hasDowningMyTreeNode.SubNodeList[2].SmartDownList.Select(m => m.Course.Id));
+            Assert.Equal(new[] { "12" }, this.down.hasDowningMyTreeNode.SubNodeList[1].SmartDownList.Select(m => m.Course.Id));
+        }
+
         private DownloaderUserControl ChooseT900()
         {
             SoftMainForm form;
@@ -421,7 +483,11 @@ namespace MyDownloader.Tests
                 response.ContentLength64 = end - start + 1;
                 if (context.Request.HttpMethod != "HEAD")
                 {
-                    response.OutputStream.Write(this.package, (int)start, (int)(end - start + 1));
+                    for (long at = start; at <= end; at += 8192)
+                    {
+                        response.OutputStream.Write(this.package, (int)at, (int)Math.Min(8192, end - at + 1));
+                        Thread.Sleep(this.delay);
+                    }
                 }
             }
             catch (Exception)

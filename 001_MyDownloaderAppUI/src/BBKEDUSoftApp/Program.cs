@@ -30,6 +30,8 @@ namespace BBKEDUSoftApp
             SoftMainForm softMainForm = new SoftMainForm();
             PublishEnforcer(new SingleInstanceEnforcerRetriever(softMainForm.GetEnforcer));
             Application.Run(softMainForm);
+            // 下载页面的线程不是后台线程：主窗体关闭后结束进程，再次启动时才不会交给它
+            Environment.Exit(0);
         }
 
         /// <summary>

@@ -186,6 +186,11 @@ namespace BBKEDUSoftApp
                 this.notifyIcon.Visible = true;
                 this.isTray = true;
             }
+            else
+            {
+                // 退出程序：保存下载列表并备份数据库
+                new MyDownloader.App.UI.PersistedListSaveClass().PersistListSavesForCloseSoft();
+            }
         }
 
         /// <summary>

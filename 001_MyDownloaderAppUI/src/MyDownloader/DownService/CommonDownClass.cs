@@ -838,8 +838,9 @@ namespace MyDownloader.DownService
                             segment.StartPosition = segment.InitialStartPosition;
                         }
                         d.IsFinished = "0";
-                        d.FinishedBefore = false;
                     }
+                    // 已完成的下载关闭时不再保存，移到垃圾箱后要重新保存
+                    d.FinishedBefore = false;
                     lock (this.queueLock)
                     {
                         if (!this.pauseRemoveEndTurnOtherList.Contains(url))

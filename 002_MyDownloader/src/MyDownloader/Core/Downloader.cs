@@ -152,11 +152,11 @@ namespace MyDownloader.Core
         }
 
         /// <summary>
-        /// Bytes per second while working.
+        /// Bytes per second while working; 0 once a pause or an error stops the segments.
         /// </summary>
         public double Rate
         {
-            get { return this.rate; }
+            get { return this.stopRequested ? 0 : this.rate; }
         }
 
         public IDisposable LockSegments()
@@ -340,10 +340,8 @@ namespace MyDownloader.Core
             {
                 if (this.segmentError == null && this.stopRequested)
                 {
-                    if (this.State == DownloaderState.Pausing)
-                    {
-                        this.State = DownloaderState.Paused;
-                    }
+                    // 暂停期间界面可能改写了状态，线程结束时总是已暂停
+                    this.State = DownloaderState.Paused;
                     return;
                 }
                 if (this.segmentError != null)
