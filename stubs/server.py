@@ -24,7 +24,7 @@ LOCK = threading.Lock()
 NS = 'http://tempuri.org/'
 XSI_NIL = '{http://www.w3.org/2001/XMLSchema-instance}nil'
 DATE_FORMAT = '%Y-%m-%d %H:%M:%S.%f'
-# Order of OperateXml.UpLoadBaiduFile's array; its fifth value (the client's DataAddTime) is kept
+# Order of OperateXml.UpLoadBaiduFile's array; its fifth value (the course's add time) is kept
 # as sent, while UpdateTime is the server's time of the upload.
 UPLOAD_FIELDS = ['Id', 'Url', 'FileName', 'FileSize', 'DataAddTime', 'Node1', 'Node2', 'Node3', 'Node4',
                  'Node5', 'Node6', 'Grade', 'Subject', 'Publisher', 'ISBN', 'Edition', 'machinePath',

@@ -218,6 +218,19 @@ namespace MyDownloader.App.UI
         }
 
         /// <summary>
+        /// 目录更新后重读的行交给 UpdateXMLFileThread（一次一批，提问不会同时弹出几个）
+        /// </summary>
+        internal void UpdateXMLFileByList(List<SmartDownModel> updatedList)
+        {
+            lock (smartDownModelUpdateListReLoad)
+            {
+                smartDownModelUpdateListReLoad.AddRange(updatedList);
+                UpdateXMLFileThread();
+                smartDownModelUpdateListReLoad.Clear();
+            }
+        }
+
+        /// <summary>
         /// 调用处用的动作名对应到 getSelectedSmartdownByOperator 里挑选行的各段
         /// </summary>
         private static ActionDownloaderOperator SelectionOf(ActionDownloaderOperator action)

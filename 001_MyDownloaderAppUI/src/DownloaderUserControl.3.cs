@@ -643,8 +643,7 @@ namespace MyDownloader.App.UI
             {
                 common.ReadSynIni readSynIni = new common.ReadSynIni();
                 messageBox.show(readSynIni.ReadIniKeys("DownloadModel", "autoDownTipYesNoContent"), null);
-                // Stored as bool.ToString(), which is "True" or "False". UpdateXMLFileThread
-                // compares it with lowercase "false", which never matches.
+                // Stored as bool.ToString(), which is "True" or "False".
                 useChoose_AutoStartOrNoFlag = messageBox.Message.Returnflag.ToString();
             }
         }
@@ -658,8 +657,7 @@ namespace MyDownloader.App.UI
         private void UpdateXMLFileThread()
         {
             Thread.Sleep(2000);
-            // The shared update list is read here and cleared only at the end, so entries queued
-            // while this runs are cleared without being processed.
+            // The rows of one update pass, filled by UpdateXMLFileByList.
             List<common.SmartDownModel> updateList = smartDownModelUpdateListReLoad;
             if (updateList.Count == 0)
             {

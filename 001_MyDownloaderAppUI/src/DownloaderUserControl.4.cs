@@ -507,6 +507,19 @@ namespace MyDownloader.App.UI
                     {
                         try
                         {
+                            // 资料BBK 更新后，已打开的型号树按上次重读的时间再读一遍，补上当时资料BBK还没有的课程
+                            if (xinghao.Equals("资料BBK"))
+                            {
+                                foreach (string openXinghao in xinghaoMyTreeNode.Keys)
+                                {
+                                    if (allSheetNewLastUpdateTime.ContainsKey(openXinghao) && !(nowAddTreeNodeThread.isAlive() && nowAddTreeNodeThread.Xinghao.Equals(openXinghao)))
+                                    {
+                                        string openSheetName = getSheetByName(openXinghao);
+                                        ThreadAddTreenode openTreenode = new ThreadAddTreenode(this, true, xinghaoMyTreeNode[openXinghao], false, openXinghao, new DateSetArg(openSheetName, commonDown.excelDirectory + openSheetName + ".EDBC", allSheetNewLastUpdateTime[openXinghao][1].ToString("yyyy-MM-dd HH:mm:ss")));
+                                        openTreenode.StartThread();
+                                    }
+                                }
+                            }
                             // This returns, not continues, so the remaining stopped threads in
                             // this batch are not handled on this tick. The finally below still
                             // removes this entry.

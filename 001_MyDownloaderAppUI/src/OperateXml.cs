@@ -158,10 +158,9 @@ namespace MyDownloader.App.UI
 			for (int i = 0; i < updatelist.Count; i++)
 			{
 				SmartDownModel model = updatelist[i];
-				// The order of this array is the order UploadData expects. Note it sends
-				// DataAddTime where the spreadsheet import sets AddTime.
+				// The order of this array is the order UploadData expects.
 				string[] values= new string[]{model.Course.Id, model.Course.Url, model.Course.FileName, model.Course.FileSize,
-												model.Course.DataAddTime, model.Node1, model.Node2, model.Node3, model.Node4, model.Node5, model.Node6,
+												model.Course.AddTime, model.Node1, model.Node2, model.Node3, model.Node4, model.Node5, model.Node6,
 												model.Course.Grade,model.Course.Subject, model.Course.PublishNo,model.Course.ISBN,
 												model.Course.Edition.ContentText,model.MachinePath,model.Course.MachineIds};
 				try

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Threading;
 using common;
 using MyDownloader.DownService;
@@ -19,6 +20,7 @@ namespace MyDownloader.App.UI
         private DateSetArg dateSetArg;
         private Thread thread;
         private volatile bool stopFlag = false;
+        private List<SmartDownModel> updatedList = new List<SmartDownModel>();
 
         public ThreadAddTreenode(DownloaderUserControl downloaderUserControl, bool updateFlag, MyTreeNode myTreeNode, bool addTreeNodeFlag, string xinghao, DateSetArg dateSetArg)
         {
@@ -125,6 +127,11 @@ namespace MyDownloader.App.UI
             if (!this.stopFlag)
             {
                 this.downloaderUserControl.ThreadAddTreenodeFinished(this.xinghao, count, this.addTreeNodeFlag);
+                // 更新时重读的行：已下载的课程有了新版本时改下新文件
+                if (this.updatedList.Count > 0)
+                {
+                    this.downloaderUserControl.UpdateXMLFileByList(this.updatedList);
+                }
             }
         }
 
@@ -140,6 +147,10 @@ namespace MyDownloader.App.UI
                 return false;
             }
             SmartDownModel smartDown = NewSmartDownModel(reader, commonDown.allBBKFileDic[fileId], this.xinghao);
+            if (this.updateFlag)
+            {
+                this.updatedList.Add(smartDown);
+            }
             MyTreeNode parent = this.myTreeNode;
             foreach (string nodeName in new string[] { smartDown.Node2, smartDown.Node3, smartDown.Node4, smartDown.Node5 })
             {

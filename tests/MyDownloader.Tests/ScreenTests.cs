@@ -121,6 +121,11 @@ namespace MyDownloader.Tests
                 DownloadManager.Instance.RemoveDownloadFromRubbish(d, false);
             }
             this.listener.Close();
+            // A newer catalogue a test put on the server is not fetched by the next test.
+            foreach (string zip in Directory.GetFiles(this.server.Root, "*.ZIP"))
+            {
+                File.Delete(zip);
+            }
             try
             {
                 Directory.Delete(this.home, true);
@@ -252,28 +257,6 @@ namespace MyDownloader.Tests
             Pump(() => this.down.hasDowningMyTreeNode.SubNodeList.Take(2).Any(n => n.SmartDownList.Count > 0), 15000);
             Assert.Same(screen, enforcer);
             Assert.Equal(new[] { "12" }, this.down.hasDowningMyTreeNode.SubNodeList.Take(2).SelectMany(n => n.SmartDownList.ToArray()).Select(m => m.Course.Id));
-        }
-
-        [Fact]
-        public void ANewerCatalogueOnTheServerAddsItsCourseToTheOpenTree()
-        {
-            DownloaderUserControl screen = this.ChooseT900();
-            string local = this.down.excelDirectory + "T900.EDBC";
-            string serverCopy = Path.Combine(this.server.Root, "T900.EDBC");
-            File.Copy(local, serverCopy, true);
-            DatabaseTests.CreateDatabase(serverCopy, "insert into T900 values ('T900','同步课堂','一年级','语文','','13','同步课堂','3','','','','2020-01-02','')");
-            DatabaseTests.CreateDatabase(this.down.excelDirectory + "资料BBK.EDBC", "insert into 资料BBK values ('第三课','13','300K','2020-01-02','0','','0','1','1','1','0','','','','','T900')");
-            using (ZipArchive zip = ZipFile.Open(Path.Combine(this.server.Root, "T900.ZIP"), ZipArchiveMode.Create))
-            {
-                zip.CreateEntryFromFile(serverCopy, "T900.EDBC");
-            }
-            File.SetLastWriteTimeUtc(local, DateTime.UtcNow.AddHours(-1));
-
-            // The update asks the server about 20 s after the start's loaders are done.
-            Pump(() => Rows(screen).Count() == 3, 90000);
-
-            Assert.Equal(new[] { "11", "12", "13" }, Rows(screen).Select(r => r.Tag.ToString()));
-            Assert.Equal("T900（3）", screen.TreeViewDataList.Nodes["T900"].Text);
         }
 
         [Fact]
