@@ -375,6 +375,9 @@ namespace MyDownloader.App.UI {
                         insertNode.ImageIndex = 0;
                         insertNode.SelectedImageIndex = 0;
                         cnode = insertNode;
+                    } else if (mnode.Tag is String) {
+                        // A node listed by chapter may have new courses: it is grouped again when shown.
+                        cnode.Tag = mnode.Tag;
                     }
                     // Recursion goes into the matched or newly created child, so the whole subtree
                     // is merged. Any exception aborts the rest of the merge without notice, and

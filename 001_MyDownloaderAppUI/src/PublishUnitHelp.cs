@@ -97,7 +97,9 @@ namespace MyDownloader.App.UI
                 {
                     columnString = columnString.Replace("数学", "理数");
                 }
-                if (columnString.Equals(""))
+                // Column 5 (FILEID) comes after the node columns, so there the row is stored on the
+                // node of column 4.
+                if (columnString.Equals("") || columnIndex == 5)
                 {
                     this.setSmartDownList(reader, myNode, chaptersTitle, Node2MultiPublish);
                     return;
@@ -116,13 +118,6 @@ namespace MyDownloader.App.UI
                 if (curNode == null)
                 {
                     curNode = this.insertIntoParentNode(columnString, myNode);
-                }
-                // At the last column the row is stored on the parent, not on the node just found
-                // or created, so the deepest level only groups names.
-                if (columnIndex == 5)
-                {
-                    //保存智能下载
-                    this.setSmartDownList(reader, myNode, chaptersTitle, Node2MultiPublish);
                 }
                 int newColumnIndex = columnIndex + 1;
                 // Stops after column 5; myNode is never null here because it was already
@@ -176,15 +171,11 @@ namespace MyDownloader.App.UI
             myTreeNode_SmartDown.Course = tag;
             try
             {
-                // The result is discarded; a decryption failure still throws and skips the row
-                // through the catch below.
-                this.DecryptString(row["FILEPATH"].ToString());
                 myTreeNode_SmartDown.Node1 = row["NODE1"].ToString();
                 myTreeNode_SmartDown.Node2 = row["NODE2"].ToString();
                 myTreeNode_SmartDown.Node3 = row["NODE3"].ToString();
                 myTreeNode_SmartDown.Node4 = row["NODE4"].ToString();
                 myTreeNode_SmartDown.Node5 = row["NODE5"].ToString();
-                myTreeNode_SmartDown.FilePath = row["FILEPATH"].ToString();
                 string machinePath = "";
                 // Joins columns 1 to 4 with backslashes, stopping at the first empty one, e.g.
                 // "a","b","" gives "a\b\"; used only when MACHINEPATH is empty.

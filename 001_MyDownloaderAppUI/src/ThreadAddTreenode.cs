@@ -21,6 +21,10 @@ namespace MyDownloader.App.UI
         private Thread thread;
         private volatile bool stopFlag = false;
         private List<SmartDownModel> updatedList = new List<SmartDownModel>();
+        private PublishUnitHelp publishUnitHelp;
+        // 章节标题行读到的当前章、节，给其后的课程
+        private ChaptersTitle chaptersTitle = new ChaptersTitle();
+        private string multiPublish = new ReadSynIni().ReadIniKeys("DownloadModel", "MulituePublish");
 
         public ThreadAddTreenode(DownloaderUserControl downloaderUserControl, bool updateFlag, MyTreeNode myTreeNode, bool addTreeNodeFlag, string xinghao, DateSetArg dateSetArg)
         {
@@ -30,6 +34,7 @@ namespace MyDownloader.App.UI
             this.addTreeNodeFlag = addTreeNodeFlag;
             this.xinghao = xinghao;
             this.dateSetArg = dateSetArg;
+            this.publishUnitHelp = new PublishUnitHelp(downloaderUserControl);
         }
 
         /// <summary>
@@ -136,8 +141,9 @@ namespace MyDownloader.App.UI
         }
 
         /// <summary>
-        /// 一行的课程挂到树上：NODE2..NODE5 依次为树的各层，课程挂在最深的非空层上；
-        /// 课程资料取自内存中的 allBBKFileDic
+        /// 一行挂到树上：PublishUnitHelp.addToParentNode 按 NODE2..NODE5 建节点（高中必修N 为年级名）；多版本出版社
+        /// （Syn.ini [DownloadModel] MulituePublish）的行由它挂上课程，章节取自其前的章节标题行（chapters_0..2
+        /// 有值的行，不是课程），节点标为“分章节显示”；其他出版社的课程它不挂，挂在这里。课程资料取自内存中的 allBBKFileDic
         /// </summary>
         private bool AddRow(System.Data.Common.DbDataReader reader, CommonDownClass commonDown)
         {
@@ -146,34 +152,35 @@ namespace MyDownloader.App.UI
             {
                 return false;
             }
-            SmartDownModel smartDown = NewSmartDownModel(reader, commonDown.allBBKFileDic[fileId], this.xinghao);
+            this.publishUnitHelp.addToParentNode(reader, 1, this.myTreeNode, this.chaptersTitle, this.multiPublish);
+            // 同一行在空的根上再走一遍，得出它的节点路径，找到树上的那个节点
+            MyTreeNode path = new MyTreeNode();
+            path.NodeName = this.myTreeNode.NodeName;
+            this.publishUnitHelp.addToParentNode(reader, 1, path, new ChaptersTitle(), "");
+            MyTreeNode parent = this.myTreeNode;
+            while (path.SubNodeList.Count > 0)
+            {
+                path = path.SubNodeList[0];
+                parent = parent.findSubTreeNodeByNodeName(path.NodeName);
+            }
+            SmartDownModel smartDown;
+            if (this.multiPublish.Contains(reader["NODE2"].ToString()))
+            {
+                // 章节标题行不是课程，没有挂上
+                if (!parent.SmartDownDic.TryGetValue(fileId, out smartDown))
+                {
+                    return false;
+                }
+            }
+            else
+            {
+                smartDown = NewSmartDownModel(reader, commonDown.allBBKFileDic[fileId], this.xinghao);
+                parent.addSmartDownToDic(smartDown);
+            }
             if (this.updateFlag)
             {
                 this.updatedList.Add(smartDown);
             }
-            MyTreeNode parent = this.myTreeNode;
-            foreach (string nodeName in new string[] { smartDown.Node2, smartDown.Node3, smartDown.Node4, smartDown.Node5 })
-            {
-                if (nodeName.Equals(""))
-                {
-                    break;
-                }
-                MyTreeNode child = parent.findSubTreeNodeByNodeName(nodeName);
-                if (child == null)
-                {
-                    child = new MyTreeNode();
-                    child.NodeName = nodeName;
-                    child.ParentNode = parent;
-                    parent.SubNodeList.Add(child);
-                }
-                parent = child;
-            }
-            if (parent.SmartDownDic.ContainsKey(smartDown.Id))
-            {
-                parent.SmartDownList.RemoveAll(delegate(SmartDownModel old) { return old.Id.Equals(smartDown.Id); });
-            }
-            parent.SmartDownList.Add(smartDown);
-            parent.addSmartDownToDic(smartDown);
             return true;
         }
 

@@ -22,6 +22,7 @@ namespace SampleCatalogue
         public string MachinePath;
         public string[] Chapters = new string[] { "", "", "" };
         public string Sn;
+        public string AddTime;
         public string OrderNum = "";
         public string Title = "";
         public string Info = "";
@@ -81,6 +82,8 @@ namespace SampleCatalogue
         };
 
         private static List<Sample> samples = new List<Sample>();
+        // Config/Syn.ini [DownloadModel] MulituePublish
+        private static readonly string[] MultiPublish = { "同步课堂", "名校课堂" };
         private static Dictionary<string, string> sizes = new Dictionary<string, string>();
         private static Dictionary<string, string> md5s = new Dictionary<string, string>();
         private static common.URLDESOperClass des = new common.URLDESOperClass();
@@ -99,6 +102,7 @@ namespace SampleCatalogue
                 }
             }
             AddSamples();
+            AddHeadings();
             WriteCourseFiles();
             Dictionary<string, string> statements = ReadStatements(Path.Combine(seed, "catalogue.sql"));
 
@@ -264,6 +268,43 @@ namespace SampleCatalogue
             s.Content = "内置词典的词库更新。";
             At(s, "SOFTTOOLS", "机器系统或软件", "视频学习机H2", "词典", "", "", "系统\\词典\\", "1");
         }
+        /// <summary>
+        /// A course of a MulituePublish publisher carries no chapters itself: the heading rows of its chapters come right
+        /// before it in its node, one per level (that level's column set; the heading is its FILEID's FILENAME in
+        /// 资料BBK), added with the course. The node's rows are numbered again in that order (SN).
+        /// </summary>
+        private static void AddHeadings()
+        {
+            Dictionary<string, Sample> headings = new Dictionary<string, Sample>();
+            Dictionary<string, int> next = new Dictionary<string, int>();
+            foreach (Sample s in samples.FindAll(x => x.Kind.Equals("course")))
+            {
+                foreach (Place p in s.Places)
+                {
+                    if (Array.IndexOf(MultiPublish, p.Nodes[1]) < 0)
+                    {
+                        continue;
+                    }
+                    string node = p.Table + ";" + string.Join(";", p.Nodes);
+                    int sn = next.ContainsKey(node) ? next[node] : 1;
+                    for (int level = 0; level < 3; level++)
+                    {
+                        string key = s.Revision + "/" + level + p.Chapters[level];
+                        if (!headings.ContainsKey(key))
+                        {
+                            headings[key] = Add("chapter", (21001 + headings.Count).ToString(), p.Chapters[level], null, null, s.AddTime);
+                            headings[key].Revision = s.Revision;
+                        }
+                        Place heading = At(headings[key], p.Table, p.Nodes[0], p.Nodes[1], p.Nodes[2], p.Nodes[3], p.Nodes[4], p.MachinePath, (sn++).ToString("00"));
+                        heading.Chapters[level] = p.Chapters[level];
+                        heading.AddTime = s.AddTime;
+                    }
+                    p.Chapters = new string[] { "", "", "" };
+                    p.Sn = (sn++).ToString("00");
+                    next[node] = sn;
+                }
+            }
+        }
         #endregion
 
         #region 课件文件
@@ -279,7 +320,7 @@ namespace SampleCatalogue
 
         private static void WriteCourseFiles()
         {
-            foreach (Sample sample in samples)
+            foreach (Sample sample in samples.FindAll(x => !x.Kind.Equals("chapter")))
             {
                 for (int revision = sample.Revision; revision <= 2; revision++)
                 {
@@ -385,6 +426,15 @@ namespace SampleCatalogue
             }
             foreach (Sample s in current)
             {
+                if (s.Kind.Equals("chapter"))
+                {
+                    rows["资料BBK"].Add(new object[] { s.Id, s.Name, "", s.AddTime, "0", "", "0", "", "", "", "0", "", "", "", "", "", "", "" });
+                    foreach (Place p in s.Places)
+                    {
+                        rows[p.Table].Add(new object[] { p.Nodes[0], p.Nodes[1], p.Nodes[2], p.Nodes[3], p.Nodes[4], s.Id, "", p.MachinePath, p.Sn, p.Chapters[0], p.Chapters[1], p.Chapters[2], p.AddTime, "0" });
+                    }
+                    continue;
+                }
                 string url = des.EncryptString(Url(s, revision));
                 string file = s.FileOf(revision) + "." + s.Ext;
                 string size = sizes[PathOf(s, revision)];

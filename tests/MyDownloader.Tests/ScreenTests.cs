@@ -158,6 +158,38 @@ namespace MyDownloader.Tests
         }
 
         [Fact]
+        public void AMultiPublisherNodeListsItsCoursesUnderTheirChapters()
+        {
+            // 同步课堂 publishes several editions (Syn.ini MulituePublish): a chapter heading row comes before each course.
+            string synIni = Path.Combine(Application.StartupPath, "Config", "Syn.ini");
+            string before = File.Exists(synIni) ? File.ReadAllText(synIni) : null;
+            new ReadSynIni().WriteIniKeys("DownloadModel", "MulituePublish", "同步课堂");
+            try
+            {
+                DatabaseTests.CreateDatabase(this.down.excelDirectory + "资料BBK.EDBC",
+                    "insert into 资料BBK (FILENAME, FILEID, ISDEL) values ('第一单元', '21', '0'), ('第二单元', '22', '0')");
+                DatabaseTests.CreateDatabase(this.down.excelDirectory + "T900.EDBC", "update T900 set SN = '4' where FILEID = '12'",
+                    "insert into T900 (NODE1, NODE2, NODE3, NODE4, NODE5, FILEID, SN, chapters_0) values ('T900','同步课堂','一年级','语文','','21','0','1'), ('T900','同步课堂','一年级','语文','','22','3','1')");
+                DownloaderUserControl screen = this.ChooseT900();
+
+                screen.setCourseDetail(screen.TreeViewDataList.Nodes["T900"].Nodes["T900;同步课堂"].Nodes[0].Nodes[0]);
+
+                Assert.Equal(new[] { "第一单元", "11", "第二单元", "12" }, screen.table.TableModel.Rows.Cast<Row>().Select(r => r.Tag == null ? r.Cells[1].Text : r.Tag.ToString()));
+            }
+            finally
+            {
+                if (before == null)
+                {
+                    File.Delete(synIni);
+                }
+                else
+                {
+                    File.WriteAllText(synIni, before);
+                }
+            }
+        }
+
+        [Fact]
         public void TwoDownloadsBothEndInDownloaded()
         {
             DownloaderUserControl screen = this.ChooseT900();
