@@ -322,6 +322,8 @@ namespace MyDownloader.Tests
             // Slow enough that the courses end after their models are added, as they do from a real server.
             this.delay = 50;
             this.Download(screen);
+            // The finish handler is done with both (they are saved as finished).
+            Pump(() => this.Downloads().All(d => d.FinishedBefore), 10000);
             screen.setTabTableCourse("下载DownLoad;已下载");
             Check(screen);
             screen.RemoveWithFileSelections(false);
