@@ -295,7 +295,8 @@ namespace MyDownloader.Tests
         public void ADownloadPausedWhileTheScreenRefreshesEndsPausedAndStartsAgain()
         {
             DownloaderUserControl screen = this.ChooseT900();
-            this.delay = 200;
+            // Slow enough that neither ends before the pause.
+            this.delay = 1000;
             Check(screen);
             screen.StartSelections(null);
             Pump(() => this.Downloads().Count(d => d.Rate > 0) == 2, 15000);
@@ -318,6 +319,11 @@ namespace MyDownloader.Tests
         [Fact]
         public void TheRubbishBinIsKeptWhenTheMainFormClosesAndTheProgramStartsAgain()
         {
+            // The close saves every download in the engine: as in the program, only this one's.
+            foreach (Downloader d in DownloadManager.Instance.Downloads.ToArray())
+            {
+                DownloadManager.Instance.RemoveDownloadFromRubbish(d, false);
+            }
             DownloaderUserControl screen = this.ChooseT900();
             // Slow enough that the courses end after their models are added, as they do from a real server.
             this.delay = 50;
