@@ -643,7 +643,15 @@ namespace MyDownloader.App.UI
         #region 多线程加入下载
         public void Instance_AutoStartThreadNotWait(object o, EventArgs e)
         {
-            AutoStartThreadNotWait();
+            // 读入的下载由 DownloaderAdded 交给界面线程加入列表，自动开始排在它们之后
+            if (this.IsHandleCreated)
+            {
+                this.BeginInvoke(new MethodInvoker(AutoStartThreadNotWait));
+            }
+            else
+            {
+                AutoStartThreadNotWait();
+            }
         }
         /// <summary>
         /// Does nothing while a one-time scan is running. The finally always starts the items in

@@ -828,6 +828,7 @@ namespace MyDownloader.DownService
                         }
                     }
                     DownloadManager.Instance.RemoveDownloadFromRubbish(d, removeWithFile);
+                    new PersistedListSaveClass().RemoveDownloadItem(d.LocalFile);
                 }
                 else
                 {
