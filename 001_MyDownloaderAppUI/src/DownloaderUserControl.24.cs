@@ -169,7 +169,7 @@ namespace MyDownloader.App.UI
 
         /// <summary>
         /// ThreadAddTreenode 读完一个型号后（在界面线程上）：把课程按更新日期放进“最近更新”，
-        /// 正在显示的型号则画出树、列出课程并打开搜索
+        /// 正在显示的型号则画出树、列出课程（重读时只重列所选节点自己的列表）并打开搜索
         /// </summary>
         internal void ThreadAddTreenodeFinished(string xinghao, int count, bool addTreeNodeFlag)
         {
@@ -208,7 +208,11 @@ namespace MyDownloader.App.UI
                 return;
             }
             addToTreenode("100%", xinghao, count);
-            setCourseDetail(treeViewDataList.SelectedNode);
+            // 重读已载入的树只更新数量和节点的课程：正显示的是所选节点自己的列表时才重列，别的列表留着
+            if (addTreeNodeFlag || (treeViewDataList.SelectedNode != null && listName.Equals(treeViewDataList.SelectedNode.Name)))
+            {
+                setCourseDetail(treeViewDataList.SelectedNode);
+            }
             searchAble = true;
             softMainForm.canSearch = true;
             tabPanel.newTabEnable = true;

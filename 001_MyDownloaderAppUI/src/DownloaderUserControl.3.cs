@@ -1025,10 +1025,12 @@ namespace MyDownloader.App.UI
             // lock on that literal in the process.
             lock ("hasDowningMyTreeNode")
             {
-                // A finished download moves from the done list (SubNodeList[1]) back to the
-                // downing list (SubNodeList[0]), since it must be fetched again. An unfinished one
-                // is replaced in place in the downing list.
-                if (d.Progress >= 100d)
+                // An entry in the done list (SubNodeList[1]) moves back to the downing list
+                // (SubNodeList[0]), since it must be fetched again; any other is replaced in place
+                // in the downing list. The list is told by where the entry is, not by the
+                // progress: a download that has just ended stays in the downing list until its
+                // finish handler moves it, and one left out of both is never found when it ends.
+                if (downingNode.SubNodeList[1].SmartDownDic.ContainsKey(oldUrl))
                 {
                     for (int index = 0; index < downingNode.SubNodeList[1].SmartDownList.Count; index++)
                     {

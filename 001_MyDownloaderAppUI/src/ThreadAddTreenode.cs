@@ -25,6 +25,8 @@ namespace MyDownloader.App.UI
         // 章节标题行读到的当前章、节，给其后的课程
         private ChaptersTitle chaptersTitle = new ChaptersTitle();
         private string multiPublish = new ReadSynIni().ReadIniKeys("DownloadModel", "MulituePublish");
+        // 更新时的重读（资料BBK或型号目录检查后）一个接一个读：都改写内存中共用的 allBBKFileDic
+        private static readonly object updateReadLock = new object();
 
         public ThreadAddTreenode(DownloaderUserControl downloaderUserControl, bool updateFlag, MyTreeNode myTreeNode, bool addTreeNodeFlag, string xinghao, DateSetArg dateSetArg)
         {
@@ -76,6 +78,10 @@ namespace MyDownloader.App.UI
             CommonDownClass commonDown = this.downloaderUserControl.commonDown;
             int count = 0;
             OleDbData oleDbData = null;
+            if (this.updateFlag)
+            {
+                Monitor.Enter(updateReadLock);
+            }
             try
             {
                 this.downloaderUserControl.GetMyTreeNodeFromH2MachineDataThread();
@@ -117,6 +123,10 @@ namespace MyDownloader.App.UI
                 if (oleDbData != null)
                 {
                     oleDbData.closeCon();
+                }
+                if (this.updateFlag)
+                {
+                    Monitor.Exit(updateReadLock);
                 }
             }
             // 推荐机型的树挂上推荐课程（等推荐课程读完），与 loadXinghaoTree 取缓存时一样

@@ -418,7 +418,9 @@ namespace SampleCatalogue
         /// </summary>
         private static List<string> WriteCatalogue(string folder, int revision, Dictionary<string, string> statements)
         {
-            List<Sample> current = samples.FindAll(x => x.Revision <= revision);
+            // The program reads 资料课程BBK once and checks no update of it: every revision's recommended material is
+            // in the seed, and a newer 推荐课程 lists it.
+            List<Sample> current = samples.FindAll(x => x.Revision <= revision || x.Kind.Equals("recommend"));
             Dictionary<string, List<object[]>> rows = new Dictionary<string, List<object[]>>();
             foreach (string table in new string[] { "资料BBK", "CONTENT", "EDITION", "SearchFileLib", "资料课程BBK", "资料BOOKSBBK", "推荐课程", "T800", "视频学习机H2", "BOOK3", "LectureUrl", "BBKDownloadSum" })
             {
@@ -461,7 +463,7 @@ namespace SampleCatalogue
                     {
                         rows[p.Table].Add(new object[] { p.Nodes[0], p.Nodes[1], p.Nodes[2], p.Nodes[3], p.Nodes[4], s.Id, url, p.MachinePath, p.Sn, p.Chapters[0], p.Chapters[1], p.Chapters[2], addTime, "0" });
                     }
-                    else if (s.Kind.Equals("recommend"))
+                    else if (s.Kind.Equals("recommend") && s.Revision <= revision)
                     {
                         rows["推荐课程"].Add(new object[] { p.Nodes[0], p.Nodes[1], p.Nodes[2], p.Nodes[3], p.Nodes[4], p.MachinePath, s.Id, url, p.Sn, p.OrderNum, p.Title, p.Info, addTime, "0" });
                     }
