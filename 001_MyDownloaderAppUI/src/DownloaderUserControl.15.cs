@@ -954,13 +954,6 @@ namespace MyDownloader.App.UI
                     {
                         teacherName1 += ((smartDown2.Chapters_0.Equals("")) ? "" : smartDown2.Chapters_0 + " ＞ ") + ((smartDown2.Chapters_1.Equals("")) ? "" : smartDown2.Chapters_1 + " ＞ ") + ((smartDown2.Chapters_2.Equals("")) ? "" : smartDown2.Chapters_2 + " ＞ ");
                     }
-                    else
-                    {
-                        // On header rows the course content is replaced with empty text. This
-                        // changes the shared model object, not a copy.
-                        smartDown2.Course.Content = new CourseContent();
-                        smartDown2.Course.Content.ContentText = "";
-                    }
                     if (teacherName1.EndsWith(" ＞ "))
                     {
                         // 3 is the length of " ＞ ", which is a space, a full-width sign and a
@@ -972,8 +965,8 @@ namespace MyDownloader.App.UI
                         teacherName1 += "\r\n";
                     }  
                     // Pairs of ideographic spaces used as paragraph indents are removed from the
-                    // description.
-                    getTeacherbPanel().setTeacher(teacher,teacherName1 + smartDown2.Course.Content.ContentText.Trim().Replace("\u3000\u3000", ""));
+                    // description; a header row shows none.
+                    getTeacherbPanel().setTeacher(teacher,teacherName1 + (isTitle ? "" : smartDown2.Course.Content.ContentText.Trim().Replace("\u3000\u3000", "")));
                     getTeacherbPanel().Visible = true;
                     disk_pieChart.BackFlag = false;
                     disk_pieChart.setBackFlag(false);

@@ -24,6 +24,22 @@ namespace GARSAVO.LM.Controls.CustomControls.JGridView
             get { return this.zGridViewPanel; }
         }
 
+        // Mono 只在有句柄且可见时的布局中算出滚动范围：取得句柄或重新显示时再布局一次。
+        protected override void OnHandleCreated(System.EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            this.PerformLayout();
+        }
+
+        protected override void OnVisibleChanged(System.EventArgs e)
+        {
+            base.OnVisibleChanged(e);
+            if (this.Visible)
+            {
+                this.PerformLayout();
+            }
+        }
+
         protected override void OnMouseDown(MouseEventArgs e)
         {
             this.Focus();
