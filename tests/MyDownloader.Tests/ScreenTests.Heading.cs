@@ -16,10 +16,7 @@ namespace MyDownloader.Tests
         [Fact]
         public void AChapterHeadingLeavesTheDescriptionOfTheCourseBelowIt()
         {
-            string synIni = Path.Combine(Application.StartupPath, "Config", "Syn.ini");
-            string before = File.Exists(synIni) ? File.ReadAllText(synIni) : null;
-            new ReadSynIni().WriteIniKeys("DownloadModel", "MulituePublish", "同步课堂");
-            try
+            WithMultiPublisher(() =>
             {
                 File.WriteAllText(this.down.excelDirectory + "TeacherDescribe.EDBC", "<TeacherDescribes><TeacherDescribe><ID>7</ID><NAME>王明</NAME><SCHOOL>黄冈中学</SCHOOL><B/><D/><P/><S/><G/><J/></TeacherDescribe></TeacherDescribes>");
                 DatabaseTests.CreateDatabase(this.down.excelDirectory + "资料BBK.EDBC", "update 资料BBK set TEACHERNAME = '7' where FILEID = '11'",
@@ -35,18 +32,7 @@ namespace MyDownloader.Tests
                 Click(screen.table, Rows(screen).First(r => r.Tag.ToString() == "11"));
 
                 Assert.EndsWith("课文朗读", Member<RichTextBox>(screen, "richTextBox1").Text);
-            }
-            finally
-            {
-                if (before == null)
-                {
-                    File.Delete(synIni);
-                }
-                else
-                {
-                    File.WriteAllText(synIni, before);
-                }
-            }
+            });
         }
     }
 }

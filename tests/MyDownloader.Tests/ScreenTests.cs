@@ -160,11 +160,8 @@ namespace MyDownloader.Tests
         [Fact]
         public void AMultiPublisherNodeListsItsCoursesUnderTheirChapters()
         {
-            // 同步课堂 publishes several editions (Syn.ini MulituePublish): a chapter heading row comes before each course.
-            string synIni = Path.Combine(Application.StartupPath, "Config", "Syn.ini");
-            string before = File.Exists(synIni) ? File.ReadAllText(synIni) : null;
-            new ReadSynIni().WriteIniKeys("DownloadModel", "MulituePublish", "同步课堂");
-            try
+            // A chapter heading row comes before each course.
+            WithMultiPublisher(() =>
             {
                 DatabaseTests.CreateDatabase(this.down.excelDirectory + "资料BBK.EDBC",
                     "insert into 资料BBK (FILENAME, FILEID, ISDEL) values ('第一单元', '21', '0'), ('第二单元', '22', '0')");
@@ -175,6 +172,21 @@ namespace MyDownloader.Tests
                 screen.setCourseDetail(screen.TreeViewDataList.Nodes["T900"].Nodes["T900;同步课堂"].Nodes[0].Nodes[0]);
 
                 Assert.Equal(new[] { "第一单元", "11", "第二单元", "12" }, screen.table.TableModel.Rows.Cast<Row>().Select(r => r.Tag == null ? r.Cells[1].Text : r.Tag.ToString()));
+            });
+        }
+
+        /// <summary>
+        /// Runs the action with 同步课堂 publishing several editions (Syn.ini MulituePublish), as
+        /// a list grouped by chapter needs; Syn.ini is put back after.
+        /// </summary>
+        private static void WithMultiPublisher(System.Action action)
+        {
+            string synIni = Path.Combine(Application.StartupPath, "Config", "Syn.ini");
+            string before = File.Exists(synIni) ? File.ReadAllText(synIni) : null;
+            new ReadSynIni().WriteIniKeys("DownloadModel", "MulituePublish", "同步课堂");
+            try
+            {
+                action();
             }
             finally
             {
