@@ -35,21 +35,27 @@ namespace MyDownloader.Tests
         [Theory]
         [InlineData("True", true)]
         [InlineData("False", false)]
-        public void AnUnfinishedSavedDownloadStartsAfterTheLoadOnlyWithAutoStartTicked(string autoDownload, bool starts)
+        public void UnfinishedSavedDownloadsStartAfterTheLoadOnlyWithAutoStartTickedAndUpToTheSavedQueueSize(string autoDownload, bool starts)
         {
             OptionRecord record = new OptionRecordOpra().GetOptionRecord();
             record.AutoDownload = autoDownload;
             new OptionRecordOpra().SaveOptionRecord(record);
+            new DownQueueSynSettingIni().WriteQueueIni("DownloadQueue", "DownQueue", "3");
+            this.down.SetMaxDownloadQuenen();
             DownloaderUserControl screen = this.ChooseT900();
             this.delay = 1000;
-            Rows(screen).First(r => r.Tag.ToString() == "11").Cells[0].Checked = true;
+            Check(screen);
             screen.StartSelections(null);
-            Pump(() => this.Downloads().Any(d => d.Rate > 0), 15000);
+            Pump(() => this.Downloads().Count(d => d.Rate > 0) == 2, 15000);
+            // Saved before the close; the new start's queue size is still its default, 3.
+            new DownQueueSynSettingIni().WriteQueueIni("DownloadQueue", "DownQueue", "1");
             this.CloseAndStartAgain(screen);
 
-            Pump(() => this.Downloads().Any(d => d.State == DownloaderState.Working), starts ? 15000 : 5000);
-            Assert.Equal(new[] { "11" }, this.down.hasDowningMyTreeNode.SubNodeList[0].SmartDownList.Select(m => m.Course.Id));
-            Assert.Equal(starts, this.Downloads().Single().State == DownloaderState.Working);
+            Pump(() => this.Downloads().Count() == 2 && this.Downloads().Any(d => d.State == DownloaderState.Working), starts ? 15000 : 5000);
+            Pump(() => false, 500);
+            Assert.Equal(new[] { "11", "12" }, this.down.hasDowningMyTreeNode.SubNodeList[0].SmartDownList.Select(m => m.Course.Id).OrderBy(id => id));
+            Assert.Equal(starts ? 1 : 0, this.Downloads().Count(d => d.State == DownloaderState.Working));
+            Assert.Equal(starts ? 1 : 0, this.Downloads().Count(d => this.down.willDownloadItem.ContainsKey(d.ResourceLocation.URL)));
         }
 
         /// <summary>

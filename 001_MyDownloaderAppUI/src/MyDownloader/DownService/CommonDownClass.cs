@@ -543,10 +543,11 @@ namespace MyDownloader.DownService
         }
 
         /// <summary>
-        /// 已读入下载列表后：加入上次记下的新文件，并按"启动后自动开始未完成任务"开始下载
+        /// 已读入下载列表后：按保存的同时下载个数，加入上次记下的新文件，并按"启动后自动开始未完成任务"开始下载
         /// </summary>
         private void Instance_DownloadLoadDataFinishedChanged(object sender, EventArgs e)
         {
+            this.SetMaxDownloadQuenen();
             DownloadManager.Instance.OnNewFileDownloadThread();
             if (!new OptionRecordOpra().GetOptionRecord().AutoDownload.ToLower().Equals("false"))
             {
