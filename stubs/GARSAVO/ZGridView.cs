@@ -25,6 +25,7 @@ namespace GARSAVO.LM.Controls.CustomControls.JGridView
         }
 
         // Mono 只在有句柄且可见时的布局中算出滚动范围：取得句柄或重新显示时再布局一次。
+        // 隐藏时 Mono 把滚动条归零而内容留在原来的偏移上，重新显示时范围就短了这一段：隐藏前先回到顶部。
         protected override void OnHandleCreated(System.EventArgs e)
         {
             base.OnHandleCreated(e);
@@ -33,6 +34,10 @@ namespace GARSAVO.LM.Controls.CustomControls.JGridView
 
         protected override void OnVisibleChanged(System.EventArgs e)
         {
+            if (!this.Visible)
+            {
+                this.AutoScrollPosition = System.Drawing.Point.Empty;
+            }
             base.OnVisibleChanged(e);
             if (this.Visible)
             {
