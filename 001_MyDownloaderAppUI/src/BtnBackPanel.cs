@@ -170,7 +170,8 @@ namespace MyDownloader.App {
             try {
                 base.OnPaint(pevent);
 
-                using (Graphics g = pevent.Graphics) {
+                Graphics g = pevent.Graphics;
+                {
                     // Stretches the single 1-pixel column at x = 74 * 3 = 222 of the sprite across
                     // the whole panel as its background. TileFlipX makes edge sampling mirror that
                     // column rather than blend with empty space.
