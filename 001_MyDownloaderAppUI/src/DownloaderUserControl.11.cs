@@ -521,6 +521,10 @@ using System.Xml.XPath;
         {
             try
             {
+                if (!((Control)sender).Visible)
+                {
+                    return;
+                }
                 foreach (List<diskShowForSyn> listdis in listDiskSyn.Values)
                 {
                     foreach (diskShowForSyn dis in listdis)
