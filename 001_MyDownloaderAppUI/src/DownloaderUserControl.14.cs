@@ -380,11 +380,12 @@ namespace MyDownloader.App.UI {
                         cnode.Tag = mnode.Tag;
                     }
                     // Recursion goes into the matched or newly created child, so the whole subtree
-                    // is merged. Any exception aborts the rest of the merge without notice, and
+                    // is merged. Any exception aborts the rest of the merge and is traced, and
                     // nodes added so far stay in place.
                     diguiAddTreeNode(cnode, mnode, xinghao);
                 }
-            } catch (Exception) {
+            } catch (Exception ex) {
+                System.Diagnostics.Trace.TraceError(ex.ToString());
             }
         }
 
@@ -747,6 +748,7 @@ namespace MyDownloader.App.UI {
                     }
                 }
             } catch (Exception ex) {
+                System.Diagnostics.Trace.TraceError(ex.ToString());
             } finally {
                 showDiskShow();
                 UpdateList();
