@@ -232,6 +232,15 @@ namespace MyDownloader.App.UI
                             if (!jixingXinghaoDic[machineTypeName].Contains(machineName))
                                 jixingXinghaoDic[machineTypeName].Insert(nodeIndex, machineName);
                         }
+                        foreach (KeyValuePair<string, string> singleEntry in tblMachineDir)
+                        {
+                            if (!this.xinghaoJixingDic.ContainsKey(singleEntry.Key))
+                                this.xinghaoJixingDic.Add(singleEntry.Key, singleEntry.Value);
+                            if (!this.jixingXinghaoDic.ContainsKey(singleEntry.Value))
+                                this.jixingXinghaoDic.Add(singleEntry.Value, new List<string>());
+                            if (!this.jixingXinghaoDic[singleEntry.Value].Contains(singleEntry.Key))
+                                this.jixingXinghaoDic[singleEntry.Value].Insert(0, singleEntry.Key);
+                        }
                     }
                     // This is called on the current thread, unlike LoadJixingExcel, which runs it
                     // on a background thread.
@@ -469,10 +478,17 @@ namespace MyDownloader.App.UI
             }
 
             //将新点读机型的树节点加载到树节点内存集合中
-            MyTreeNode hollyNode = this.xinghaoMyTreeNode[singleMachine];
-            if (!this.xinghaoMyTreeNode.ContainsKey(hollyNode.Name))
+            MyTreeNode hollyNode = null;
+            if (this.xinghaoMyTreeNode.ContainsKey(xinghao))
             {
-                this.xinghaoMyTreeNode.Add(hollyNode.Name, hollyNode);
+                hollyNode = this.xinghaoMyTreeNode[xinghao];
+            }
+            else
+            {
+                hollyNode = new MyTreeNode();
+                hollyNode.NodeName = xinghao;
+                hollyNode.Tag = "xinghao";
+                this.xinghaoMyTreeNode.Add(xinghao, hollyNode);
             }
             //加载这个型号所有的待更新内容
             MyTreeNode updateMyTreeNode = this.LoadUpdateData(xinghao);
@@ -500,7 +516,6 @@ namespace MyDownloader.App.UI
                 this.machineExcelPath.Add(connPath, DateTime.Now);
                 UpdateExcelFile(connPath);
             }
-            // This throws if xinghao has no cached tree node.
             nowAddTreeNodeThread = new ThreadAddTreenode(this, updateFlag, xinghaoMyTreeNode[xinghao], addTreeNodeFlag, xinghao, new DateSetArg(dataSetName, connPath, ""));
             nowAddTreeNodeThread.StartThread();
             searchAble = true;
