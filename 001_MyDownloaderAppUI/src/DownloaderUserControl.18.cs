@@ -96,8 +96,8 @@ namespace MyDownloader.App.UI
             }
             else
             {
-                AddDataHashtable = new Dictionary<string, string>();
-                AddDataHashtableMachine.Add(xinghao, AddDataHashtable);
+                AddDataHashtableMachine.Add(xinghao, new Dictionary<string, string>());
+                if (addTreeNodeFlag) AddDataHashtable = AddDataHashtableMachine[xinghao];
             }
             if (UpdateDataHashtableMachine.ContainsKey(xinghao))
             {
@@ -108,8 +108,8 @@ namespace MyDownloader.App.UI
             }
             else
             {
-                UpdateDataHashtable = new Dictionary<string, string>();
-                UpdateDataHashtableMachine.Add(xinghao, UpdateDataHashtable);
+                UpdateDataHashtableMachine.Add(xinghao, new Dictionary<string, string>());
+                if (addTreeNodeFlag) UpdateDataHashtable = UpdateDataHashtableMachine[xinghao];
             }
             if (xinghaoMyTreeNode.ContainsKey(xinghao))
             {
@@ -547,10 +547,9 @@ namespace MyDownloader.App.UI
             }
             for (int i = 0; i < 3; i++)
             {
-                // A heading found at offset 0, or not found, is pushed to 10000 so it never wins
-                // the minimum; if every hit is at offset 0, 10000 is returned and Substring with
-                // that length throws.
-                indexArr[i] = indexArr[i] > 0 ? indexArr[i] : 10000;
+                // A heading not found is pushed to 10000 so it never wins the minimum; a heading
+                // at offset 0 gives an empty field.
+                indexArr[i] = indexArr[i] >= 0 ? indexArr[i] : 10000;
             }
             result = indexArr[0] < indexArr[1] ? indexArr[0] : indexArr[1];
             result = result < indexArr[2] ? result : indexArr[2];
