@@ -359,24 +359,19 @@ namespace MyDownloader.App.UI
                     listCheck.AddRange(autoResumeSmartDownModelList);
                     // The auto-resume starts on its own thread after a delay so the helper jobs
                     // get a head start.
-                    Thread th1 = new Thread(new ThreadStart(StartSelectionALaterThread));
-                    th1.Start();
+                    Thread th1 = new Thread(new ParameterizedThreadStart(StartSelectionALaterThread));
+                    th1.Start(autoResumeSmartDownModelList);
                 }
             }
             catch (Exception e)
             {
             }
         }
-        private void StartSelectionALaterThread()
+        private void StartSelectionALaterThread(object o)
         {
-            // Waits 20 seconds, then restarts the paused jobs; listCheck may have been replaced by
-            // another action during that time.
+            // Waits 20 seconds, then restarts the jobs of its own list.
             Thread.Sleep(20 * 1000);
-            StartSelections(listCheck);
-            if (listCheck.Count > 0)
-            {
-                listCheck.Clear();
-            }
+            StartSelections((List<SmartDownModel>)o);
         }
         #endregion
         #region 软件下载启动线程
