@@ -433,8 +433,8 @@ namespace MyDownloader.App.UI
                     {
                         endDownloadList.Add(d);
                         // Only the call that makes the queue non-empty starts a worker. Later
-                        // arrivals are drained by that same worker, so only one post-processing
-                        // chain runs at a time.
+                        // arrivals are handled by the workers it starts one after another, so only
+                        // one post-processing chain runs at a time.
                         if (endDownloadList.Count == 1)
                         {
                             DoDownloadOperator();
@@ -466,7 +466,7 @@ namespace MyDownloader.App.UI
         }
 
         /// <summary>
-        /// Handles the head of endDownloadList, then calls itself again while entries remain.
+        /// Handles the head of endDownloadList, then starts a new worker while entries remain.
         /// </summary>
         private void DownloadEndThread()
         {
@@ -608,10 +608,9 @@ namespace MyDownloader.App.UI
                         }
                         if (endDownloadList.Count > 0)
                         {
-                            // The recursion runs while still holding the lock. This is allowed
-                            // because Monitor is re-entrant on the same thread. Meanwhile other
-                            // threads in DownloadEnded block until the whole queue is drained.
-                            DownloadEndThread();
+                            // The next entry is handled on a new worker thread, so the lock is
+                            // released at once and other threads in DownloadEnded are not held up.
+                            DoDownloadOperator();
                         }
                     }
 
@@ -978,8 +977,8 @@ namespace MyDownloader.App.UI
                 {
                     TreeViewDataListRefreshBySourceIdDelegate ct = new TreeViewDataListRefreshBySourceIdDelegate(TreeViewDataListRefreshBySourceId);
                     while (!this.IsHandleCreated) ;
-                    // Asynchronous, so the caller returns before the grid changes.
-                    this.BeginInvoke(ct, new object[] { sourceId, machineIds });
+                    // Synchronous, so the caller returns only after the grid has changed.
+                    this.Invoke(ct, new object[] { sourceId, machineIds });
 
                 }
 
