@@ -222,6 +222,9 @@ namespace MyDownloader.App.UI
                                     }
                                     oleReader = null;
                                 }
+                                catch (Exception ex)
+                                {
+                                }
                                 finally
                                 {
                                     if (oleDbData != null)
