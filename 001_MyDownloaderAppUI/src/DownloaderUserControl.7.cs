@@ -233,9 +233,9 @@ namespace MyDownloader.App.UI
                 }
                 if (treeViewDataList.Nodes.ContainsKey(baiduSearStr))
                 {
-                    // This assumes a node is already selected. It keeps the selection under the
-                    // web node.
-                    if (!treeViewDataList.SelectedNode.Name.StartsWith(baiduSearStr))
+                    // With no selection, or one outside the web node, the web node is selected.
+                    // It keeps the selection under the web node.
+                    if (treeViewDataList.SelectedNode == null || !treeViewDataList.SelectedNode.Name.StartsWith(baiduSearStr))
                     {
                         treeViewDataList.SelectedNode = treeViewDataList.Nodes[baiduSearStr];
                     }
@@ -897,11 +897,10 @@ namespace MyDownloader.App.UI
                             TreeNode selfNode = treeViewDataList.SelectedNode;
                             if (selfNode.Name.StartsWith(selfSetStr))
                             {
-                                flag = true;
+                                flag = nameArray1[1].Equals(getXinghao());
                             }
                         }
-                        // URL drops go only to folders of the current model, and not while a
-                        // custom folder is selected.
+                        // URL drops go only to folders of the current model.
                         if (!flag && nameArray1[1].Equals(getXinghao()))
                         {
                             if (treeViewDataList.SelectedNode != null)
