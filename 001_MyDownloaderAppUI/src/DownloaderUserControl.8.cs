@@ -119,9 +119,8 @@ namespace MyDownloader.App.UI
                     table.TableShowType = TableShowType.OnlyCellText;
                     otherSelfList.Clear();
                     // Each saved key is looked up in a fixed order: the machine tree, then
-                    // recommended courses, then the extra tree, then the published units. Once one
-                    // branch's guard passes, a miss there skips the key, even when a later
-                    // dictionary holds it.
+                    // recommended courses, then the extra tree, then the published units. A key
+                    // that none of them holds is skipped.
                     foreach (string key in machineDic[listNameArray[2]].Keys)
                     {
                         SmartDownModel sm = null;
@@ -134,7 +133,7 @@ namespace MyDownloader.App.UI
                             if (dicIntroduct.ContainsKey(key))
                                 sm = dicIntroduct[key];
                         }
-                        else if (dicBaidu != null && dicBaidu.Count > 0)
+                        else if (dicBaidu != null && dicBaidu.Count > 0 && dicBaidu.ContainsKey(key))
                         {
                             if (dicBaidu.ContainsKey(key))
                                 sm = dicBaidu[key];
