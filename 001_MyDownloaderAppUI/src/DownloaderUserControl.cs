@@ -383,12 +383,9 @@ namespace MyDownloader.App.UI
                     // The detail view is redrawn before the save starts, so the table shows the
                     // pruned list even while the file is still being written.
                     setSelfDefiDetail(node);
-                    // The save runs on a background thread, so it does not hold up the UI and is
-                    // cut off if the process exits first; it reads allSelfDefiRecordDic while the
-                    // UI thread may keep changing it.
-                    Thread thread = new Thread(new ThreadStart(SaveSelfDefiRecord));
-                    thread.IsBackground=true;
-                    thread.Start();
+                    // The save runs on this thread, so the UI thread does not change
+                    // allSelfDefiRecordDic while the save reads it.
+                    SaveSelfDefiRecord();
                     selfDic = null;
                     selfId = null;
 
