@@ -15,6 +15,7 @@ namespace MyDownloader.App.UI
     /// </summary>
 	public class FinishedDataOperator
 	{
+		private static readonly object databaseLock = new object();
 
 	
 		//保存资源的xml文件路径
@@ -43,7 +44,7 @@ namespace MyDownloader.App.UI
 		}
 		public List<string> LoadSavedList()
 		{
-			lock (GetDatabaseFile())
+			lock (databaseLock)
 			{
 				List<string> downloads = new List<string>();
 				XmlDocument myDoc = new XmlDocument();
@@ -86,7 +87,7 @@ namespace MyDownloader.App.UI
 		/// <param name="localFileList"></param>
 		public void RemoveDownloadItemList(List<string> localFileList)
 		{
-			lock (GetDatabaseFile())
+			lock (databaseLock)
 			{
 				DateTime currTime = DateTime.Now;
 				XmlDocument myDoc = new XmlDocument();
@@ -143,7 +144,7 @@ namespace MyDownloader.App.UI
 		/// <param name="localFile"></param>
 		public void RemoveDownloadItem(string localFile)
 		{
-			lock (GetDatabaseFile())
+			lock (databaseLock)
 			{
 				DateTime currTime = DateTime.Now;
 				XmlDocument myDoc = new XmlDocument();
@@ -193,7 +194,7 @@ namespace MyDownloader.App.UI
 		/// <param name="downloadsToSave"></param>
 		public void SaveObjects(List<string> downloadsToSave)
 		{
-			lock (GetDatabaseFile())
+			lock (databaseLock)
 			{
 				XmlDocument myDoc = new XmlDocument();
 				myDoc.XmlResolver = null;
@@ -240,7 +241,7 @@ namespace MyDownloader.App.UI
 		/// <param name="downloadsToSave"></param>
 		public void SaveObjects(string downloadsToSave)
 		{
-			lock (GetDatabaseFile())
+			lock (databaseLock)
 			{
 				XmlDocument myDoc = new XmlDocument();
 				myDoc.XmlResolver = null;
