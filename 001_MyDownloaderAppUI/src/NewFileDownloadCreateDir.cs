@@ -737,15 +737,15 @@ namespace MyDownloader.App.UI
                 }
                 else if (Node1.StartsWith("T"))
                 {
-                    saveFolder = DownloadOneAddr(saveFolder, @"视频外语通", @"学习电脑\", @"视频学习机\", @"学习机\", @"点读机\");
+                    saveFolder = DownloadOneAddr(saveFolder, @"视频外语通\", @"学习电脑\", @"视频学习机\", @"学习机\", @"点读机\");
                 }
                 else if (Node1.StartsWith("B"))
                 {
-                    saveFolder = DownloadOneAddr(saveFolder,@"视频外语通",@"视频学习机\", @"学习机\", @"点读机\", @"学习电脑\");
+                    saveFolder = DownloadOneAddr(saveFolder,@"视频外语通\",@"视频学习机\", @"学习机\", @"点读机\", @"学习电脑\");
                 }
                 else if (Node1.StartsWith("视频学习机"))
                 {
-                    saveFolder = DownloadOneAddr(saveFolder, @"视频外语通", @"学习电脑\", @"学习机\", @"点读机\", @"视频学习机\");
+                    saveFolder = DownloadOneAddr(saveFolder, @"视频外语通\", @"学习电脑\", @"学习机\", @"点读机\", @"视频学习机\");
                 }
                 else if (Node1.Equals("推荐课程"))
                 {
@@ -753,7 +753,7 @@ namespace MyDownloader.App.UI
                 }
                 else if ("时尚版S1,9688,9588,9388".Contains(Node1))
                 {
-                    saveFolder = DownloadOneAddr(saveFolder, @"视频外语通", @"学习电脑\", @"视频学习机\", @"点读机\", @"学习机\");
+                    saveFolder = DownloadOneAddr(saveFolder, @"视频外语通\", @"学习电脑\", @"视频学习机\", @"点读机\", @"学习机\");
                 }
                 else if(Node1.Equals("E9000"))
                 {
@@ -1161,7 +1161,12 @@ namespace MyDownloader.App.UI
                         // English takes the two characters after "Unit " and trims them. For
                         // example, "Unit 3 Hello" gives "3" and "Unit 12" gives "12". If "Unit "
                         // is missing, IndexOf returns -1 and the read starts at index 4.
-                        _FileName = Chapters_2.Substring(Chapters_2.IndexOf("Unit ") + 5, 2).Trim() + "." + _FileName;
+                        int unitStart = Math.Min(Chapters_2.IndexOf("Unit ") + 5, Chapters_2.Length);
+                        string unitNo = Chapters_2.Substring(unitStart, Math.Min(2, Chapters_2.Length - unitStart)).Trim();
+                        if (!unitNo.Equals(""))
+                        {
+                            _FileName = unitNo + "." + _FileName;
+                        }
                     }
                     else if ("数学,文数,理数,地理".Contains(Node4))
                     {

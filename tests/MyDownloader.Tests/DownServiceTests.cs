@@ -157,6 +157,30 @@ namespace MyDownloader.Tests
         }
 
         [Fact]
+        public void AnEnglishCourseWhoseChapterEndsAtItsUnitNumberIsNamedAfterTheUnit()
+        {
+            // As the program's Syn.ini has it: 同步课堂 files are named after their chapters.
+            ReadSynIni ini = new ReadSynIni();
+            string before = ini.ReadIniKeys("DownloadModel", "MulituePublishNeedRename");
+            ini.WriteIniKeys("DownloadModel", "MulituePublishNeedRename", "同步课堂");
+            SmartDownModel course = this.Course("103", "third.mp4", 1000);
+            course.Node4 = "英语";
+            course.Chapters_1 = "三年级上册";
+            course.Chapters_2 = "Unit 3";
+            try
+            {
+                this.down.CommonActionDown(new List<SmartDownModel> { course });
+            }
+            finally
+            {
+                ini.WriteIniKeys("DownloadModel", "MulituePublishNeedRename", before);
+            }
+
+            Assert.True(SpinWait.SpinUntil(() => this.reported.Count == 1, 30000));
+            Assert.Equal("3.third.mp4", Path.GetFileName(this.Find(course).LocalFile).Replace("_DOWNLOADING_", ""));
+        }
+
+        [Fact]
         public void QueueSizeSavedByTheUpdatePageIsReadBack()
         {
             using (BaseSetUserControl_DataUpdate page = new BaseSetUserControl_DataUpdate())
