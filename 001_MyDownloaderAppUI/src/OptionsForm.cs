@@ -82,7 +82,8 @@ namespace MyDownloader.App.UI
         {
             // The skin is drawn before base.OnPaint, which raises the Paint event, so Paint
             // handlers draw on top of it.
-            e.Graphics.DrawImage(bit, new Point(0, 0));
+            if (bit != null)
+                e.Graphics.DrawImage(bit, new Point(0, 0));
             base.OnPaint(e);
         }
 
@@ -119,6 +120,8 @@ namespace MyDownloader.App.UI
                     
                     for (int j = 0; j < sett.Length; j++)
                     {
+                        item = new ExtensionControl();
+                        item.Iextension = extension;
                         if (sett[j].Text.Equals("基本设置"))
                         {
                             baseLabel.Name = extension.Name;
