@@ -48,10 +48,14 @@ namespace MyDownloader.App.UI
             try
             {
                 persistedList.PersistListSavesForCloseSoft();
-                // The backup runs only if the save did not throw first.
+            }
+            catch (Exception ex) { System.Diagnostics.Trace.TraceError(ex.ToString()); }
+            // The backup runs even if the save threw.
+            try
+            {
                 persistedList.BackupAccessDB();
             }
-            catch (Exception) { }
+            catch (Exception ex) { System.Diagnostics.Trace.TraceError(ex.ToString()); }
         }
 
         /// <summary>
