@@ -349,11 +349,10 @@ namespace MyDownloader.App.UI
                 {
                     curNode = this.insertIntoParentNode(text, myNode);
                 }
-                // At the last level the item is attached to the parent of the node just found, not
-                // to that node.
+                // At the last level the item is attached to the node just found or created.
                 if (columnIndex == 5)
                 {
-                    setSmartDownList(xmlNode, myNode, myRootNode);
+                    setSmartDownList(xmlNode, curNode, myRootNode);
                 }
                 int nextColumnIndex = columnIndex + 1;
                 // 6 is one past the last tree column, so the recursion stops after column 5.
@@ -807,9 +806,9 @@ namespace MyDownloader.App.UI
             }
             for (int i = 0; i < 3; i++)
             {
-                // Both "not found" (-1) and a match at offset 0 become 10000, so a heading right
-                // at the start is never the end. If only such a heading exists, 10000 is returned.
-                indexArray[i] = (indexArray[i] > 0 ? indexArray[i] : 10000);
+                // Only "not found" (-1) becomes 10000, so a heading right at the start ends an
+                // empty section.
+                indexArray[i] = (indexArray[i] >= 0 ? indexArray[i] : 10000);
             }
             endIndex = indexArray[0] < indexArray[1] ? indexArray[0] : indexArray[1];
             endIndex = endIndex < indexArray[2] ? endIndex : indexArray[2];

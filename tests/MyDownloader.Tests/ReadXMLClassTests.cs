@@ -34,5 +34,20 @@ namespace MyDownloader.Tests
             Assert.Equal(new[] { "2012-06-02 08:00:00", "2012-05-01 08:00:00" }, times);
             Directory.Delete(directory, true);
         }
+
+        [Fact]
+        public void ATeachersEmptySectionEndsAtTheNextHeading()
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, "<TeacherDescribes><TeacherDescribe><ID>7</ID><NAME>王明</NAME><SCHOOL>黄冈中学</SCHOOL><B/>"
+                + "<D>教学经验：&#13;&#10;所获荣誉：&#13;&#10;省级优秀教师</D><P/><S/><G>一年级</G><J>语文</J></TeacherDescribe></TeacherDescribes>");
+
+            common.Teacher teacher = new ReadXMLClass().LoadTeacherDescribesList(file)["黄冈中学"]["王明"];
+
+            Assert.Equal("", teacher.Experience);
+            Assert.Equal("省级优秀教师", teacher.Honor);
+            Assert.Equal("一年级", teacher.Grade);
+            File.Delete(file);
+        }
     }
 }
