@@ -391,9 +391,8 @@ namespace MyDownloader.App.UI
                 }
 
                 // Node4 is set only when the node path has four parts. Otherwise it stays null,
-                // the Equals call throws, and the catch leaves the lesson added with only some
-                // fields filled.
-                string node4 = smartDownModel.Node4;
+                // and an empty folder name is used in its place.
+                string node4 = smartDownModel.Node4 ?? "";
                 // Maps variant subjects onto shared folder names for the device path.
                 if (node4.Equals("文数") || node4.Equals("理数"))
                 {
