@@ -25,10 +25,11 @@ namespace MyDownloader.App.UI
             catch (Exception e)
             {
                 MessageBox.Show(e.Message);
+                return;
             }
-            // The root element must be the document's first node, since nothing here skips a
-            // declaration or comment before it.
-            XmlNode xmlRoot = xmlDoc.FirstChild;//检索根节点
+            // The root element is the document element, so a declaration or comment before it
+            // is skipped.
+            XmlNode xmlRoot = xmlDoc.DocumentElement;//检索根节点
             treeView.Nodes.Clear();
             //检索节点属性
             String text = xmlRoot.Attributes.Item(0).Value;//获取第一个属性

@@ -7,11 +7,13 @@ namespace MyDownloader.Tests
 {
     public class XmlTreeTests
     {
-        [Fact]
-        public void LoadFillsTheTreeFromTheXmlAttributes()
+        [Theory]
+        [InlineData("")]
+        [InlineData("<?xml version=\"1.0\" encoding=\"utf-8\"?>")]
+        public void LoadFillsTheTreeFromTheXmlAttributes(string declaration)
         {
             string file = Path.GetTempFileName();
-            File.WriteAllText(file, "<root text=\"全部\" name=\"all\" img=\"2\"><m text=\"型号A\" name=\"A\" img=\"3\"><c text=\"语文\" name=\"A1\" img=\"4\"/></m></root>");
+            File.WriteAllText(file, declaration + "<root text=\"全部\" name=\"all\" img=\"2\"><m text=\"型号A\" name=\"A\" img=\"3\"><c text=\"语文\" name=\"A1\" img=\"4\"/></m></root>");
             using (TreeView tree = new TreeView())
             {
                 XmlTree.load(file, tree);
