@@ -142,7 +142,7 @@ namespace MyDownloader.App
             try
             {
                 base.OnPaint(pevent);
-                using (Graphics g = pevent.Graphics)
+                Graphics g = pevent.Graphics;
                 {
                     using (SolidBrush brush = new SolidBrush(BackColor))
                     {
