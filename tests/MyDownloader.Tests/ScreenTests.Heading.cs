@@ -9,7 +9,7 @@ using Xunit;
 namespace MyDownloader.Tests
 {
     /// <summary>
-    /// The detail panel on a list grouped by chapter (issue 25).
+    /// The detail panel on a list grouped by chapter.
     /// </summary>
     public partial class ScreenTests
     {

@@ -9,7 +9,7 @@ using Xunit;
 namespace MyDownloader.Tests
 {
     /// <summary>
-    /// What a close of the main form and a new start keep of the download list (issue 23).
+    /// What a close of the main form and a new start keep of the download list.
     /// </summary>
     public partial class ScreenTests
     {
