@@ -92,7 +92,7 @@ namespace SampleCatalogue
         private static void Main(string[] args)
         {
             string root = Path.GetFullPath(args.Length > 0 ? args[0] : ".");
-            string seed = Path.Combine(root, "001_MyDownloaderAppUI", "Config", "EDBLKData");
+            string seed = Path.Combine(root, "MyDownloaderAppUI", "Config", "EDBLKData");
             server = Path.Combine(root, "stubs", "server");
             foreach (string folder in new string[] { "catalogue", "courses", "web", "single", "userdata" })
             {

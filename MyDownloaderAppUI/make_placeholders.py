@@ -1,6 +1,6 @@
 #!/usr/bin/env python3
 # Writes the blank placeholder art and sound the program loads (Skins/, Config/News, Config/VideoData, Config/downLoad_Music.wav).
-"""Run from anywhere: python3 001_MyDownloaderAppUI/make_placeholders.py
+"""Run from anywhere: python3 MyDownloaderAppUI/make_placeholders.py
 
 Each picture is a flat colour with a one-pixel border, of the size the code draws or cuts from it
 (e.g. tab/control_back_74X33-1.png: three 74x33 button frames and the background column at x=222).
