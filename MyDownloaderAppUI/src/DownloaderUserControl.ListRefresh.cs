@@ -32,7 +32,7 @@ namespace MyDownloader.App.UI
         {
             try
             {
-                RowCollection ddd = table.TableModel.Rows;
+                RowCollection rows = table.TableModel.Rows;
               
                 DownloaderChange downChange = new DownloaderChange();
 
@@ -40,7 +40,7 @@ namespace MyDownloader.App.UI
                 int updateDataNum = 0;//计算已下载的行数，若下载列表数比已下载的列表多则跳出。
 
                 //逐行对当前列表(等待列表，已下载列表，未完成列表)更新下载进度。
-                for (int i = 0; i < ddd.Count; i++)
+                for (int i = 0; i < rows.Count; i++)
                 {
                     // Stops the pass once as many rows have been matched as
                     // hastTableHasDownLoadForUrl holds entries. Rows further down the table are
@@ -51,7 +51,7 @@ namespace MyDownloader.App.UI
                     }
                     try
                     {
-                        if (ddd[i].Cells[(int)TableColumName.状态].Image == null)
+                        if (rows[i].Cells[(int)TableColumName.状态].Image == null)
                         {
                             continue;
                         }
@@ -66,7 +66,7 @@ namespace MyDownloader.App.UI
                     //更新等待列表（等待下载，连接中，已暂停）中资料下载进度
                     XPTable.Models.Row rowWill = null;//key可以作为停止下载的标识，直接搜索key
 
-                    XPTable.Models.Row rowSel = ddd[i];
+                    XPTable.Models.Row rowSel = rows[i];
                     if (rowSel == null)
                     {
                         return;

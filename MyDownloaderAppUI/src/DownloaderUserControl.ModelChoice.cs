@@ -45,10 +45,10 @@ namespace MyDownloader.App.UI
             // An empty single-model file leaves the tree and every dictionary untouched.
             if (tblMachineDir.Count == 0)
                 return;
-            foreach (KeyValuePair<string, string> aaa in tblMachineDir)
+            foreach (KeyValuePair<string, string> machineEntry in tblMachineDir)
             {
-                string machineName = aaa.Key;
-                string machineTypeName = aaa.Value;
+                string machineName = machineEntry.Key;
+                string machineTypeName = machineEntry.Value;
                 // When the file lists several models, singleMachine ends up as the last key
                 // enumerated. Everything below then works on that one model.
                 singleMachine = machineName;
@@ -103,10 +103,10 @@ namespace MyDownloader.App.UI
                         jixingXinghaoDic.Clear();
                         xinghaoJixingDic.Clear();
                         this.Node2MultiPublish.Clear();
-                        foreach (KeyValuePair<string, string> aaa in tblMachine)
+                        foreach (KeyValuePair<string, string> machineEntry in tblMachine)
                         {
-                            string machineName = aaa.Key;
-                            string machineTypeName = aaa.Value;
+                            string machineName = machineEntry.Key;
+                            string machineTypeName = machineEntry.Value;
                             //1.先判断机型节点到底在不在，不在则创建机型节点
                             MyTreeNode machineTypeNode = null;
                             // Linear search by name means each type node is created once, however
@@ -563,13 +563,13 @@ namespace MyDownloader.App.UI
                 {
                     int tempRootIndex = 0;//机型插入的根节点位置
                     string machineTypeArray = this.ReadMachineTypeSort();
-                    foreach (KeyValuePair<string, string> aaa in tblMachine)
+                    foreach (KeyValuePair<string, string> machineEntry in tblMachine)
                     {
-                        string machineName = aaa.Key;
-                        string machineTypeName = aaa.Value;
+                        string machineName = machineEntry.Key;
+                        string machineTypeName = machineEntry.Value;
                         // Rows with no type, or the type "共享资料", are left out of the tree and the
                         // dictionaries.
-                        if (machineTypeName == null || machineTypeName.Equals("") || aaa.Value.Equals("共享资料"))
+                        if (machineTypeName == null || machineTypeName.Equals("") || machineEntry.Value.Equals("共享资料"))
                         {
                             continue;
                         }

@@ -984,14 +984,14 @@ namespace MyDownloader.App.UI
             }
             else
             {
-                SelectXinghaoFromIEDelegate ddd = new SelectXinghaoFromIEDelegate(selectXinghaoFromIE);
+                SelectXinghaoFromIEDelegate selectDelegate = new SelectXinghaoFromIEDelegate(selectXinghaoFromIE);
                 // This waits until the window handle exists, because Invoke would fail before
                 // then. It blocks the worker thread, not the UI.
                 while (!this.IsHandleCreated)
                 {
                     Thread.Sleep(10);
                 }
-                this.Invoke(ddd, new object[] { xinghao });
+                this.Invoke(selectDelegate, new object[] { xinghao });
             }
         }
         #endregion

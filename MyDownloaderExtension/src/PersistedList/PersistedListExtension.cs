@@ -3505,10 +3505,9 @@ namespace MyDownloader.Extension.PersistedList
 
             long tickEnd = DateTime.Now.Ticks - currentTotal;
 
-            TimeSpan ddd = new TimeSpan();
-            ddd = new TimeSpan(tickEnd);
+            TimeSpan useTime = new TimeSpan(tickEnd);
 
-            Console.WriteLine("use time is : " + ddd.TotalMilliseconds);
+            Console.WriteLine("use time is : " + useTime.TotalMilliseconds);
         }
 
         #endregion
@@ -3739,7 +3738,7 @@ namespace MyDownloader.Extension.PersistedList
             catch (System.Exception)
             { }
 
-            for (int i = 0, ddd = downloads.Count; i < ddd; i++)
+            for (int i = 0, count = downloads.Count; i < count; i++)
             {
                 try
                 {
