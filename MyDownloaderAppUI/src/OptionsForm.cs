@@ -115,12 +115,9 @@ namespace MyDownloader.App.UI
                     if (sett == null || sett.Length == 0)
                         continue;
 
-                    ExtensionControl item = new ExtensionControl();
-                    item.Iextension = extension;
-                    
                     for (int j = 0; j < sett.Length; j++)
                     {
-                        item = new ExtensionControl();
+                        ExtensionControl item = new ExtensionControl();
                         item.Iextension = extension;
                         if (sett[j].Text.Equals("基本设置"))
                         {
