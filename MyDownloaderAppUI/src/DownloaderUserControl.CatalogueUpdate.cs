@@ -20,7 +20,14 @@ namespace MyDownloader.App.UI
         {
             string excelPath = o.ToString();
             ExcelFileUpdateLibrary.OperatorDataExcelClass operatorExcel = new ExcelFileUpdateLibrary.OperatorDataExcelClass();
-            operatorExcel.FromDateDataToExcel(excelPath);
+            // A failed update still lets the queue go on to the next path.
+            try
+            {
+                operatorExcel.FromDateDataToExcel(excelPath);
+            }
+            catch (Exception)
+            {
+            }
             operatorExcel.Dispose();
             operatorExcel = null;
             // The pause gives the spreadsheet component time to release the file before the next
@@ -356,10 +363,9 @@ namespace MyDownloader.App.UI
                 string picName = sdm.Course.Pic;
                 try
                 {
-                    // The name keeps its leading backslash (e.g. "a\\b.png" gives "\\b.png"),
-                    // which then joins the folder path and the URL. With no backslash,
-                    // Substring(-1) throws and the full name is used.
-                    picName = sdm.Course.Pic.Substring(sdm.Course.Pic.LastIndexOf("\\"));
+                    // Only the name after the last backslash joins the URL (e.g. "a\\b.png" gives
+                    // "b.png"). With no backslash the full name is used.
+                    picName = sdm.Course.Pic.Substring(sdm.Course.Pic.LastIndexOf("\\") + 1);
                 }
                 catch (Exception)
                 {
@@ -373,7 +379,7 @@ namespace MyDownloader.App.UI
                 {
                 }
                 common.SavePhotoFromUrlClass savePhoto = new common.SavePhotoFromUrlClass();
-                savePhoto.SavePhotoFromUrl(videoDataPath + picName, picUrl);
+                savePhoto.SavePhotoFromUrl(videoDataPath + sdm.Course.Pic, picUrl);
                 // A .jpg variant is also fetched from the same folder URL, in case the server only
                 // has that format.
                 string jpgName = picName.Replace(".png", ".jpg");
@@ -671,8 +677,8 @@ namespace MyDownloader.App.UI
             {
                 updateDataDownSuggest = option.UpdateDataDownSuggest.ToLower();
                 autoStartOrNoFlag = option.AutoStartOrNoFlag.ToLower();
-                // The user is asked when suggestions are off or the mode is still "first". The old
-                // "false" flag, read before the dialog, decides whether to stop.
+                // The user is asked when suggestions are off or the mode is still "first". The
+                // choice made in the dialog decides whether to stop.
                 if (updateDataDownSuggest.Equals("false") || autoStartOrNoFlag.Equals("first"))
                 {
                     ReloadExcelForm(autoStartOrNoFlag);
@@ -685,7 +691,7 @@ namespace MyDownloader.App.UI
                     option.AutoStartOrNoFlag = reLoadExcel_AutoStartOrNoFlag;
                     option.UpdateDataDownSuggest = reLoadExcel_UpdateDataDownSuggest;
                     optionOpra.SaveOptionRecord(option);
-                    if (autoStartOrNoFlag.Equals("false"))
+                    if (reLoadExcel_AutoStartOrNoFlag.Equals("false"))
                     {
                         return;
                     }
@@ -925,7 +931,7 @@ namespace MyDownloader.App.UI
                                     }
                                     else
                                     {
-                                        commonDown.hastTableHasDownLoadForUrl.Add(updateModel.Course.Url, "0;1");
+                                        commonDown.hastTableHasDownLoadForUrl[updateModel.Course.Url] = "0;1";
                                     }
                                     downingNode.SubNodeList[0].SmartDownList.RemoveAt(downIndex);
                                     downingNode.SubNodeList[0].SmartDownDic.Remove(downingUrl);
@@ -1013,7 +1019,7 @@ namespace MyDownloader.App.UI
                     }
                     else
                     {
-                        commonDown.hastTableHasDownLoadForUrl.Add(smartDownModelUpdate.Course.Url, "0;1");
+                        commonDown.hastTableHasDownLoadForUrl[smartDownModelUpdate.Course.Url] = "0;1";
                     }
                 }
                 catch (Exception)

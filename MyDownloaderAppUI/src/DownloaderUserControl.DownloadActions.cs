@@ -819,7 +819,9 @@ namespace MyDownloader.App.UI
                     }
 
                     // isRemove is set for the whole delete and cleared in the finally block, even
-                    // when the delete throws.
+                    // when the delete throws. eventX is reset first, so a finished download that
+                    // sees isRemove waits on it until the finally block sets it.
+                    eventX.Reset();
                     commonDown.isRemove = true;
                     // true only for the recycle-bin list and not for the search list.
                     bool flag = !(listName.Equals(searchList)) && listName.StartsWith("下载DownLoad;垃圾箱");

@@ -776,11 +776,10 @@ namespace MyDownloader.App.UI
                 {
                     try
                     {
-                        // While commonDown.isRemove is set, this thread blocks on a fresh event
-                        // until some other code sets eventX. The list updates below wait for that.
+                        // While commonDown.isRemove is set, this thread blocks until the delete
+                        // sets eventX. The list updates below wait for that.
                         if (commonDown.isRemove)
                         { 
-                            eventX=new ManualResetEvent(false);
                             eventX.WaitOne();
                         }
                     }

@@ -517,13 +517,11 @@ namespace MyDownloader.App.UI
                                 RemoveOldAddNewDownload(d, smartDownModel);
                             }
 
-                            // Setting EndPosition equal to StartPosition, and both to the initial
-                            // start, makes every segment count as empty. For example, a segment at
-                            // 0..1000 becomes 0..0.
+                            // Every segment goes back to its initial start, so the whole file is
+                            // fetched again. For example, a segment at 0..1000 restarts at 0.
                             for (int ji = 0; ji < d.Segments.Count; ji++)
                             {
                                 d.Segments[ji].StartPosition = d.Segments[ji].InitialStartPosition;
-                                d.Segments[ji].EndPosition = d.Segments[ji].StartPosition;
                             }
                             commonDown.CommonUpdateAddDown(d, smartDownModel.Course.Url);
                             break;

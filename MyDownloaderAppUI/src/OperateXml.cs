@@ -204,18 +204,17 @@ namespace MyDownloader.App.UI
 				// The server's own time is stored, not the local clock, so the next incremental
 				// query uses the same clock the service uses to stamp changes.
 				string downTime = xue999Service.GetDate();
-				if(downTime!=null&&!downTime.Equals(""))
-				{
-					// The stored time is written before the query runs, so even if the query or
-					// parsing below fails, the next call asks only for changes after this server
-					// time.
-					WriteUpdateTimeIni("xue999Update","updatetime",downTime,updateTimeFile);
-				}
 				//此处使用服务器时间，否则会出现相互矛盾的现象
 				
 				DataSet ds= DataSetSurrogateHelper.GetDataSetFromGZipBytes(xue999Service.QueryResourcesXue999(lastUpdateDate));
 				if(ds!=null)
 				{
+					// The time fetched before the query is stored only once the answer has been
+					// read, so a failed query or decompression asks for the same changes again.
+					if(downTime!=null&&!downTime.Equals(""))
+					{
+						WriteUpdateTimeIni("xue999Update","updatetime",downTime,updateTimeFile);
+					}
 					if(ds.Tables[0].Rows.Count>0)
 					{
 						//外部可以判断是否下载成功

@@ -206,7 +206,7 @@ namespace MyDownloader.App.UI
 
             string databaseFile = this.GetDatabaseFile();
             //多线程同步处理
-            lock (databaseFile)
+            lock (string.Intern(databaseFile))
             {
                 try
                 {
@@ -291,7 +291,7 @@ namespace MyDownloader.App.UI
         {
             string databaseFile = this.GetDatabaseFile();
             //多线程同步处理
-            lock (databaseFile)
+            lock (string.Intern(databaseFile))
             {
                 try
                 {
@@ -371,7 +371,7 @@ namespace MyDownloader.App.UI
         {
             string databaseFile = this.GetDatabaseFile();
             //多线程同步处理
-            lock (databaseFile)
+            lock (string.Intern(databaseFile))
             {
                 try
                 {
@@ -443,7 +443,7 @@ namespace MyDownloader.App.UI
         {
             string databaseFile = this.GetDatabaseFile();
             //多线程同步处理
-            lock (databaseFile)
+            lock (string.Intern(databaseFile))
             {
                 try
                 {
@@ -467,7 +467,7 @@ namespace MyDownloader.App.UI
             // A single record goes through the same replace path as a list. Null does nothing.
             string databaseFile = this.GetDatabaseFile();
             //多线程同步处理
-            lock (databaseFile)
+            lock (string.Intern(databaseFile))
             {
                 try
                 {
@@ -492,7 +492,7 @@ namespace MyDownloader.App.UI
         {
             string databaseFile = this.GetDatabaseFile();
             //多线程同步处理
-            lock (databaseFile)
+            lock (string.Intern(databaseFile))
             {
                 // An empty URL returns null before touching the database.
                 if (fileURL.Equals(""))
@@ -654,7 +654,7 @@ namespace MyDownloader.App.UI
         /// </summary>                      
         public List<NewFileDownloadClass> GetNewFileDownloadClassListForXML(string fileName)
         {
-            lock (fileName)
+            lock (string.Intern(fileName))
             {
 
                 try
@@ -794,7 +794,7 @@ namespace MyDownloader.App.UI
 
 
             //多线程同步处理
-            lock (databaseFile)
+            lock (string.Intern(databaseFile))
             {
                 try
                 {
@@ -903,7 +903,7 @@ namespace MyDownloader.App.UI
         {
             string databaseFile = this.GetDatabaseFile();
             //多线程同步处理
-            lock (databaseFile)
+            lock (string.Intern(databaseFile))
             {
                 if (fileURL.Count == 0)
                 {
@@ -943,7 +943,7 @@ namespace MyDownloader.App.UI
         {
             string databaseFile = this.GetDatabaseFile();
             //多线程同步处理
-            lock (databaseFile)
+            lock (string.Intern(databaseFile))
             {
                 // An empty list returns before any statement is built.
                 if (fileId.Count == 0)

@@ -105,13 +105,11 @@ namespace MyDownloader.App.UI
             UpdateMachineIdsArgsClass umiac = new UpdateMachineIdsArgsClass();
             umiac.download = d;
             umiac.FileDirectory = fileDirectory;
+            // The request is added and the count checked under one lock, so of two requests
+            // added at once exactly one sees the list one long and starts the worker.
             lock (o)
             {
                 updateMachineIdsArgsList.Add(umiac);
-            }
-
-            lock (o)
-            {
                 if (updateMachineIdsArgsList.Count == 1)
                 {
                     Thread umiacThread = new Thread(new ThreadStart(UpdateMachineIdsThread));
@@ -261,6 +259,7 @@ namespace MyDownloader.App.UI
                     d.MachinePath += sub + "多媒体\\电子图书" + sub + "多媒体\\电子图书"
                         + sub + "应用\\电子图书" + sub + "应用\\电子图书" + sub + "应用\\电子图书"
                         + sub + "应用\\电子图书" + sub + "工具箱\\电子图书";
+                    IsDefaultModel = true;
                 }
                 else
                 {
@@ -369,20 +368,24 @@ namespace MyDownloader.App.UI
                             // second worker while this one still holds the head entry.
                             lock (o)
                             {
-                                try
+                                if (updateMachineIdsArgsList.Count > 0)
                                 {
-                                    if (updateMachineIdsArgsList.Count > 0)
-                                    {
-                                        updateMachineIdsArgsList.RemoveAt(0);
-                                    }
+                                    updateMachineIdsArgsList.RemoveAt(0);
+                                }
 
-                                    if (updateMachineIdsArgsList.Count > 0)
+                                while (updateMachineIdsArgsList.Count > 0)
+                                {
+                                    try
                                     {
                                         UpdateMachineIdsThread();
+                                        break;
                                     }
-                                }
-                                catch (Exception ex)
-                                {
+                                    catch (Exception ex)
+                                    {
+                                        // The next request failed before it removed its own
+                                        // entry, so that entry is dropped here and the rest go on.
+                                        updateMachineIdsArgsList.RemoveAt(0);
+                                    }
                                 }
                             }
                         }

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
+using System.Xml;
 using common;
 using MyDownloader.App.UI;
 using MyDownloader.Core;
@@ -158,6 +159,20 @@ namespace MyDownloader.Tests
             ReloadQueue();
 
             Assert.Equal(new List<string> { "1001", "1002" }, QueuedIds());
+        }
+
+        [Fact]
+        public void AMovedDownloadWithoutSegmentsKeepsItsWholeFile()
+        {
+            XmlDocument xml = new XmlDocument();
+            xml.LoadXml("<DownloadItem lf='" + Path.Combine(this.home, "d.zip") + "' segCnt='1' dt='2024-03-01 15:30:00' sourceId='1006' rub='1' subject='' fn='d' grade='' downLoeadeOpen='0' extendname='zip' school='' teacher='' isbn='' edtion='' picPath='' fileInformation='' isFinished='1' machinePath='' smartSize='' fileNetUpdateTime='' NodeMachine='BOOK2' NodeFunction='' machineIds='BOOK2' Attribute1='' Attribute2='' Attribute3='' Attribute4=''>"
+                + "<rls><rl URL='" + new URLDESOperClass().EncryptString("http://127.0.0.1/course/d.zip") + "' Authenticate='False' Login='' Password='' ProtocolProviderType='MyDownloader.Extension.Protocols.HttpProtocolProvider, MyDownloader.Extension' /></rls><mirrors />"
+                + "<remoteInfos><remoteInfo AcceptRanges='True' MimeType='application/zip' FileSize='1000' LastModified='2024-02-01 08:00:00' /></remoteInfos><Segments /></DownloadItem>");
+
+            new PersistedListSaveClass().SaveDataFromXMLToAccess(xml.DocumentElement);
+
+            Downloader d = Assert.Single(DownloadManager.Instance.Downloads);
+            Assert.Equal(1000, Assert.Single(d.Segments).StartPosition);
         }
 
         [Fact]

@@ -217,6 +217,54 @@ namespace MyDownloader.Tests
         }
 
         [Fact]
+        public void APackageThatFailsItsCheckIsFetchedAgainWhole()
+        {
+            DownloaderUserControl screen = this.ChooseT900();
+            this.Download(screen);
+            string file = this.Downloads().First().LocalFile;
+            File.WriteAllBytes(file, new byte[this.package.Length]);
+
+            // What the unpacking does with a package whose content check fails.
+            screen.ErrorFileReLoadAgain(new List<string> { file });
+
+            Func<bool> whole = () =>
+            {
+                try
+                {
+                    return File.ReadAllBytes(file).SequenceEqual(this.package);
+                }
+                catch (IOException)
+                {
+                    return false;
+                }
+            };
+            Pump(whole, 15000);
+            Assert.True(whole());
+        }
+
+        [Fact]
+        public void ACoursePictureNamedWithAFolderIsFetchedToWhereItIsLookedFor()
+        {
+            SoftMainForm form;
+            DownloaderUserControl screen = this.Screen(out form);
+            SmartDownModel model = new SmartDownModel();
+            model.Course = new Course();
+            model.Course.Pic = "pics\\p11.png";
+            model.Course.Url = this.prefix + "c/one.zip";
+
+            string picture = screen.getImgSrc(model);
+            try
+            {
+                Assert.True(File.Exists(picture));
+            }
+            finally
+            {
+                File.Delete(picture);
+                File.Delete(Path.Combine(Path.GetDirectoryName(picture), "p11.jpg"));
+            }
+        }
+
+        [Fact]
         public void DownloadsTheServerRefusedEndWhenStartedAgain()
         {
             DownloaderUserControl screen = this.ChooseT900();

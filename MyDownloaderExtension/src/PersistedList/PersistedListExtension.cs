@@ -637,7 +637,7 @@ namespace MyDownloader.Extension.PersistedList
         {
             string fileName = GetDatabaseFileForEDBC();
 
-            lock (fileName)
+            lock (string.Intern(fileName))
             {
                 List<DownloadItem> downloadlist = new List<DownloadItem>();
                 Hashtable fileProgressHashtable = new Hashtable();
@@ -1301,7 +1301,7 @@ namespace MyDownloader.Extension.PersistedList
         {
             string fileName = GetDatabaseFileForEDBC();
 
-            lock (fileName)
+            lock (string.Intern(fileName))
             {
                 try
                 {
@@ -1564,8 +1564,7 @@ namespace MyDownloader.Extension.PersistedList
                                         }
                                         else
                                         {
-                                            if (inputOutputFlag.Equals(bufFinishedBefore) &&
-                                                remoteFileInfo.LastModified == rmtInfo.LastModified &&
+                                            if (remoteFileInfo.LastModified == rmtInfo.LastModified &&
                                                 d.CreatedDateTime == createTime)
                                             {
                                                 isFind = true;
@@ -1774,7 +1773,7 @@ namespace MyDownloader.Extension.PersistedList
 
             string fileName = GetDatabaseFileForEDBC();
 
-            lock (fileName)
+            lock (string.Intern(fileName))
             {
                 try
                 {
@@ -2028,6 +2027,8 @@ namespace MyDownloader.Extension.PersistedList
                         exSegmentItem[n] = segmentItem;
                     }
                     downloadItem.Segments = exSegmentItem;
+                    // The full-size segment stands; the empty list below would replace it.
+                    return downloadItem;
                 }
 
                 SegmentItem[] segmentItemArray = new SegmentItem[count];
@@ -2070,7 +2071,7 @@ namespace MyDownloader.Extension.PersistedList
         /// <returns></returns>
         private List<DownloadItem> LoadSavedListThreadByFileNameForEDBC(string fileName)
         {
-            lock (fileName)
+            lock (string.Intern(fileName))
             {
                 DownloadItem downloadItem = new DownloadItem();
                 List<DownloadItem> downloadlist = new List<DownloadItem>();
@@ -2393,7 +2394,7 @@ namespace MyDownloader.Extension.PersistedList
         {
             string fileName = GetDatabaseFileForEDBC();
 
-            lock (fileName)
+            lock (string.Intern(fileName))
             {
                 DownloadItem downloadItem = new DownloadItem();
 
@@ -2691,7 +2692,7 @@ namespace MyDownloader.Extension.PersistedList
         {
             Hashtable fileProgressHashtable = new Hashtable();
 
-            lock (fileName)
+            lock (string.Intern(fileName))
             {
                 List<DownloadItem> downloadlist = new List<DownloadItem>();
 
@@ -3568,7 +3569,7 @@ namespace MyDownloader.Extension.PersistedList
         {
             string fileName = GetDatabaseFile();
 
-            lock (fileName)
+            lock (string.Intern(fileName))
             {
                 try
                 {
